@@ -1,0 +1,24 @@
+using ZalreRen.Library.Dtos;
+using ZalreRen.Models;
+
+namespace ZalreRen.Mappers
+{
+    public class CustomerMapper
+    {
+        /// <summary>
+        /// Every mapped vehicle starts unselected. The vehicle must be non-null.
+        /// </summary>
+        public static CustomerVehicleModel MapCustomerVehicleModel(CustomerVehicle vehicle) => new CustomerVehicleModel
+        {
+            Id = vehicle.Id,
+            ModelCode = vehicle.ModelCode,
+            ModelName = vehicle.ModelName,
+            Name = vehicle.Name,
+            Plate = vehicle.Plate,
+            Vin = vehicle.Vin,
+            PhotoSrc = vehicle.PhotoSrc,
+            IsFavorite = vehicle.IsFavorite,
+            IsSelected = false
+        };
+    }
+}
