@@ -1,7 +1,5 @@
-using ZalreRen.Analytics;
 using ZalreRen.DI;
 using ZalreRen.Library.Analytics;
-using ZalreRen.Library.Contracts.Rest;
 using ZalreRen.ViewModels;
 using ZalreRen.Views;
 using CommonServiceLocator;

@@ -3,12 +3,12 @@ using ZalreRen.Models;
 
 namespace ZalreRen.Mappers
 {
-    public class CustomerMapper
+    public static class CustomerMapper
     {
         /// <summary>
         /// Every mapped vehicle starts unselected. The vehicle must be non-null.
         /// </summary>
-        public static CustomerVehicleModel MapCustomerVehicleModel(CustomerVehicle vehicle) => new CustomerVehicleModel
+        public static CustomerVehicleModel MapCustomerVehicleModel(this CustomerVehicle vehicle) => new CustomerVehicleModel
         {
             Id = vehicle.Id,
             ModelCode = vehicle.ModelCode,

@@ -8,5 +8,6 @@ namespace ZalreRen.Models
 		public string Title { get; set; }
 		public string Subtitle { get; set; }
 		public string Image { get; set; }
+		public Xamarin.Forms.Color BackgroundColor { get; set; }
 	}
 }

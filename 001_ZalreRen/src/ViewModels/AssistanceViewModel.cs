@@ -4,7 +4,6 @@ using ZalreRen.Library.Dtos;
 using ZalreRen.Library.Logging;
 using ZalreRen.Mappers;
 using ZalreRen.Models;
-using ZalreRen.Validations;
 using ZalreRen.Views;
 using CommonServiceLocator;
 using Essentials.Location.Models;
@@ -16,6 +15,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Xamarin.Forms.GoogleMaps;
 
 namespace ZalreRen.ViewModels

@@ -6,6 +6,7 @@ using System;
 using System.Dynamic;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace ZalreRen.ViewModels
 {

@@ -15,6 +15,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using System.Globalization;
 using ZalreRen.Library.Logging;
 

@@ -102,7 +102,7 @@ namespace ZalreRen.ViewModels
 
         public bool InitialLoadNeeded { get; set; }
 
-        public void InitialLoad(string id)
+        public void InitialLoad(string id = null)
         {
             // Loads on the UI thread because Load updates bound collections and may push pages.
             Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
@@ -623,6 +623,17 @@ namespace ZalreRen.ViewModels
         /// </summary>
         public ICommand DealersMapSearchCleanCommand => new Command(() => Search = string.Empty);
 
+        /// <summary>
+        /// Runs the dealer search again on the text typed so far.
+        /// </summary>
+        public ICommand DealersMapSearchCommand => new Command(() =>
+        {
+            if (!string.IsNullOrEmpty(Search))
+            {
+                DealersSearch();
+            }
+        });
+
         public ICommand DealerInfoCommand => new Command(async () =>
         {
             if (DealersMapState == (int)DealersMapStates.SearchDealers)
@@ -894,7 +905,7 @@ namespace ZalreRen.ViewModels
                         await appointmentContext.Start(_dealerService.CurrentDealer,
                             _customerService.Customer,
                             _customerService.Vehicles.Select(x => Mappers.CustomerMapper.MapCustomerVehicleModel(x)).ToList(),
-                            AppointmentTypeEnum.CAMEBACK, appointmentBase);
+                            AppointmentTypeEnum.SUMMARY, appointmentBase);
                     }
                     catch (Exception ex)
                     {

@@ -772,7 +772,7 @@ namespace ZalreRen.ViewModels
                         {
                             var appointmentContext = new AppointmentContext();
                             await appointmentContext.Start(this._dealerService.CurrentDealer, this._customerService.Customer, this._customerService.Vehicles.Select(x => x.MapCustomerVehicleModel()).ToList(),
-                            AppointmentTypeEnum.TAKEN_ADVANCED, (this._dealerService.Appointment != null ? (AppointmentBase)this._dealerService.Appointment : this._dealerService.DmsAppointment));
+                            AppointmentTypeEnum.SUMMARY, (this._dealerService.Appointment != null ? (AppointmentBase)this._dealerService.Appointment : this._dealerService.DmsAppointment));
                         }
                         catch (Exception ex)
                         {

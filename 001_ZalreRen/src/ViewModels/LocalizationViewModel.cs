@@ -44,7 +44,7 @@ namespace ZalreRen.ViewModels
         /// Only the longitude key is checked; an absent location returns two empty strings and
         /// marks that nothing is saved, which turns SaveCommand into a delete.
         /// </summary>
-        public (string longitude, string latitude) GetLocationSaved()
+        public (string latitude, string longitude) GetLocationSaved()
         {
             string vehicleLongitude = Preferences.Get("VehicleLongitude", "not_set");
             string vehicleLatitude = Preferences.Get("VehicleLatitude", "not_set");
@@ -56,16 +56,12 @@ namespace ZalreRen.ViewModels
             }
 
             _parkingSaved = true;
-            return (vehicleLongitude, vehicleLatitude);
+            return (vehicleLatitude, vehicleLongitude);
         }
 
-        /// <summary>
-        /// Position takes latitude first, so passing (lon, lat) means callers must supply the
-        /// arguments in the order this swap expects.
-        /// </summary>
         public Pin CreatePin(double lat, double lon)
         {
-            Position p = new Xamarin.Forms.GoogleMaps.Position(lon, lat);
+            Position p = new Xamarin.Forms.GoogleMaps.Position(lat, lon);
 
             var pin = new Xamarin.Forms.GoogleMaps.Pin
             {

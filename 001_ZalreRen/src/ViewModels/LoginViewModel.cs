@@ -46,7 +46,7 @@ namespace ZalreRen.ViewModels
         {
             await Task.Delay(1000);
             
-            await PopupNavigation.Instance.PushAsync(new AlertPopupPage(false, "¡Te esperamos en la app myValvivia&Me!", "A partir de ahora la App ZalreRen Service dejará de estar activa para dar paso a la nueva app exclusiva para clientes Valvivia myValvivia&Me. Descárgatela y empieza a disfrutar de muchos más beneficios y ventajas para llevar tu experiencia Valvivia más lejos que nunca.", "Instalar", null, this));
+            await PopupNavigation.Instance.PushAsync(new AlertPopupPage(false, "¡Te esperamos en la app myValvivia&Me!", "A partir de ahora la App ZalreRen Service dejará de estar activa para dar paso a la nueva app exclusiva para clientes Valvivia myValvivia&Me. Descárgatela y empieza a disfrutar de muchos más beneficios y ventajas para llevar tu experiencia Valvivia más lejos que nunca.", "Instalar", null, this, false));
         }
 
         public ICommand MyAlertBlackButtonAction

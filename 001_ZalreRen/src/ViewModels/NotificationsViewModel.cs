@@ -3,7 +3,6 @@ using ZalreRen.Library.Dtos;
 using ZalreRen.Library.Logging;
 using ZalreRen.Library.Utils;
 using ZalreRen.Models;
-using ZalreRen.ViewModels.Base;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

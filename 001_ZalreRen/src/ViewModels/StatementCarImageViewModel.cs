@@ -10,11 +10,11 @@ using Plugin.Media.Abstractions;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Essentials;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 
 using ZalreRen.Resources;
 using Xamarin.Forms;
 using Logger = ZalreRen.Library.Logging.Log;
-using ZalreRen.Helpers.Camera;
 using ZalreRen.Views;
 
 namespace ZalreRen.ViewModels

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using ZalreRen.Library.Contracts;
 using ZalreRen.Library.Dtos;
-using ZalreRen.Library.Infrastructure.Exception;
 using ZalreRen.Library.Logging;
 using ZalreRen.Mappers;
 using ZalreRen.Models;
@@ -12,6 +11,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 using Rg.Plugins.Popup.Services;
 
 namespace ZalreRen.ViewModels

@@ -16,7 +16,6 @@ using CommonServiceLocator;
 using Xamarin.Forms;
 using ZalreRen.Resources;
 using Logger = ZalreRen.Library.Logging.Log;
-using ZalreRen.Helpers.Behaviors;
 
 namespace ZalreRen.ViewModels
 {
@@ -297,7 +296,7 @@ namespace ZalreRen.ViewModels
         _isVinVisible = false;
       }
 
-      await App.Current.MainPage.Navigation.PushAsync(new VehicleDetailPage(this));
+      await App.Current.MainPage.Navigation.PushAsync(new VehicleDetailPage(this, IsNewVehicleMode));
     });
   }
 }

@@ -34,8 +34,14 @@ namespace ZalreRen.ViewModels
             {
                 _position = value;
                 OnPropertyChanged("Position");
+                OnPropertyChanged(nameof(CarouselBackgroundColor));
             }
         }
+
+        /// <summary>
+        /// The colour of the slide at Position.
+        /// </summary>
+        public Color CarouselBackgroundColor => WelcomeCollection[Position].BackgroundColor;
 
         /// <summary>
         /// WelcomeState 0 means the first run before login: it records that onboarding was seen and

@@ -3,6 +3,8 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
+using TabbedPage = Xamarin.Forms.TabbedPage;
 
 namespace ZalreRen.Views
 {

@@ -1,4 +1,3 @@
-using ZalreRen.Services;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

@@ -1,6 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using ScrollView = Xamarin.Forms.ScrollView;
 using ZalreRen.ViewModels;
 
 namespace ZalreRen.Views

@@ -2,6 +2,7 @@ namespace ZalreRen.Views
 {
 
     using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+    using Xamarin.Forms.PlatformConfiguration;
     using Xamarin.Forms.Xaml;
 
     /// <summary>

@@ -24,7 +24,7 @@ namespace ZalreRen.Library.Dtos
         public string DealerId { get; set; }
 
         [JsonProperty("dealerSlot")]
-        public DealerSlot DealerSlot { get; set; }
+        public AssessorSlot DealerSlot { get; set; }
 
         [JsonProperty("intervention")]
         public Intervention Intervention { get; set; }

@@ -24,7 +24,7 @@ namespace ZalreRen.Library.Dtos
         public Room Room { get; set; }
 
         [JsonProperty(PropertyName = "user")]
-        public User User { get; set; }
+        public ChatUser User { get; set; }
 
         [JsonProperty(PropertyName = "myId")]
         public string MyId { get; set; }

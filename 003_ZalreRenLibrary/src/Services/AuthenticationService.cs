@@ -116,10 +116,9 @@ namespace ZalreRen.Library.Services
 			// ExpiresIn is treated as a Unix timestamp in seconds, not a duration.
 			var issue = DateTimeUtils.FromUnixTimeSeconds(AuthToken.ExpiresIn);
 			var currentDate = DateTime.UtcNow;
-			// Renews only once the expiry is at least five minutes in the past. For example,
-			// expiry 10:00 UTC with now 10:04 keeps the old token, while now 10:05
-			// re-authenticates.
-			if (issue <= currentDate.AddMinutes(-5))
+			// Renews from five minutes before the expiry, so no request goes out with a token
+			// that lapses on the way.
+			if (issue <= currentDate.AddMinutes(5))
 			{
 				await Authenticate();
 				return AuthToken;

@@ -15,7 +15,7 @@ namespace ZalreRen.Library.Utils
         /// <summary>
         /// The value is read as milliseconds, e.g. 86400000 gives 1970-01-02 00:00 UTC.
         /// </summary>
-        public static DateTime FromUnixTime(long unixTime)
+        public static DateTime FromUnixTime(this long unixTime)
         {
             try
             {

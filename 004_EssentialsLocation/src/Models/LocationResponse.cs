@@ -19,6 +19,9 @@ namespace Essentials.Location.Models
 	{
 		Real,
 		Fallback,
-		Error
+		Error,
+		Success = Real, GpsSuccessful = Real, NetworkSuccessful = Real, Allowed = Real, FromLastLocation = Real,
+		UsingSavedLocation = Fallback, LocationNotStarted = Fallback,
+		Failure = Error, Timeout = Error
 	}
 }

@@ -1,12 +1,10 @@
 using ZalreRen.Library.Exceptions;
-using ZalreRen.Library.Profiles;
 using ZalreRen.Library.Utils;
 using ZalreRen.ViewModels.Appointment;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using ZalreRen.Library.Dtos;
-using ZalreRen.Library.Messaging;
 using ZalreRen.Models;
 
 namespace ZalreRen.Builders.Appointments

@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using ZalreRen.EventManager;
 using ZalreRen.Library.Exceptions;
-using ZalreRen.Library.Extensions;
 using ZalreRen.Library.Utils;
 using ZalreRen.Mappers;
 using ZalreRen.Models;
-using ZalreRen.Resx;
 using ZalreRen.ViewModels.Appointment;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -12,6 +12,6 @@ namespace ZalreRen.Library.Contracts
         /// </summary>
         Task<bool> CreateCalendarForAppAlarmsAsync();
 
-        Task<string> CreateAlarmAsync(string title, string description, System.DateTime timeInit, System.DateTime timeEnd, int alarmMinutes);
+        Task<string> CreateAlarmAsync(string title, string description, System.DateTime timeInit, System.DateTime timeEnd, int alarmMinutes = 30);
     }
 }

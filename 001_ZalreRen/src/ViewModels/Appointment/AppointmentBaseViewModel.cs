@@ -25,7 +25,7 @@ namespace ZalreRen.ViewModels.Appointment
         public CompleteDealer CompleteDealer { get; set; }
         public Customer Customer { get; set; }
 
-        public List<AssessorSlot> AssessorSlots;
+        public List<AssessorSlot> AssessorSlots = new List<AssessorSlot>();
         public void SetSuccessor(AppointmentBaseViewModel successor) { this.successor = successor; }
         public void SetPredecessor(AppointmentBaseViewModel predecessor) { this.predecessor = predecessor;}
 

@@ -1,6 +1,5 @@
 using ZalreRen.Library.Contracts;
 using ZalreRen.Library.Dtos;
-using ZalreRen.Library.Extensions;
 using ZalreRen.Library.Logging;
 using ZalreRen.Library.Utils;
 using ZalreRen.Mappers;
@@ -342,7 +341,7 @@ namespace ZalreRen.ViewModels.Appointment
             {
                 AppointmentDate = SlotSelected.DateAndHour,
                 Assessor = new Assessor() { Code = AssessorSelected.Code, Name = AssessorSelected.Name },
-                DealerSlot = new DealerSlot() { From = AssessorSlotSelected.From, AssessorCode = AssessorSlotSelected.AssessorCode, To = AssessorSlotSelected.To },
+                DealerSlot = new AssessorSlot() { From = AssessorSlotSelected.From, AssessorCode = AssessorSlotSelected.AssessorCode, To = AssessorSlotSelected.To },
                 DealerId = DealerSelected != null ? DealerSelected.Id : Customer.FavoriteDealerId,
                 CustomerId = Customer.Id,
                 VehicleId = VehicleSelected.Id,
@@ -530,7 +529,7 @@ namespace ZalreRen.ViewModels.Appointment
                 Library.Dtos.AppointmentResponse appointmentDMS = response.Result.FirstOrDefault();
 
                 //Todas las citas valvivia.com del usuario (de todos los concesionarios)
-                ApiResponse<AppointmentResponseSummary> appResSummary = await _dealerService.GetAppointmentAsync(_authenticationService.UserName);
+                ApiResponse<System.Collections.Generic.List<Library.Dtos.AppointmentResponse>> appResSummary = await _dealerService.GetAppointmentAsync(_authenticationService.UserName);
                 Library.Dtos.AppointmentResponse appointmentDalvoRix = appResSummary.Result.FirstOrDefault();
 
                 if (appointmentDMS != null)

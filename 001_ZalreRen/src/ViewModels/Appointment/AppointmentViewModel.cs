@@ -131,7 +131,7 @@ namespace ZalreRen.ViewModels.Appointment
 
         #endregion
         #region Propiedades privadas
-        private List<string> ReasonOthers;
+        private List<string> ReasonOthers = new List<string> { "Otras", "Otros" };
         private string _deviceId;
         private string _favVehicleId;
         private string _favDealerId;
@@ -1467,7 +1467,7 @@ namespace ZalreRen.ViewModels.Appointment
                     Code = AssessorSelected.Code,
                     Name = AssessorSelected.Name
                 },
-                DealerSlot = new DealerSlot
+                DealerSlot = new AssessorSlot
                 {
                     From = _assessorSlotSelected.From,
                     AssessorCode = _assessorSlotSelected.AssessorCode,

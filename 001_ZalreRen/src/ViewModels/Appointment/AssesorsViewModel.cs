@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using ZalreRen.Library.Extensions;
 using ZalreRen.Library.Utils;
 using ZalreRen.Mappers;
 using ZalreRen.Resources;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using ZalreRen.Library.Contracts;
-using ZalreRen.Library.Extensions;
 using ZalreRen.Library.Logging;
 using ZalreRen.Library.Utils;
 using ZalreRen.Models;

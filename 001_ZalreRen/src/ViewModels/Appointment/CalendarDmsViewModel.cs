@@ -1,5 +1,4 @@
 using System;
-using ZalreRen.Library.Extensions;
 using ZalreRen.Library.Utils;
 using ZalreRen.Models;
 using ZalreRen.Resources;

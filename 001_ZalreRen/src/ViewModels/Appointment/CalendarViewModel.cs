@@ -36,7 +36,7 @@ namespace ZalreRen.ViewModels.Appointment
                 base.DateSelected = value;
                 // default(DateTime) is year 1, so that value counts as no date selected.
                 _isDateSelected = value.Year != 1;
-                OnPropertyChanged(nameof(DaySelected));
+                OnPropertyChanged(nameof(DateSelected));
             }
         }
 

@@ -14,7 +14,6 @@ using Plugin.Media;
 using Plugin.Permissions;
 using Xamarin.Forms;
 using Essentials.Location.Services;
-using ZalreRen.ViewModels.Base;
 using ZalreRen.Views;
 using Xamarin.Essentials;
 using Permission = Plugin.Permissions.Abstractions.Permission;

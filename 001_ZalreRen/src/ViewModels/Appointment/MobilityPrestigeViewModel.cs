@@ -2,7 +2,6 @@ using ZalreRen.Library.Contracts;
 using ZalreRen.Library.Logging;
 using ZalreRen.Mappers;
 using ZalreRen.Models;
-using ZalreRen.Services.Utils;
 using ZalreRen.Views.Appointment;
 using System;
 using CommonServiceLocator;
@@ -27,15 +26,11 @@ namespace ZalreRen.ViewModels.Appointment
             CurrentPage = new MobilityPrestigePage(this);
         }
 
-        protected override async Task Load()
+        protected override async Task<bool> SkipPage()
         {
-            // Runs Next if loading fails or both lists come back empty, so the customer never sees
-            // an empty page.
-            if (!await LoadDealerCardServices() || (DealerMobilityServices.Count == 0 && DealerPrestigeServices.Count == 0))
-            {
-                NextCommand.Execute(null);
-            }
-            await base.Load();
+            // Skips the page if loading fails or both lists come back empty, so the customer never
+            // sees an empty page.
+            return !await LoadDealerCardServices() || (DealerMobilityServices.Count == 0 && DealerPrestigeServices.Count == 0);
         }
 
         public override ICommand NextCommand

@@ -1,6 +1,5 @@
 using ZalreRen.Library.Dtos;
 using ZalreRen.Models;
-using ZalreRen.ViewModels.Appointment.Parent;
 using ZalreRen.Views.Appointment;
 using Forms9Patch;
 using System;

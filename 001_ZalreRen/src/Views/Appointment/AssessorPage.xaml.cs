@@ -1,10 +1,7 @@
-using ZalreRen.Utilities;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZalreRen.ViewModels.Appointment;
-using ZalreRen.Models.Appointment;
-using ZalreRen.Utilities;
 
 namespace ZalreRen.Views.Appointment
 {

@@ -1,10 +1,6 @@
 using ZalreRen.Helpers;
-using ZalreRen.Helpers.Database;
 using ZalreRen.Library.Logging;
-using ZalreRen.Library.Utility.HTTP;
-using ZalreRen.Models.API;
 using ZalreRen.Models.Internal;
-using ZalreRen.PlatformServices;
 using ZalreRen.ViewModels;
 using System;
 using System.Linq;

@@ -1,4 +1,3 @@
-using ZalreRen.Services;
 using ZalreRen.ViewModels;
 using ZalreRen.ViewModels.Appointment;
 using ZalreRen.Views;

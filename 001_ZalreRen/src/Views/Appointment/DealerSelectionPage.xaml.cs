@@ -1,6 +1,4 @@
 using Acr.UserDialogs;
-using ZalreRen.Library.Core.Application.Network.Dealers.Response;
-using ZalreRen.Services.Contracts;
 using ZalreRen.ViewModels.Appointment;
 using Autofac;
 using Rg.Plugins.Popup.Extensions;

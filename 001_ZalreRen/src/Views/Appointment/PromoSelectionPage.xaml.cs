@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using ZalreRen.Components;
 using ZalreRen.Resources;
 using ZalreRen.ViewModels.Appointment;
-using ZalreRen.Components.Converters;
 
 namespace ZalreRen.Views.Appointment
 {

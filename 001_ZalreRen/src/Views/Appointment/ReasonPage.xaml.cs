@@ -1,5 +1,4 @@
 using ZalreRen.ViewModels.Appointment;
-using ZalreRen.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

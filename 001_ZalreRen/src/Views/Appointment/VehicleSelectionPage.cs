@@ -1,7 +1,6 @@
 using System;
 using ZalreRen.Resources;
 using ZalreRen.ViewModels.Appointment;
-using ZalreRen.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

@@ -1,13 +1,10 @@
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using ZalreRen.Interfaces;
 using Autofac;
-using ZalreRen.Configuration;
 
 namespace ZalreRen.Views.Polls
 {
-	[XamlFilePath ("Views/Polls/FavoriteDrinkPollPage.xaml")]
 	public partial class FavoriteDrinkPollPage : ContentPage
 	{
 		#pragma warning disable

@@ -1,0 +1,9 @@
+namespace ZalreRen.Library.Utils
+{
+    /// <summary>
+    /// The JSON serializer contract; it adds nothing to ISerializer.
+    /// </summary>
+    public interface IJsonSerializer : ISerializer
+    {
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for Android.OS (Mono.Android): the saved-state bundle, the build of the stand-in phone, binder tokens.
+namespace Android.OS
+{
+    /// <summary>
+    /// State an activity saved before it was destroyed; a fresh start gets none.
+    /// </summary>
+    public sealed class Bundle : Java.Lang.Object
+    {
+    }
+
+    /// <summary>
+    /// A handle to an object of the system, such as a window.
+    /// </summary>
+    public interface IBinder
+    {
+    }
+
+    /// <summary>
+    /// API levels.
+    /// </summary>
+    public enum BuildVersionCodes
+    {
+        Q = 29
+    }
+
+    /// <summary>
+    /// What the stand-in phone is: its model, its device name and its Android version (10).
+    /// </summary>
+    public static class Build
+    {
+        public static string Model => "StandIn Phone";
+
+        public static string Device => "standin";
+
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Q;
+        }
+    }
+}
