@@ -1,5 +1,6 @@
 // Stand-in for Android.App (Mono.Android): the application context, activities and the system's calls into their life cycle.
 using Android.Content;
+using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using DeviceStandIn;
@@ -30,7 +31,7 @@ namespace Android.App
         public Activity()
         {
             // The activity's own assembly is the app installed on the phone.
-            Content.PM.PackageManager.InstalledApp = GetType().Assembly;
+            PackageManager.InstalledApp = GetType().Assembly;
             Window = new Window();
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Android.Views and Android.Views.InputMethods (Mono.Android): the activity's window and the soft keyboard.
+// Stand-in for Android.Views, Android.Views.InputMethods and Android.Util (Mono.Android): the activity's window, the soft keyboard, AndroidRuntimeException.
 using Android.OS;
 
 namespace Android.Views

@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms.Internals;
@@ -24,6 +25,7 @@ namespace Xamarin.Forms
         /// action sheets of pages, and the [assembly: Dependency] services of the activity's and
         /// the caller's assemblies.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Init(Context activity, Bundle bundle)
         {
 #pragma warning disable CS0618 // the head reads it; it is only set here

@@ -68,7 +68,7 @@ io.on('connection', (socket) => {
     const p = camel(raw || {});
     const r = roomFor(roomName(p.room) || (joined && joined.room));
     if (!r || !joined || joined.room !== r.room) return;
-    socket.emit('RoomHistory', { room: r.room, messages: r.messages });
+    socket.emit('RoomHistory', r.messages);
   });
 
   socket.on('ChatMessage', (raw) => {

@@ -1,9 +1,16 @@
+using Newtonsoft.Json;
+
 namespace ZalreRen.Library.Dtos
 {
     /// <summary>
-    /// Payload of the socket event "RoomHistory"; no member is set by the app.
+    /// Payload of the socket event "RoomHistory": the room and the user who asks.
     /// </summary>
     public class ChatRoomHistory
     {
+        [JsonProperty(PropertyName = "room")]
+        public string Room { get; set; }
+
+        [JsonProperty(PropertyName = "user_id")]
+        public string UserId { get; set; }
     }
 }
