@@ -40,6 +40,8 @@ namespace ZalreRen.Tests
             _server.BeginOutputReadLine();
             _server.BeginErrorReadLine();
             WaitForPort();
+            if (_server.HasExited)
+                throw new InvalidOperationException("The backend stand-in could not start: is port " + Port + " in use?");
 
             AutofacBootstrap.Initialize();
         }

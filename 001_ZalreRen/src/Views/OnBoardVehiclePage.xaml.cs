@@ -1,5 +1,4 @@
 using ZalreRen.ViewModels;
-using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
@@ -26,15 +25,6 @@ namespace ZalreRen.Views
         {
             ((OnBoardViewModel)BindingContext).ModelName = modelName;
             ((OnBoardViewModel)BindingContext).ModelCode = modelId;
-        }
-
-        /// <summary>
-        /// The plate binding has already updated the view model when this runs, so the VIN lookup
-        /// sees the new plate.
-        /// </summary>
-        void OnPlateTextChanged(object sender, TextChangedEventArgs args)
-        {
-            ((OnBoardViewModel)BindingContext).OnPlateChanged.Execute(null);
         }
     }
 }

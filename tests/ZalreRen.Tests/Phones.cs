@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using Screen = DeviceScreen.Screen;
+using DeviceStandIn;
+
+namespace ZalreRen.Tests
+{
+    /// <summary>
+    /// Starts the app on the device screen as Android does, on a phone with a new data folder
+    /// or on the one in use (a restart).
+    /// </summary>
+    public static class Phones
+    {
+        /// <summary>A phone as new: empty storage, GPS on, network on.</summary>
+        public static void New()
+        {
+            Phone.DataFolder = Path.Combine(Path.GetTempPath(), "zalreren-phone-" + Guid.NewGuid().ToString("N"));
+            Phone.Permissions.Clear();
+            Phone.NetworkOn = true;
+        }
+
+        public static Screen Start()
+        {
+            var screen = new Screen();
+            screen.Start();
+            return screen;
+        }
+
+        /// <summary>Renders until the screen shows the text (the app may still be waiting on the backend).</summary>
+        public static string WaitFor(this Screen screen, string text, int seconds = 20)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            var shown = screen.Render();
+            while (!shown.Contains(text) && DateTime.UtcNow < until)
+            {
+                System.Threading.Thread.Sleep(200);
+                shown = screen.Render();
+            }
+            return shown;
+        }
+
+        public static Screen StartNew()
+        {
+            New();
+            return Start();
+        }
+    }
+}
