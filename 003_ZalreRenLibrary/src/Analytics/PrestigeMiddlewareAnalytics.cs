@@ -1,6 +1,7 @@
 using CommonServiceLocator;
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 
 using ZalreRen.Library.Configuration;
@@ -19,6 +20,11 @@ namespace ZalreRen.Library.Analytics
         readonly IApiManagerService _apiManagerService;
 
         public bool Enabled { get; set; }
+
+        // How many error posts the current flow is inside of: the error of a failed error post is
+        // posted once more, an error of that post is not, so a backend that can't be reached
+        // doesn't make the errors post each other for ever.
+        static readonly AsyncLocal<int> _errorPostDepth = new AsyncLocal<int>();
 
         /// <summary>
         /// Both dependencies come from the service locator when the object is built, so both must
@@ -147,12 +153,13 @@ namespace ZalreRen.Library.Analytics
         /// </summary>
         public void LogError(string viewName, string title, Exception exception)
         {
-            if (!Enabled)
+            if (!Enabled || _errorPostDepth.Value > 1)
                 return;
 
             // start and don't await
             Task.Run(async () =>
             {
+                _errorPostDepth.Value++;
                 try
                 {
                     var request =
