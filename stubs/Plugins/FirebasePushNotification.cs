@@ -32,7 +32,7 @@ namespace Plugin.FirebasePushNotification
     /// <summary>
     /// The phone's push registration: its token is made once, when the phone first has a
     /// network, and kept in the phone's "push" store; the app hears of it through
-    /// <see cref="OnTokenRefresh"/> in the run that made it, as a new token is reported once.
+    /// <see cref="OnTokenRefresh"/> in every run, as the plugin registers at each start.
     /// </summary>
     internal class PhonePushNotification : IFirebasePushNotification
     {
@@ -43,8 +43,12 @@ namespace Plugin.FirebasePushNotification
 
         public PhonePushNotification()
         {
-            if (!string.IsNullOrEmpty(Phone.Store("push").Get(TokenKey)))
+            var stored = Phone.Store("push").Get(TokenKey);
+            if (!string.IsNullOrEmpty(stored))
+            {
+                _newToken = stored;
                 return;
+            }
             Phone.NetworkChanged += OnNetworkChanged;
             if (Phone.NetworkOn)
                 Register();
