@@ -134,9 +134,8 @@ namespace ZalreRen.Library.Services
                 JsonSerializerSettings = _prestigeConfiguration.DefaultJsonSerializerSettings
             };
             var response = await PostAsync<EmailChangeRequest, object>(httpRequest);
-            // True only when no exception occurred and the body's text parses as a boolean. The
-            // parsed value itself is not returned, so a body of "false" also yields true.
-            return response.IsSuccess && bool.TryParse(response.Result.ToString(), out bool result);
+            // True only when no exception occurred and the body's text parses as true.
+            return response.IsSuccess && bool.TryParse(response.Result.ToString(), out bool result) && result;
         }
 
         /// <summary>
