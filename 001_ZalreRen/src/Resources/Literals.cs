@@ -318,6 +318,7 @@ namespace ZalreRen.Resources
         public const string PersonalAttentionBody = "Con el nuevo chat atendemos todas tus consultas.";
         #endregion
         public const string About = "Acerca de";
+        public const string WelcomeSlides = "Ver la presentación";
         public const string Assessor = "Asesor";
         public const string CraneLocation = "Localización de tu grúa";
         public const string SaveLocation = "Guardar localización";

@@ -37,7 +37,12 @@ namespace ZalreRen.Views
             base.OnAppearing();
             try
             {
-                await ((CustomerViewModel)BindingContext).Load();
+                var viewModel = (CustomerViewModel)BindingContext;
+                await viewModel.Load();
+                // The stored photo as the edit page shows it, else the bundled default.
+                ProfilePhoto.Source = viewModel.CurrentCustomer.PhotoSrc != null
+                    ? viewModel.PrestigeConfiguration.PrestigeBaseUrl + viewModel.PrestigeConfiguration.MediaAppImageEndpoint + viewModel.CurrentCustomer.PhotoSrc
+                    : "default_profile";
             }
             catch (Exception ex)
             {
@@ -74,6 +79,14 @@ namespace ZalreRen.Views
         private async void OnAboutTapped(object sender, EventArgs args)
         {
             await Navigation.PushAsync(new AboutPage());
+        }
+
+        /// <summary>
+        /// State 1 replays the welcome slides and goes back on skip.
+        /// </summary>
+        private async void OnWelcomeTapped(object sender, EventArgs args)
+        {
+            await Navigation.PushAsync(new WelcomePage(1));
         }
 
         /// <summary>
