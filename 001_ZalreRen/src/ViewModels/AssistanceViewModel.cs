@@ -92,6 +92,7 @@ namespace ZalreRen.ViewModels
             IsLoading = true;
             try
             {
+                Customer = _customerService.Customer;
                 List<CustomerVehicle> customerVehicles = await _customerService.GetCustomerVehiclesByIdAsync(_authenticationService.Account.CustomerId);
 
                 for (int count = 0; count < customerVehicles.Count; count++)
@@ -362,9 +363,8 @@ namespace ZalreRen.ViewModels
                 {
                     var results = await Application.Current.MainPage.DisplayActionSheet("¿Deseas finalizar el seguimiento de la asistencia?", "Cancel", null, "Aceptar");
 
-                    // The check for "Aceptar" alone decides this. A dismissed sheet may return
-                    // null, and calling Equals on it would throw.
-                    if (!results.Equals("Cancel") && results.Equals("Aceptar"))
+                    // The check for "Aceptar" alone decides this; a dismissed sheet returns null.
+                    if (results == "Aceptar")
                     {
                         //Comprobamos que tenemos informados bien los campos de CurrentAssignedAssistance
                         await ComprobaAssistance();
