@@ -66,16 +66,20 @@ namespace ZalreRen.Views
         }
 
         /// <summary>
-        /// A failed request keeps the last status on screen.
+        /// The status comes from the customer's vehicle, as when the page opened ("Pendiente" for
+        /// an assigned crane), the estimated time from the assistance. A failed request keeps the
+        /// last status on screen.
         /// </summary>
         private async Task RefreshStatus()
         {
             try
             {
+                var customer = ((AssistanceViewModel)BindingContext).Customer;
+                var assigned = await _assistanceService.GetAssignedAssistanceAsync(customer.Id, customer.FavoriteVehicleId);
                 var assistance = await _assistanceService.GetAssistanceLocationAsync(_assistanceAssignedId);
-                if (assistance != null)
+                if (assigned != null && assistance != null)
                 {
-                    ShowStatus(assistance.Status, assistance.EstimatedTime);
+                    ShowStatus(assigned.Status, assistance.EstimatedTime);
                 }
             }
             catch (Exception ex)
