@@ -110,7 +110,10 @@ namespace ZalreRen
                     var completeDealer = await dealerService.GetCompleteDealerAsync(dealerId);
                     deprecated = completeDealer.Dealer.IsDeprecated;
                     // When the customer has no devices, the device id passed here is null.
-                    await dealerService.GetPromosByIdAsync(dealerService.CurrentDealer.Dealer.Id, customerService.Devices?.FirstOrDefault()?.Id, customerService.Customer.FavoriteVehicleId);
+                    if (!deprecated)
+                    {
+                        await dealerService.GetPromosByIdAsync(dealerService.CurrentDealer.Dealer.Id, customerService.Devices?.FirstOrDefault()?.Id, customerService.Customer.FavoriteVehicleId);
+                    }
                 }
                 catch (System.Exception ex)
                 {

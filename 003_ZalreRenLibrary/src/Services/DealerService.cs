@@ -75,8 +75,13 @@ namespace ZalreRen.Library.Services
                 Url = string.Format(_prestigeConfiguration.PrestigeBaseUrl + _prestigeConfiguration.GetCompleteDealerFormatEndpoint, dealerId),
             };
 
-            // The response is used without checking IsSuccess.
             var response = await _apiManagerService.GetAsync<CompleteDealer>(httpRequest);
+            // As in GetDealerByIdAsync, "no existe" means the dealer no longer exists; other
+            // failures are not checked here.
+            if (!response.IsSuccess && response.ExceptionMessage.ToString().Contains("no existe"))
+            {
+                return new CompleteDealer() { Dealer = new Dealer() { IsDeprecated = true } };
+            }
 
             // Fields are copied onto the existing CurrentDealer instance instead of replacing it,
             // so holders of that reference see the new dealer.
