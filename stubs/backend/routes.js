@@ -117,12 +117,12 @@ route('POST', '/api/registration/onboarding', ({ res, body }) => {
   const c = st.customers.get(acc.customerId);
   const cu = body.customer || {};
   if (cu.favoriteDealerId && !dealers.has(cu.favoriteDealerId)) return refuse(res, `El concesionario ${cu.favoriteDealerId} no existe.`);
-  for (const k of ['name', 'surnames', 'mobilePhone', 'prefixMobilePhone', 'favoriteDealerId']) if (cu[k] != null) c[k] = cu[k];
   const ve = body.vehicle;
-  if (ve && ve.plate) {
-    const plate = S.normPlate(ve.plate);
-    if (!S.plateOk(plate)) return refuse(res, `La matrícula ${ve.plate} no es válida.`);
-    if (ownerOfPlate(plate, c.id)) return refuse(res, `La matrícula ${plate} ya está registrada.`);
+  const plate = ve && ve.plate ? S.normPlate(ve.plate) : null;
+  if (plate && !S.plateOk(plate)) return refuse(res, `La matrícula ${ve.plate} no es válida.`);
+  if (plate && ownerOfPlate(plate, c.id)) return refuse(res, `La matrícula ${plate} ya está registrada.`);
+  for (const k of ['name', 'surnames', 'mobilePhone', 'prefixMobilePhone', 'favoriteDealerId']) if (cu[k] != null) c[k] = cu[k];
+  if (plate) {
     let v = c.vehicles.find((x) => x.plate === plate);
     if (!v) c.vehicles.push(v = newVehicle(ve, plate));
     c.favoriteVehicleId = v.id;
@@ -340,6 +340,18 @@ route('GET', '/api/dealers/:id', ({ res, params }) => {
 route('GET', '/api/dealers/:id/complete', ({ res, params }) => {
   const d = dealerOr404(res, params.id);
   if (d) send(res, 200, { dealer: S.dealerView(d), customerManager: d.customerManager, publications: S.dealerPublications(d), services: S.dealerServices(d) });
+});
+
+// The brand's back office closes a dealer (true) or opens it again (false); the app never calls this. A closed dealer
+// no longer exists for the app, while customers keep it as their favourite until they choose another.
+const closedDealers = new Map();
+route('PUT', '/api/dealers/:id/closed/:value', ({ res, params }) => {
+  const [from, to] = params.value === 'true' ? [dealers, closedDealers] : [closedDealers, dealers];
+  const d = from.get(params.id);
+  if (!d) return fail(res, 404, `El concesionario ${params.id} no existe.`);
+  from.delete(d.id);
+  to.set(d.id, d);
+  send(res, 200, S.dealerView(d));
 });
 
 route('GET', '/api/dealers/:id/customer-manager', ({ res, params }) => {
