@@ -147,6 +147,7 @@ namespace ZalreRen.Tests.Jobs
             var email = AccountNewEmail();
             var screen = AccountStartAtLogin();
             screen.Execute("tap Registrar");
+            screen.WaitFor("(RegisterPage)");
 
             screen.Execute("type 6 " + email);
             screen.Execute("type 7 secreta1");
@@ -181,6 +182,7 @@ namespace ZalreRen.Tests.Jobs
                 email = await _backend.NewActiveAccount();
             var screen = AccountStartAtLogin();
             screen.Execute("tap Registrar");
+            screen.WaitFor("(RegisterPage)");
 
             if (email.Length > 0)
                 screen.Execute("type 6 " + email);
@@ -221,6 +223,7 @@ namespace ZalreRen.Tests.Jobs
             else if (from == "register")
             {
                 screen.Execute("tap Registrar");
+                screen.WaitFor("(RegisterPage)");
                 screen.Execute("type 6 " + email);
                 screen.Execute("type 7 secreta1");
                 screen.Execute("type 8 secreta1");
@@ -229,6 +232,7 @@ namespace ZalreRen.Tests.Jobs
             else
             {
                 screen.Execute("tap Cambiar contraseña");
+                screen.WaitFor("(ChangePasswordPage)");
                 screen.Execute("type 6 " + email);
                 screen.Execute("tap Cambiar");
             }
@@ -257,6 +261,7 @@ namespace ZalreRen.Tests.Jobs
             var email = await _backend.NewActiveAccount();
             var screen = AccountStartAtLogin();
             screen.Execute("tap Cambiar contraseña");
+            screen.WaitFor("(ChangePasswordPage)");
 
             screen.Execute("type 6 " + email);
             screen.Execute("tap Cambiar");
@@ -278,6 +283,7 @@ namespace ZalreRen.Tests.Jobs
         {
             var screen = AccountStartAtLogin();
             screen.Execute("tap Cambiar contraseña");
+            screen.WaitFor("(ChangePasswordPage)");
 
             if (email.Length > 0)
                 screen.Execute("type 6 " + email);
