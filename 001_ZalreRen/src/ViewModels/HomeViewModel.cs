@@ -840,9 +840,9 @@ namespace ZalreRen.ViewModels
                }
                else
                {
-                   // Removing the key when the server reports no appointment makes later
-                   // RestoreAppointment() calls skip this kind of booking.
-                   Preferences.Remove("dmsAppointment");
+                   // Dropping the stored booking (its key and the dealer service's copy) when the
+                   // server reports no appointment makes later RestoreAppointment() calls skip it.
+                   this._appointmentLocalService.RemoveAppointmentDmsLocalInfo();
                }
 
                if (bookingAppointment != null)
@@ -852,7 +852,7 @@ namespace ZalreRen.ViewModels
                }
                else
                {
-                   Preferences.Remove("bookingAppointment");
+                   this._appointmentLocalService.RemoveAppointmentBookingLocalInfo();
                }
            });
 

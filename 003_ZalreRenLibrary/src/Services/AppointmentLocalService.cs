@@ -19,7 +19,7 @@ namespace ZalreRen.Library.Services
             _dealerService.Appointment = null;
             // These keys must match the names used when the booking was saved; a key that is not
             // listed here survives the reset.
-            Preferences.Remove("Appointment");
+            Preferences.Remove("bookingAppointment");
             Preferences.Remove("AppointmentVehicleResponse");
             Preferences.Remove("AppointmentDealer");
             Preferences.Remove("AppointmentMobilityServicesSelected");
@@ -33,7 +33,7 @@ namespace ZalreRen.Library.Services
             _dealerService.DmsAppointment = null;
             // The DMS flow keeps its own keys, including DayMomentSelected, which the booking flow
             // lacks.
-            Preferences.Remove("DmsAppointment");
+            Preferences.Remove("dmsAppointment");
             Preferences.Remove("DmsAppointmentVehicleResponse");
             Preferences.Remove("DmsAppointmentDealer");
             Preferences.Remove("DmsAppointmentMobilityServicesSelected");
