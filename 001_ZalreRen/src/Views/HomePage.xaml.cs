@@ -45,10 +45,12 @@ namespace ZalreRen.Views
         {
             base.OnAppearing();
 
-            // All three checks are posted to the main thread because they update UI elements; the
+            // All four checks are posted to the main thread because they update UI elements; the
             // void async methods run independently and any exception inside them is not observed
             // here.
             Device.BeginInvokeOnMainThread(VerificarAsistenciaEnProceso);
+
+            Device.BeginInvokeOnMainThread(((HomeViewModel)BindingContext).HandleCoronavirusAlert);
 
             Device.BeginInvokeOnMainThread(ComprobaEstadoCita);
 
