@@ -80,6 +80,12 @@ namespace CarouselView.FormsPlugin.Abstractions
         private void ShowCurrent()
         {
             var items = ItemsSource?.Cast<object>().ToList();
+            if (items != null && items.Count > 0 && Position >= items.Count)
+            {
+                // Like a pager, it keeps a page on show when items go: it moves to the last one.
+                Position = items.Count - 1;
+                return;
+            }
             if (items == null || ItemTemplate == null || Position < 0 || Position >= items.Count)
             {
                 Content = null;
