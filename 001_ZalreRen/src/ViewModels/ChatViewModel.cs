@@ -39,6 +39,7 @@ namespace ZalreRen.ViewModels
 
         private readonly ISocketService _socketService;
         private readonly IChatService _chatService;
+        private readonly IPrestigeConfiguration _prestigeConfiguration;
         private ObservableCollection<MessageModel> _chatHistory = new ObservableCollection<MessageModel>();
         private string _chatStatus;
         private int _pendingMessageCount;
@@ -49,6 +50,7 @@ namespace ZalreRen.ViewModels
         {
             _socketService = socketService;
             _chatService = chatService;
+            _prestigeConfiguration = prestigeConfiguration;
             ChatSwitchRoom = chatSwitchRoom;
             ChatEnabled = isMyFavoriteDealer;
         }
@@ -174,7 +176,8 @@ namespace ZalreRen.ViewModels
                 UserId = message.UserId,
                 Date = date.ToString(spanish.DateTimeFormat.ShortDatePattern, spanish) + ", " + date.ToString("HH:mm"),
                 Type = message.Type,
-                MediaPath = message.MediaPath
+                // The server names the picture by its media path; it is served under ChatMediaPath.
+                MediaPath = string.IsNullOrEmpty(message.MediaPath) ? null : _prestigeConfiguration.PrestigeBaseUrl + _prestigeConfiguration.ChatMediaPath + message.MediaPath
             };
         }
 
