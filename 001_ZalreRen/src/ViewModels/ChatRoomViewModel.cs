@@ -126,9 +126,9 @@ namespace ZalreRen.ViewModels
                             PendingMessageCount = roomActivity.PendingMsgCount
                         };
 
-                        // Called for every room, so the tab's unread flag ends up reflecting only
-                        // the last room added.
-                        CommonServiceLocator.ServiceLocator.Current.GetInstance<TabMenuViewModel>().HasUnreadMessages(roomActivity.PendingMsgCount > 0);
+                        // Called for every room; the tab's unread flag stays on once any room
+                        // listed so far has pending messages.
+                        CommonServiceLocator.ServiceLocator.Current.GetInstance<TabMenuViewModel>().HasUnreadMessages(roomActivity.PendingMsgCount > 0 || ChatUsersTemp.Any(x => x.PendingMessageCount > 0));
 
                         ChatUsersTemp.Add(chatUser);
                     }
@@ -259,8 +259,9 @@ namespace ZalreRen.ViewModels
             else
             {
                 // Otherwise builds a standalone room from the link and opens it without adding it
-                // to ChatUsers. The handler stays attached, so every later change to the list runs
-                // this again.
+                // to ChatUsers. The handler detaches here too, so a later reload of the list does
+                // not open the room or show the alert again.
+                ChatUsers.CollectionChanged -= OnCollectionChangedDeepLink;
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     // Expects the same "room_<customerId>_<dealerId>" layout; a link with fewer

@@ -47,7 +47,7 @@ namespace ZalreRen.Tests.Jobs
         public async Task H1_the_chat_tab_lists_the_room_with_its_unread_count_and_marks_the_tab()
         {
             var customer = await ChatCustomer();
-            using (var manager = await ChatManager.Join(customer, "dlr-1", "mgr-1", Manager))
+            using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
                 manager.Say("Su coche está listo.");
 
             var screen = StartOnTabs();
@@ -58,10 +58,26 @@ namespace ZalreRen.Tests.Jobs
         }
 
         [Fact]
+        public async Task The_tab_icon_shows_pending_messages_of_any_room_not_only_the_last_listed()
+        {
+            var customer = await ChatCustomer();
+            using (var own = await ChatMember.Join(customer, "dlr-1", customer.Id, "Ana"))
+                own.Say("Hola, Lucía.");
+            using (var manager = await ChatMember.Join(customer, "dlr-2", "mgr-2", "Jordi Puig"))
+                manager.Say("Gracias por su visita.");
+
+            var screen = StartOnTabs();
+            var shown = OpenChatTab(screen, ManagerRow);
+
+            Assert.Contains("Jordi Puig | Valvivia Barcelona Diagonal | ", shown);
+            Assert.True(Until(() => ChatTabIcon() == "ic_navbar_chat_selected_pendings"), ChatTabIcon());
+        }
+
+        [Fact]
         public async Task H2_opening_a_room_shows_its_history_and_marks_it_read()
         {
             var customer = await ChatCustomer();
-            using (var manager = await ChatManager.Join(customer, "dlr-1", "mgr-1", Manager))
+            using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
                 manager.Say("Su coche está listo.");
             var screen = StartOnTabs();
             OpenChatTab(screen, ManagerRow);
@@ -82,7 +98,7 @@ namespace ZalreRen.Tests.Jobs
             var customer = await ChatCustomer();
             var screen = StartOnTabs();
             OpenChatTab(screen, ManagerRow);
-            using (var manager = await ChatManager.Join(customer, "dlr-1", "mgr-1", Manager))
+            using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
             {
                 OpenRoom(screen, ManagerRow, manager);
 
@@ -105,7 +121,7 @@ namespace ZalreRen.Tests.Jobs
             Phone.PhotoFile = picture;
             var screen = StartOnTabs();
             OpenChatTab(screen, ManagerRow);
-            using (var manager = await ChatManager.Join(customer, "dlr-1", "mgr-1", Manager))
+            using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
             {
                 OpenRoom(screen, ManagerRow, manager);
                 Type(screen, "Mire la rueda");
@@ -181,14 +197,19 @@ namespace ZalreRen.Tests.Jobs
 
             Assert.Contains("? alert \"Concesionario\"", screen.WaitFor("no existe ningún asesor que te pueda atender"));
             screen.Execute("answer Aceptar");
-            Assert.DoesNotContain("(ChatPage)", screen.Render());
+            // A reload of the list does not run the link again.
+            screen.Execute("refresh " + Regex.Match(screen.Render(), @"\[(\d+)\] list").Groups[1].Value);
+            Assert.True(Until(() => !Backend.Get<ChatRoomViewModel>().IsLoading));
+            var shown = screen.WaitFor("no existe ningún asesor", 2);
+            Assert.DoesNotContain("(ChatPage)", shown);
+            Assert.DoesNotContain("no existe ningún asesor", shown);
         }
 
         [Fact]
         public async Task A_room_of_another_dealer_can_be_read_but_takes_no_messages()
         {
             var customer = await ChatCustomer();
-            using (var manager = await ChatManager.Join(customer, "dlr-2", "mgr-2", "Jordi Puig"))
+            using (var manager = await ChatMember.Join(customer, "dlr-2", "mgr-2", "Jordi Puig"))
                 manager.Say("Gracias por su visita.");
             var screen = StartOnTabs();
             OpenChatTab(screen, "Jordi Puig | Valvivia Barcelona Diagonal");
@@ -210,7 +231,7 @@ namespace ZalreRen.Tests.Jobs
             var screen = StartOnTabs();
             OpenChatTab(screen, ManagerRow);
             using (var proxy = new ChatCutProxy())
-            using (var manager = await ChatManager.Join(customer, "dlr-1", "mgr-1", Manager))
+            using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
             {
                 var configuration = (PrestigeConfiguration)Backend.Get<IPrestigeConfiguration>();
                 var socketUrl = configuration.SocketUrl;
@@ -281,7 +302,7 @@ namespace ZalreRen.Tests.Jobs
         }
 
         /// <summary>Opens the room and waits until its socket has joined (the manager hears of it).</summary>
-        private static void OpenRoom(Screen screen, string row, ChatManager manager)
+        private static void OpenRoom(Screen screen, string row, ChatMember manager)
         {
             var joins = manager.Joins;
             screen.Execute("tap " + row);
@@ -352,20 +373,21 @@ namespace ZalreRen.Tests.Jobs
         }
 
         /// <summary>
-        /// The dealer's customer manager: a socket.io client of its own that has joined the
-        /// customer's room, counts who joins it and keeps the messages sent to it.
+        /// A second client of the chat server, mostly the dealer's customer manager: a socket.io
+        /// client of its own that has joined the customer's room, counts who joins it and keeps
+        /// the messages sent to it.
         /// </summary>
-        private sealed class ChatManager : IDisposable
+        private sealed class ChatMember : IDisposable
         {
             private readonly Socket _socket;
             private readonly ChatSwitchRoom _room;
             private readonly List<JObject> _messages = new List<JObject>();
             private int _joins;
 
-            private ChatManager(string token, ChatSwitchRoom room)
+            private ChatMember(string token, ChatSwitchRoom room)
             {
                 _room = room;
-                _socket = IO.Socket("http://127.0.0.1:" + Backend.Port, new IO.Options
+                _socket = IO.Socket(Backend.Get<IPrestigeConfiguration>().SocketUrl, new IO.Options
                 {
                     Path = "/chat/socket.io",
                     Query = new Dictionary<string, string> { { "token", token } },
@@ -389,10 +411,10 @@ namespace ZalreRen.Tests.Jobs
                 get { lock (_messages) return _messages.ToList(); }
             }
 
-            public static async Task<ChatManager> Join(Customer customer, string dealerId, string managerId, string name)
+            public static async Task<ChatMember> Join(Customer customer, string dealerId, string managerId, string name)
             {
                 var room = new ChatRoom { Room = "room_" + customer.Id + "_" + dealerId };
-                var manager = new ChatManager(await ChatToken(), new ChatSwitchRoom { User = new ChatUser { Id = managerId, Name = name }, CurrentRoom = room, NextRoom = room });
+                var manager = new ChatMember(await ChatToken(), new ChatSwitchRoom { User = new ChatUser { Id = managerId, Name = name }, CurrentRoom = room, NextRoom = room });
                 Assert.True(manager.Joined.Wait(TimeSpan.FromSeconds(15)), "the manager could not join " + room.Room);
                 return manager;
             }
@@ -425,7 +447,7 @@ namespace ZalreRen.Tests.Jobs
                 _ = Accept();
             }
 
-            public string Url => "http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port;
+            public string Url => "http://localhost:" + ((IPEndPoint)_listener.LocalEndpoint).Port;
 
             public void Cut()
             {
