@@ -124,6 +124,18 @@ namespace Xamarin.Forms.Platform.Android
             QueueUpdate();
         }
 
+        /// <summary>
+        /// A page popped off a navigation page disappears (innermost first) while it is still on
+        /// the stack, as the renderer hides it before the navigation page lets it go.
+        /// </summary>
+        private void OnPopRequested(object sender, NavigationRequestedEventArgs e)
+        {
+            var leaving = _visible.SkipWhile(p => p != e.Page).ToList();
+            _visible = _visible.Except(leaving).ToList();
+            foreach (var page in Enumerable.Reverse(leaving))
+                page.SendDisappearing();
+        }
+
         private void OnPageChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "CurrentPage")
@@ -141,6 +153,8 @@ namespace Xamarin.Forms.Platform.Android
                 }
                 page.IsPlatformEnabled = true;
                 page.PropertyChanged += OnPageChanged;
+                if (page is INavigationPageController navigation)
+                    navigation.PopRequested += OnPopRequested;
             }
         }
 
@@ -154,6 +168,8 @@ namespace Xamarin.Forms.Platform.Android
                         continue;
                 }
                 page.PropertyChanged -= OnPageChanged;
+                if (page is INavigationPageController navigation)
+                    navigation.PopRequested -= OnPopRequested;
                 page.IsPlatformEnabled = false;
             }
         }

@@ -106,7 +106,8 @@ function dealerView(d) {
 }
 const dealerServices = (d) => d.services.map((sid, i) => ({ cardId: `${d.id}-card-${i + 1}`, ...serviceCatalog.find((s) => s.serviceId === sid) }));
 function dealerPublications(d) {
-  return d.publications.map((p) => ({ ...p, publicationDate: localDateMs(d.timeZone, p.publicationDate) }));
+  // A day without a time: midnight UTC of that date, the day the app reads back from the instant.
+  return d.publications.map((p) => ({ ...p, publicationDate: Date.parse(p.publicationDate) }));
 }
 function promoView(d, p) {
   const { modelCodes, ...rest } = p;

@@ -86,7 +86,6 @@ namespace ZalreRen.DI
         {
             // State shared across pages: every resolve returns the same instance.
             builder.RegisterType<HomeViewModel>().SingleInstance();
-            builder.RegisterType<DealerViewModel>().SingleInstance();
             builder.RegisterType<VehicleViewModel>().SingleInstance();
             builder.RegisterType<ChatRoomViewModel>().SingleInstance();
             builder.RegisterType<CustomerViewModel>().SingleInstance();
@@ -99,6 +98,9 @@ namespace ZalreRen.DI
             builder.RegisterType<ModelSelectionViewModel>().InstancePerDependency();
             builder.RegisterType<NotificationsViewModel>().InstancePerDependency();
 
+            // Each DealerPage (the tab, or another dealer's page pushed from the map) and each
+            // DealersMapPage keeps its own dealer, selection and map state.
+            builder.RegisterType<DealerViewModel>().InstancePerDependency();
             builder.RegisterType<LoginViewModel>().InstancePerDependency();
             builder.RegisterType<RegisterViewModel>().InstancePerDependency();
             builder.RegisterType<ChangePasswordViewModel>().InstancePerDependency();

@@ -232,6 +232,10 @@ namespace ZalreRen.ViewModels
                 await LoadCustomerManager(id);
                 await LoadDealerCardServices(id);
                 await LoadDealerPublications(id);
+                // Another dealer's page gives the service's current dealer back to the favourite,
+                // which home, booking and chat use.
+                if (!Dealer.IsFavorite)
+                    await _dealerService.GetCompleteDealerAsync(Customer.FavoriteDealerId);
                 // Called here so the loading state ends before the location lookup, which can
                 // retry up to 3 times; the finally block calls EndLoad again, so EndLoad runs
                 // twice on success.
@@ -935,12 +939,11 @@ namespace ZalreRen.ViewModels
                 // Throws if no DealerPage was attached through SetDealerPage.
                 _dealerPage.IsLoadPromotion = false;
                 var returned = await _dealerService.PutFavoriteDealer(new CustomerFavoriteDealer { DealerId = Dealer.Id, CustomerId = _authenticationService.Account.CustomerId });
-                // Unlike MarkDealerAsFavorite, Customer is not refetched here; MustRefresh is the
-                // only signal for dependent screens.
                 if (returned.Result.Id != null)
                 {
                     Dealer.IsFavorite = true;
                     MustRefresh = true;
+                    Customer = await _customerService.GetCustomerByIdAsync(Customer.Id);
                     await Application.Current.MainPage.DisplayAlert("Servicio Oficial Valvivia", "Se ha actualizado tu Servicio Oficial Valvivia favorito.", "Aceptar");
                     await App.Current.MainPage.Navigation.PopToRootAsync();
                     return;

@@ -110,14 +110,15 @@ namespace ZalreRen.Views
         }
 
         /// <summary>
-        /// Reloads only when the caller passes true. Called on the tab instance by a pushed
-        /// DealerPage as it disappears.
+        /// Reloads, as the tab appears again, only when the caller passes true. Called on the tab
+        /// instance by a pushed DealerPage as it disappears.
         /// </summary>
         public void ModelInformationReady(bool mustRefresh)
         {
             if(mustRefresh)
             {
-                (BindingContext as DealerViewModel).InitialLoad();
+                // The tab loads the new favourite, promotions included, as it appears again.
+                IsLoadPromotion = false;
             }
         }
 
