@@ -21,6 +21,9 @@ namespace ZalreRen.Tests
 
         public static Screen Start()
         {
+            // The apps of earlier tests are not killed as a phone kills a process: let their
+            // pending work (delayed popups, answers on their way) finish before this one starts.
+            Phone.MainThread.WaitIdle(TimeSpan.FromSeconds(2.5));
             var screen = new Screen();
             screen.Start();
             return screen;

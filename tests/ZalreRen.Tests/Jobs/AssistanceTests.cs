@@ -87,8 +87,10 @@ namespace ZalreRen.Tests.Jobs
         {
             var customer = await AssistanceCustomer.Onboard(_backend);
             var screen = AssistanceCustomer.RequestFor(await AssistanceCustomer.StartAtAssistance(customer), "Otros/as");
+            screen.WaitFor("(AssistanceMapPage)");
 
             screen.Execute("tap Finalizar");
+            screen.WaitFor("? ");
             screen.Execute("answer Aceptar");
             Assert.Contains("Servicio de seguimiento de asistencia finalizado", screen.WaitFor("finalizado"));
             screen.Execute("answer Aceptar");

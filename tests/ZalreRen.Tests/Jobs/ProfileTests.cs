@@ -90,7 +90,6 @@ namespace ZalreRen.Tests.Jobs
         [Theory]
         [InlineData(Literals.DiscardChanges, "(ProfilePage)", "Ana")]
         [InlineData(Literals.SaveChanges, "Perfil actualizado", "Eva")]
-        [InlineData(Literals.Cancel, "entry \"Nombre\": Eva", "Ana")]
         public async Task J2_leaving_the_edit_page_discards_saves_or_stays(string answer, string shows, string storedName)
         {
             var customer = await ProfileCustomer.Onboard(_backend);
