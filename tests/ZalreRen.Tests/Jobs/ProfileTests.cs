@@ -355,8 +355,7 @@ namespace ZalreRen.Tests.Jobs
             var screen = Phones.Start();
             screen.WaitFor("(HomePage)");
             // The home tab opens a popup about the new app a moment after it shows; back closes it.
-            screen.WaitFor("(AlertPopupPage)");
-            screen.Execute("back");
+            AssistanceCustomer.CloseHomePopup(screen);
             screen.Execute("tab 4");
             screen.WaitFor("label: " + customer.Email);
             return screen;
