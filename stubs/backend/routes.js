@@ -461,10 +461,20 @@ function customerAppointments(kind, email) {
 route('GET', '/api/booking/appointments/:email', ({ res, params }) => send(res, 200, customerAppointments('booking', params.email)));
 
 // ---------- DMS mode ----------
+// The back office takes a dealer's DMS offline (true) or back online (false); the app never calls this. Without DMS the
+// dealer shows no advisors or slots, and a DMS-recommended dealer takes requests for a part of a day instead (partial DMS).
+const dmsOffline = new Set();
+route('PUT', '/api/dms/dealers/:id/offline/:value', ({ res, params }) => {
+  const d = dealerOr404(res, params.id);
+  if (!d) return;
+  if (params.value === 'true') dmsOffline.add(d.id); else dmsOffline.delete(d.id);
+  send(res, 200, { dmsAvailable: !dmsOffline.has(d.id) && d.advisors.length > 0 });
+});
+
 route('GET', '/api/dms/dealers/:id/information', ({ res, params }) => {
   const d = dealerOr404(res, params.id);
   if (!d) return;
-  const dms = d.advisors.length > 0;
+  const dms = d.advisors.length > 0 && !dmsOffline.has(d.id);
   send(res, 200, { dmsAvailable: dms, assessors: dms ? [S.options.anyAdvisor, ...d.advisors] : [],
     interventions: S.options.interventions, dayMoments: S.options.dayMoments.map(({ code, name }) => ({ code, name })) });
 });
@@ -474,7 +484,7 @@ route('GET', '/api/dms/dealers/:id/availability', ({ res, params, query }) => {
   if (!d) return;
   const from = Number(query.from), to = Number(query.to);
   if (!Number.isFinite(from) || !Number.isFinite(to)) return fail(res, 400, 'Las fechas from y to son obligatorias.');
-  send(res, 200, d.activeSlots ? S.dmsSlots(d, from, to) : []);
+  send(res, 200, d.activeSlots && !dmsOffline.has(d.id) ? S.dmsSlots(d, from, to) : []);
 });
 
 route('GET', '/api/dms/dealers/:id/assessors/:code/slots', ({ res, params, query }) => {
@@ -483,7 +493,7 @@ route('GET', '/api/dms/dealers/:id/assessors/:code/slots', ({ res, params, query
   if (!Number.isFinite(Number(query.date))) return fail(res, 400, 'La fecha es obligatoria.');
   const z = S.zoned(Number(query.date), d.timeZone);
   const day = S.zonedMs(d.timeZone, z.y, z.mo, z.d);
-  send(res, 200, d.activeSlots ? S.dmsSlots(d, day, day + 86400000 - 1, params.code) : []);
+  send(res, 200, d.activeSlots && !dmsOffline.has(d.id) ? S.dmsSlots(d, day, day + 86400000 - 1, params.code) : []);
 });
 
 /** A morning/afternoon request fits when the dealer opens in that moment of that date and has an advisor free for it. */
@@ -507,12 +517,13 @@ route('POST', '/api/dms/appointments', ({ res, body }) => {
   const d = dealers.get(body.dealerId);
   const err = appointmentError(c, d, body.vehicleId);
   if (err) return fail(res, 409, err);
-  if (!d.activeSlots || !d.advisors.length) return fail(res, 409, 'El concesionario no admite citas por DMS.');
+  if (!d.activeSlots || !d.dmsRecommended) return fail(res, 409, 'El concesionario no admite citas por DMS.');
   if (!body.intervention || !body.intervention.code) return fail(res, 400, 'Falta la intervención.');
   let extra;
   if (body.dealerSlot) {
     const s = body.dealerSlot;
     if (!Number.isFinite(s.from)) return fail(res, 400, 'Falta la hora de la cita.');
+    if (dmsOffline.has(d.id)) return fail(res, 409, 'El sistema de citas del concesionario no está disponible.');
     const free = S.dmsSlots(d, s.from, s.from, s.assessorCode).some((x) => x.assessorCode === s.assessorCode && x.from === s.from);
     if (!free) return fail(res, 409, 'El hueco elegido ya no está disponible. Elige otro, por favor.');
     const adv = d.advisors.find((x) => x.code === s.assessorCode);

@@ -32,8 +32,10 @@ namespace ZalreRen.Builders.Appointments
             // dialog. MainPage must exist before this call.
             await GeneralPreloadInformation();
             
-            CalendarDmsViewModel calendar = new CalendarDmsViewModel();
-            DayHoursDmsViewModel dmsHours = new DayHoursDmsViewModel();
+            // Without DMS (partial DMS) the advisor step skips itself, the date comes from the
+            // dealer's booking availability and a part of the day replaces the hour.
+            CalendarViewModel calendar = DealerAppointmentInformation.DmsAvailable ? new CalendarDmsViewModel() : (CalendarViewModel)new CalendarDalvoRixViewModel();
+            AppointmentBaseViewModel dmsHours = DealerAppointmentInformation.DmsAvailable ? new DayHoursDmsViewModel() : (AppointmentBaseViewModel)new DayMomentViewModel();
             VehicleSelectionViewModel vehicleSelection = new VehicleSelectionViewModel();
             ReasonsDmsViewModel reasons = new ReasonsDmsViewModel();
             MobilityPrestigeViewModel mobilityPrestige = new MobilityPrestigeViewModel();

@@ -34,6 +34,14 @@ namespace ZalreRen.ViewModels.Appointment
             return base.Load();
         }
 
+        /// <summary>
+        /// Without DMS the dealer offers no advisors, so the step is skipped.
+        /// </summary>
+        protected override Task<bool> SkipPage()
+        {
+            return Task.FromResult(!DealerAppointmentInformation.DmsAvailable);
+        }
+
         public override ICommand NextCommand =>
             new Command(async () =>
             {

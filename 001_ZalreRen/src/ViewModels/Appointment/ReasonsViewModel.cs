@@ -32,7 +32,8 @@ namespace ZalreRen.ViewModels.Appointment
         {
             get
             {
-                return new Command(async () => await NextPage());
+                // The body-work reason goes on through the insurance type and damage photos.
+                return new Command(async () => { if (ReasonSelected?.Reason == "Carrocería") await StartCarBodyWorkFlow(); else await NextPage(); });
             }
         }
 

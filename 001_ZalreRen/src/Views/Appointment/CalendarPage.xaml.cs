@@ -49,6 +49,8 @@ namespace ZalreRen.Views.Appointment
 
         public void BuildCalendar(List<DateTime> monthSlots)
         {
+            // A rebuild (the step loads again when it opens) replaces the months shown before.
+            CalendarLayout.Children.Clear(); _boxViews.Clear(); _labels.Clear();
             // Dates are grouped into one grid per month and year. Groups are ordered by their
             // latest date, so months appear in chronological order.
             foreach (var month in monthSlots.GroupBy(d => new MonthDefinition { Month = d.Month, Year = d.Year }).OrderBy(group => group.Max(m => m)).ToList())

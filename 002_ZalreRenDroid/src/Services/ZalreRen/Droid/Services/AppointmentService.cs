@@ -25,10 +25,6 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
         /// no event is written.
         /// </summary>
         int defaultCalendarId = 0;
-        /// <summary>
-        /// Events always go to calendar id 3, whatever calendar GetSystemCalendar found.
-        /// </summary>
-        int idCalendar = 3;
         string[] calendarsProjection = new string[] { CalendarContract.Calendars.InterfaceConsts.Id, CalendarContract.Calendars.InterfaceConsts.CalendarDisplayName, CalendarContract.Calendars.InterfaceConsts.AccountName };
         string[] eventProjection = new string[] { CalendarContract.Events.InterfaceConsts.Id, CalendarContract.Events.InterfaceConsts.Title, CalendarContract.Events.InterfaceConsts.CalendarId };
 
@@ -64,7 +60,7 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
 
 
             ContentValues eventValues = new ContentValues();
-            eventValues.Put("calendar_id", idCalendar);             // calendar to insert event, id=3
+            eventValues.Put("calendar_id", defaultCalendarId);      // calendar found by GetSystemCalendar
             eventValues.Put("title", title);                        // title
             eventValues.Put("description", description);
             eventValues.Put("dtstart", GetDateTimeMS(appointToInsert));
@@ -123,7 +119,7 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
 
 
             ContentValues eventValues = new ContentValues();
-            eventValues.Put("calendar_id", idCalendar);             // calendar to insert event, id=3
+            eventValues.Put("calendar_id", defaultCalendarId);      // calendar found by GetSystemCalendar
             eventValues.Put("title", title);                        // title
             eventValues.Put("description", description);
             eventValues.Put("dtstart", GetDateTimeMS(appointToInsert));
