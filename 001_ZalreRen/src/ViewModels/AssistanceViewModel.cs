@@ -399,21 +399,15 @@ namespace ZalreRen.ViewModels
             {
                 return new Command(async () =>
                 {
-                    // Both operands are the same check, so an accident appointment only starts
-                    // when no DMS appointment is pending. Otherwise the command does nothing.
-                    if (this._dealerService.DmsAppointment == null && this._dealerService.DmsAppointment == null)
+                    // A pending appointment of either kind is refused by the context with its
+                    // message. The loading dialog is disposed when the using block ends, so it
+                    // closes even if Start throws.
+                    using (Acr.UserDialogs.UserDialogs.Instance.Loading("Cargando datos ...", null, null, true))
                     {
-                        // The loading dialog is disposed when the using block ends, so it closes
-                        // even if Start throws.
-                        using (Acr.UserDialogs.UserDialogs.Instance.Loading("Cargando datos ...", null, null, true))
-                        {
-                            var appointmentContext = new AppointmentContext();
-                            var customerVehicles = _customerService.Vehicles.Select(x => CustomerMapper.MapCustomerVehicleModel(x)).ToList();
-                            await appointmentContext.Start(_dealerService.CurrentDealer, _customerService.Customer, customerVehicles, AppointmentTypeEnum.ACCIDENT);
-                        }
-
+                        var appointmentContext = new AppointmentContext();
+                        var customerVehicles = _customerService.Vehicles.Select(x => CustomerMapper.MapCustomerVehicleModel(x)).ToList();
+                        await appointmentContext.Start(_dealerService.CurrentDealer, _customerService.Customer, customerVehicles, AppointmentTypeEnum.ACCIDENT);
                     }
-                   
                 });
             }
         }

@@ -523,6 +523,7 @@ namespace ZalreRen.ViewModels.Appointment
             appointmentBaseViewModel.DateSelected = DateSelected;
             appointmentBaseViewModel.DealerSelected = DealerSelected;
             appointmentBaseViewModel.SlotSelected = SlotSelected;
+            appointmentBaseViewModel.DayMomentSelected = DayMomentSelected;
             appointmentBaseViewModel.ReasonSelected = ReasonSelected;
             appointmentBaseViewModel.DeviceId = DeviceId;
             appointmentBaseViewModel.ConfirmAppointment = ConfirmAppointment;

@@ -315,7 +315,8 @@ namespace ZalreRen.ViewModels.Appointment
 
             if (!noEligeRecordatorio)
             {
-                DateTime date = SlotSelected.DateAndHour.FromUnixTime().ToLocalTime();
+                // A partial DMS appointment has no slot, only its date.
+                DateTime date = SlotSelected != null ? SlotSelected.DateAndHour.FromUnixTime().ToLocalTime() : DateSelected;
                 try
                 {
                     var tryResult = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonSelected.Reason, date, date);

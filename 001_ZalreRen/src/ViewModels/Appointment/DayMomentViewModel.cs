@@ -52,6 +52,7 @@ namespace ZalreRen.ViewModels.Appointment
 
             DayMoments = new ObservableCollection<DayMomentModel>(
                 DealerMapper.MapDealerAppointmentInformationDto(DealerAppointmentInformation).DayMoments);
+            OnPropertyChanged(nameof(DayMoments));
         }
     }
 }
