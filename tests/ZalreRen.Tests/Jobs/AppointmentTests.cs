@@ -337,6 +337,10 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("answer Sí");
 
             Assert.Contains(shown, screen.WaitFor(calendarAllowed ? "Recordatorio creado" : "No se ha podido"));
+            screen.Execute("answer Ok");
+            screen.WaitFor("mediante Chat");
+            screen.Execute("answer No");
+            AppointmentCustomer.CloseHomePopup(screen);
             var events = Phone.Store("calendar").Get("events");
             if (!calendarAllowed)
             {
