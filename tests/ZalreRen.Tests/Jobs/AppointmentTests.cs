@@ -192,6 +192,25 @@ namespace ZalreRen.Tests.Jobs
             Assert.True(booked.ComprehensiveInsurance);
         }
 
+        [Fact]
+        public async Task F4_a_dealer_tapped_on_the_map_is_the_one_selected_back_in_the_list()
+        {
+            var screen = await AppointmentCustomer.StartAtHome(await AppointmentCustomer.Onboard(_backend, "dlr-2"));
+            screen.Execute("tap Recibir Asistencia");
+            screen.WaitFor("(AssistancePage)");
+            screen.Execute("tap Cita Previa");
+            screen.WaitFor("(DealerSelectionPage)");
+
+            screen.Execute("tap ic_onboarding_map");
+            screen.WaitFor("pin \"Valvivia Sevilla Nervión\"");
+            screen.Execute("tap " + AppointmentCustomer.Number(screen.Render(), "pin \"Valvivia Sevilla Nervión\""));
+            var shown = screen.Execute("back");
+
+            Assert.Contains("(DealerSelectionPage)", shown);
+            Assert.Contains("item: Valvivia Sevilla Nervión | a 390,35 km | Avenida de Eduardo Dato 45, 41005, Sevilla (selected)", shown);
+            Assert.Contains("list: 1 items", shown);
+        }
+
         [Theory]
         [InlineData("dlr-1")]
         [InlineData("dlr-2")]
