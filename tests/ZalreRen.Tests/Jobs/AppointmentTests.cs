@@ -186,6 +186,8 @@ namespace ZalreRen.Tests.Jobs
             Assert.Contains("label: Carrocería", summary);
             AppointmentCustomer.Confirm(screen, "No", "No");
 
+            // The favourite stays the dealer of the home and dealer tabs.
+            Assert.Equal("dlr-2", Backend.Get<IDealerService>().CurrentDealer.Dealer.Id);
             var booked = (await Backend.Get<IDealerService>().GetAppointmentAsync(customer.Email)).Result.Single();
             Assert.Equal("dlr-1", booked.DealerTo.Id);
             Assert.Equal("Carrocería", booked.InterventionTO.Name);

@@ -68,6 +68,9 @@ namespace ZalreRen.ViewModels.Appointment
             {
                 await _dealerService.GetCompleteDealerAsync(DealerSelected.Id);
                 completeServices = _dealerService.CurrentDealer.Services;
+                // The service's current dealer goes back to the favourite, which home, the dealer
+                // tab and the next booking use.
+                await _dealerService.GetCompleteDealerAsync(Customer.FavoriteDealerId);
             }
 
             if (completeServices == null)
