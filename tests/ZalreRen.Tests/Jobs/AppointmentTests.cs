@@ -129,13 +129,21 @@ namespace ZalreRen.Tests.Jobs
                 screen.Execute("answer Aceptar");
                 screen.Execute("tap Tarde");
                 screen.Execute("tap Aceptar");
+                // The bodywork branch ends in the same summary of a part of the day.
                 screen.WaitFor("(ReasonPage)");
-                screen.Execute("tap Mantenimiento");
+                screen.Execute("tap Carrocería");
                 screen.Execute("tap Aceptar");
                 screen.WaitFor("(MobilityPrestigePage)");
                 screen.Execute("tap Aceptar");
                 screen.WaitFor("(PromoSelectionPage)");
                 screen.Execute("tap Aceptar");
+                screen.WaitFor("(InsuranceTypeSelectionPage)");
+                Assert.Contains("? alert \"Atención\": Debes seleccionar el tipo de seguro", screen.Execute("tap Aceptar"));
+                screen.Execute("answer Aceptar");
+                screen.Execute("tap Seguro a todo riesgo");
+                screen.Execute("tap Aceptar");
+                screen.WaitFor("(StatementCarImagePage)");
+                screen.Execute("tap Siguiente");
 
                 var summary = screen.WaitFor("(SummaryPage)");
                 Assert.Contains("label: " + day.ToString("dd/MM/yyyy"), summary);
@@ -145,6 +153,8 @@ namespace ZalreRen.Tests.Jobs
 
                 var booked = (await Backend.Get<IDealerAppointmentService>().GetDmsAppointment(customer.Email)).Result.Single();
                 Assert.Equal("T", booked.DayMomentTo.Code);
+                Assert.Equal("I-CHAPA", booked.InterventionTO.Code);
+                Assert.True(booked.ComprehensiveInsurance);
                 Assert.Null(booked.DealerSlot);
                 Assert.Equal(day, booked.AppointmentDate.FromUnixTime().Date);
             }
@@ -303,6 +313,8 @@ namespace ZalreRen.Tests.Jobs
             Assert.Empty((await Backend.Get<IDealerAppointmentService>().GetDmsAppointment(customer.Email)).Result);
             Assert.Empty((await Backend.Get<IDealerService>().GetAppointmentAsync(customer.Email)).Result);
             Assert.Equal("", Preferences.Get("dmsAppointment", "") + Preferences.Get("bookingAppointment", ""));
+            if (!fromDealerPage)
+                AppointmentCustomer.CloseHomePopup(screen);
         }
 
         [Fact]
@@ -320,6 +332,7 @@ namespace ZalreRen.Tests.Jobs
 
             Assert.Contains("tap \"Ver Cita Previa\"", screen.WaitFor("(HomePage)"));
             Assert.Single((await Backend.Get<IDealerService>().GetAppointmentAsync(customer.Email)).Result);
+            AppointmentCustomer.CloseHomePopup(screen);
         }
 
         [Fact]
@@ -343,6 +356,7 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("answer Aceptar");
             Assert.Contains("tap \"Cita Previa\"", screen.WaitFor("tap \"Cita Previa\""));
             Assert.Equal("", Preferences.Get("dmsAppointment", ""));
+            AppointmentCustomer.CloseHomePopup(screen);
         }
 
         [Theory]
@@ -394,6 +408,7 @@ namespace ZalreRen.Tests.Jobs
             var chat = screen.WaitFor("(ChatPage)");
             Assert.Contains("label: Jordi Puig", chat);
             Assert.Contains("label: Valvivia Barcelona Diagonal", chat);
+            AppointmentCustomer.CloseHomePopup(screen);
         }
 
         [Fact]
@@ -490,6 +505,7 @@ namespace ZalreRen.Tests.Jobs
             Assert.Contains("Tu Servicio Oficial Valvivia no dispone de Slots disponibles", screen.WaitFor("no dispone de Slots"));
             screen.Execute("answer Aceptar");
             Assert.Contains("(HomePage)", screen.WaitFor("(HomePage)"));
+            AppointmentCustomer.CloseHomePopup(screen);
         }
 
         [Fact]

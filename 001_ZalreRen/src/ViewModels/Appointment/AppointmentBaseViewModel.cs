@@ -433,18 +433,17 @@ namespace ZalreRen.ViewModels.Appointment
             }
         }
         /// <summary>
-        /// DMS is available, but the dealer is not DMS-recommended.
+        /// The dealer is DMS-recommended, but DMS is not available, so a part of the day is booked.
         /// </summary>
         public bool IsPartialDmsAppointment
         {
             get
             {
-                return !CompleteDealer.Dealer.DmsRecommended && DealerAppointmentInformation.DmsAvailable;
+                return CompleteDealer.Dealer.DmsRecommended && !DealerAppointmentInformation.DmsAvailable;
             }
         }
         /// <summary>
-        /// Depends only on the dealer not being DMS-recommended. It can be true together with
-        /// IsPartialDmsAppointment.
+        /// Depends only on the dealer not being DMS-recommended.
         /// </summary>
         public bool IsDalvoRixAppointment
         {
