@@ -108,8 +108,10 @@ namespace ZalreRen.Tests.Jobs
         {
             var customer = await AssistanceCustomer.Onboard(_backend);
             var screen = AssistanceCustomer.RequestFor(await AssistanceCustomer.StartAtAssistance(customer), "Avería");
+            screen.WaitFor("(AssistanceMapPage)");
 
             screen.Execute("tap Finalizar");
+            screen.WaitFor("? ");
             var shown = screen.Execute(command);
 
             Assert.Contains("(AssistanceMapPage)", shown);
