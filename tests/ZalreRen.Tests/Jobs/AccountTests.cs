@@ -44,13 +44,13 @@ namespace ZalreRen.Tests.Jobs
 
             screen = Phones.Start();
             Assert.Contains("(LoginPage)", screen.Render());
-            AccountClosePopup(screen);
+            Customers.ClosePopup(screen);
 
             await Phone.MainThread.Run(() => Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new WelcomePage(1)));
             Assert.Contains("(WelcomePage)", screen.WaitFor("(WelcomePage)"));
             screen.Execute("tap ic_delete_onboarding");
             Assert.Contains("(LoginPage)", screen.WaitFor("(LoginPage)"));
-            AccountClosePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         // ---------- A2 ----------
@@ -112,7 +112,7 @@ namespace ZalreRen.Tests.Jobs
             if (page == "(HomePage)")
                 AccountLeaveHome(screen);
             if (page == "(LoginPage)")
-                AccountClosePopup(screen);
+                Customers.ClosePopup(screen);
         }
 
         [Fact]
@@ -159,7 +159,7 @@ namespace ZalreRen.Tests.Jobs
 
             Assert.Contains("\"Registro completado\"", screen.WaitFor("Registro completado"));
             Assert.Contains("(LoginPage)", screen.Execute("answer Aceptar"));
-            AccountClosePopup(screen);
+            Customers.ClosePopup(screen);
 
             using (var http = new HttpClient())
                 (await http.GetAsync(_backend.LinkFor(email))).EnsureSuccessStatusCode();
@@ -244,7 +244,7 @@ namespace ZalreRen.Tests.Jobs
             Assert.Contains("(LoginPage)", screen.WaitFor("(LoginPage)"));
             // Register and change password go back to Login, which opens its popup again.
             if (from != "login")
-                AccountClosePopup(screen);
+                Customers.ClosePopup(screen);
 
             var link = _backend.LinkFor(email);
             Assert.NotEqual(firstLink, link);
@@ -268,7 +268,7 @@ namespace ZalreRen.Tests.Jobs
 
             Assert.Contains("Te hemos enviado un e-mail con las instrucciones para recuperar tu contraseña.", screen.WaitFor("Te hemos enviado"));
             Assert.Contains("(LoginPage)", screen.Execute("answer Aceptar"));
-            AccountClosePopup(screen);
+            Customers.ClosePopup(screen);
             using (var http = new HttpClient())
             {
                 var page = await http.GetStringAsync(_backend.LinkFor(email));
@@ -292,7 +292,7 @@ namespace ZalreRen.Tests.Jobs
             Assert.Contains(message, screen.WaitFor(message));
             Assert.Contains(page, screen.Execute("answer Aceptar"));
             if (page == "(LoginPage)")
-                AccountClosePopup(screen);
+                Customers.ClosePopup(screen);
         }
 
         // ---------- A7 ----------
@@ -346,7 +346,7 @@ namespace ZalreRen.Tests.Jobs
             Assert.Null(await SecureStorage.GetAsync("Password"));
             Assert.True(Preferences.Get("OnBoardSeen", false));
             Assert.False((await AccountLogin(email, "secreta1")).Rgpd);
-            AccountClosePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         // ---------- A8 ----------
@@ -369,32 +369,19 @@ namespace ZalreRen.Tests.Jobs
             Assert.Null(await SecureStorage.GetAsync("CustomerId"));
             Assert.Null(await SecureStorage.GetAsync("Password"));
             Assert.True(Preferences.Get("OnBoardSeen", false));
-            AccountClosePopup(screen);
+            Customers.ClosePopup(screen);
 
             screen = Phones.Start();
             Assert.Contains("(LoginPage)", screen.Render());
-            AccountClosePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         // ---------- helpers ----------
 
         private static string AccountNewEmail() => "cuenta" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
 
-        /// <summary>An active account whose onboarding is done (favourite dealer dlr-1), with the terms accepted or not.</summary>
-        private static async Task<string> AccountOnboarded(Backend backend, bool rgpd)
-        {
-            var email = await backend.NewActiveAccount();
-            var account = Backend.Get<IAuthenticationService>().Account;
-            var customers = Backend.Get<ICustomerService>();
-            await customers.PostRegistrationOnBoardingAsync(new OnBoarding
-            {
-                AccountId = account.Id,
-                Customer = new Customer { Name = "Ana", Surnames = "Ruiz", MobilePhone = "600000000", FavoriteDealerId = "dlr-1" }
-            });
-            if (rgpd)
-                await customers.PutCustomerRgpdAsync(true);
-            return email;
-        }
+        /// <summary>An active account whose onboarding is done (favourite dealer dlr-1, no vehicle), with the terms accepted or not.</summary>
+        private static async Task<string> AccountOnboarded(Backend backend, bool rgpd) => (await Customers.Onboard(backend, withVehicle: false, rgpd: rgpd)).Email;
 
         /// <summary>An active account with the terms accepted and the onboarding still to do.</summary>
         private static async Task<string> AccountNotOnboarded(Backend backend)
@@ -419,26 +406,15 @@ namespace ZalreRen.Tests.Jobs
             Preferences.Set("OnBoardSeen", true);
             var screen = Phones.Start();
             Assert.Contains("(LoginPage)", screen.Render());
-            AccountClosePopup(screen);
+            Customers.ClosePopup(screen);
             return screen;
         }
 
         /// <summary>A new phone that has the credentials stored, as after a login.</summary>
         private static async Task<Screen> AccountStartSignedIn(string email, string password)
         {
-            Phones.New();
-            Preferences.Set("OnBoardSeen", true);
-            await SecureStorage.SetAsync("UserName", email);
-            await SecureStorage.SetAsync("Password", password);
+            await Customers.SignIn(email, password, allowed: false);
             return Phones.Start();
-        }
-
-        /// <summary>Closes the install popup that Login and Home open a second after they appear.</summary>
-        private static void AccountClosePopup(Screen screen)
-        {
-            screen.WaitFor("(AlertPopupPage)");
-            while (screen.Render().Contains("(AlertPopupPage)"))
-                screen.Execute("back");
         }
 
         /// <summary>Answers the location question and closes the popup that Home opens.</summary>
@@ -446,7 +422,7 @@ namespace ZalreRen.Tests.Jobs
         {
             Assert.Contains("? permission", screen.WaitFor("? permission"));
             screen.Execute("answer Permitir");
-            AccountClosePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         /// <summary>From the start with stored credentials to the profile tab.</summary>

@@ -5,11 +5,9 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using DeviceStandIn;
-using Xamarin.Essentials;
 using Xunit;
 using ZalreRen.Library.Configuration;
 using ZalreRen.Library.Contracts;
-using ZalreRen.Library.Dtos;
 using ZalreRen.Library.Logging;
 using ZalreRen.ViewModels;
 using Screen = DeviceScreen.Screen;
@@ -23,7 +21,6 @@ namespace ZalreRen.Tests.Jobs
     [Collection("Backend")]
     public class AppLevelTests
     {
-        private const string Password = "secreta1";
         private readonly Backend _backend;
 
         public AppLevelTests(Backend backend)
@@ -59,8 +56,8 @@ namespace ZalreRen.Tests.Jobs
             AppLevelClosePopups(screen, "(RegisterPage)");
             var fields = screen.Elements.Where(e => e.Kind == DeviceScreen.ElementKind.Entry).Select(e => e.Number).ToList();
             screen.Execute($"type {fields[0]} {email}");
-            screen.Execute($"type {fields[1]} {Password}");
-            screen.Execute($"type {fields[2]} {Password}");
+            screen.Execute($"type {fields[1]} {Customers.Password}");
+            screen.Execute($"type {fields[2]} {Customers.Password}");
             AppLevelClosePopups(screen, "(RegisterPage)");
             screen.Execute("tap Registrar");
             Assert.Contains("(LegalWarningPage)", screen.WaitFor("(LegalWarningPage)"));
@@ -203,30 +200,13 @@ namespace ZalreRen.Tests.Jobs
         /// <summary>
         /// An account registered with a device without push token, activated, onboarded (a dealer
         /// and a new vehicle) with the data-protection terms accepted, stored on a new phone that
-        /// has seen the welcome slides and allowed the location; returns the customer id.
+        /// has seen the welcome slides and allowed the location, calendar, camera and storage; returns the customer id.
         /// </summary>
         private static async Task<string> AppLevelOnboardedCustomer(Backend backend)
         {
-            var email = await backend.NewActiveAccount(Password);
-            var account = await Backend.Get<IAuthenticationService>().RequestLogin(email, Password);
-            var customers = Backend.Get<ICustomerService>();
-            var random = new Random();
-            var plate = random.Next(1000, 10000) + new string(Enumerable.Range(0, 3).Select(i => "BCDFGHJKLMNPRSTVWXYZ"[random.Next(20)]).ToArray());
-            await customers.PostRegistrationOnBoardingAsync(new OnBoarding
-            {
-                AccountId = account.Id,
-                Customer = new Customer { Name = "Ana", Surnames = "Ruiz", MobilePhone = "600111222", FavoriteDealerId = "dlr-1" },
-                Vehicle = new CustomerVehicle { Plate = plate }
-            });
-            await customers.PutCustomerRgpdAsync(true);
-
-            Phones.New();
-            Preferences.Set("OnBoardSeen", true);
-            await SecureStorage.SetAsync("UserName", email);
-            await SecureStorage.SetAsync("Password", Password);
-            lock (Phone.Permissions)
-                Phone.Permissions["LocationWhenInUse"] = true;
-            return account.CustomerId;
+            var customer = await Customers.Onboard(backend);
+            await Customers.SignIn(customer.Email);
+            return customer.Id;
         }
 
         /// <summary>Waits for the page, closing the popups shown over it; returns the screen.</summary>

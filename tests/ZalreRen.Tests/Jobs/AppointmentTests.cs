@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -37,8 +36,8 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task F1_a_booking_mode_appointment_with_the_second_vehicle_and_a_free_text_reason()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-2", secondVehicle: true);
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var customer = await Customers.Onboard(_backend, "dlr-2", secondVehicle: true);
+            var screen = await Customers.StartAtHome(customer);
 
             screen.Execute("tap Cita Previa");
             AppointmentCustomer.PickDay(screen, 0);
@@ -48,7 +47,7 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("tap Aceptar");
             screen.WaitFor("(ReasonPage)");
             screen.Execute("tap Otros");
-            screen.Execute("type " + AppointmentCustomer.Number(screen.Render(), "editor") + " Ruido al frenar");
+            screen.Execute("type " + Customers.Number(screen.Render(), "editor") + " Ruido al frenar");
             screen.Execute("tap Aceptar");
             screen.WaitFor("(MobilityPrestigePage)");
             screen.Execute("tap Vehículo de sustitución");
@@ -80,8 +79,8 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task F2_a_dms_appointment_with_an_advisor_comes_back_with_its_pin_code()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-1");
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var customer = await Customers.Onboard(_backend, "dlr-1");
+            var screen = await Customers.StartAtHome(customer);
 
             screen.Execute("tap Cita Previa");
             screen.WaitFor("(AssessorPage)");
@@ -116,11 +115,11 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task F3_without_dms_the_dealer_is_booked_for_a_part_of_the_day()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-4");
+            var customer = await Customers.Onboard(_backend, "dlr-4");
             await AppointmentCustomer.DmsOffline("dlr-4", true);
             try
             {
-                var screen = await AppointmentCustomer.StartAtHome(customer);
+                var screen = await Customers.StartAtHome(customer);
 
                 screen.Execute("tap Cita Previa");
                 var day = AppointmentCustomer.PickDay(screen, 2);
@@ -167,8 +166,8 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task F4_after_an_accident_the_assistance_page_books_the_bodywork_at_a_dealer_found_by_search()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-2");
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var customer = await Customers.Onboard(_backend, "dlr-2");
+            var screen = await Customers.StartAtHome(customer);
             screen.Execute("tap Recibir Asistencia");
             screen.WaitFor("(AssistancePage)");
 
@@ -176,7 +175,7 @@ namespace ZalreRen.Tests.Jobs
             var dealers = screen.WaitFor("(DealerSelectionPage)");
             Assert.Contains("item: Valvivia Barcelona Diagonal | a 502,28 km", dealers);
             Assert.Contains("item: Valvivia Madrid Norte | a 6,91 km", dealers);
-            screen.Execute("type " + AppointmentCustomer.Number(dealers, "entry \"Búsqueda...\"") + " madrid");
+            screen.Execute("type " + Customers.Number(dealers, "entry \"Búsqueda...\"") + " madrid");
             Assert.Contains("list: 1 items", screen.Execute("tap Valvivia Madrid Norte"));
             screen.Execute("tap Aceptar");
             AppointmentCustomer.PickDay(screen, 3);
@@ -207,7 +206,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task F4_a_dealer_tapped_on_the_map_is_the_one_selected_back_in_the_list()
         {
-            var screen = await AppointmentCustomer.StartAtHome(await AppointmentCustomer.Onboard(_backend, "dlr-2"));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-2"));
             screen.Execute("tap Recibir Asistencia");
             screen.WaitFor("(AssistancePage)");
             screen.Execute("tap Cita Previa");
@@ -215,7 +214,7 @@ namespace ZalreRen.Tests.Jobs
 
             screen.Execute("tap ic_onboarding_map");
             screen.WaitFor("pin \"Valvivia Sevilla Nervión\"");
-            screen.Execute("tap " + AppointmentCustomer.Number(screen.Render(), "pin \"Valvivia Sevilla Nervión\""));
+            screen.Execute("tap " + Customers.Number(screen.Render(), "pin \"Valvivia Sevilla Nervión\""));
             var shown = screen.Execute("back");
 
             Assert.Contains("(DealerSelectionPage)", shown);
@@ -228,9 +227,9 @@ namespace ZalreRen.Tests.Jobs
         [InlineData("dlr-2")]
         public async Task F4_an_appointment_in_progress_is_refused_with_the_apps_message(string dealerId)
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, dealerId);
+            var customer = await Customers.Onboard(_backend, dealerId);
             await AppointmentCustomer.BookThroughLibrary(customer, dealerId, 0);
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var screen = await Customers.StartAtHome(customer);
             screen.WaitFor("Ver Cita Previa");
             screen.Execute("tap Recibir Asistencia");
             screen.WaitFor("(AssistancePage)");
@@ -245,9 +244,9 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task F5_the_bodywork_reason_asks_the_insurance_and_sends_the_damage_photos()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-1");
-            var screen = await AppointmentCustomer.StartAtHome(customer);
-            Phone.PhotoFile = AppointmentCustomer.Picture();
+            var customer = await Customers.Onboard(_backend, "dlr-1");
+            var screen = await Customers.StartAtHome(customer);
+            Phone.PhotoFile = Customers.Picture();
 
             screen.Execute("tap Cita Previa");
             screen.WaitFor("(AssessorPage)");
@@ -267,7 +266,7 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("tap Seguro a terceros");
             Assert.Contains("? alert \"Atención\": Debes seleccionar el tipo de seguro", screen.Execute("tap Aceptar"));
             screen.Execute("answer Aceptar");
-            screen.Execute("tap " + AppointmentCustomer.Number(screen.Render(), "tap \"No\""));
+            screen.Execute("tap " + Customers.Number(screen.Render(), "tap \"No\""));
             screen.Execute("tap Aceptar");
             screen.WaitFor("(StatementCarImagePage)");
             screen.Execute("tap ic_camera_new_valvivia");
@@ -293,9 +292,9 @@ namespace ZalreRen.Tests.Jobs
         [InlineData("dlr-2", true)]
         public async Task F6_F7_the_current_appointment_is_shown_and_cancelled_everywhere(string dealerId, bool fromDealerPage)
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, dealerId);
+            var customer = await Customers.Onboard(_backend, dealerId);
             await AppointmentCustomer.BookThroughLibrary(customer, dealerId, 1);
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var screen = await Customers.StartAtHome(customer);
             screen.WaitFor("Ver Cita Previa");
 
             var summary = AppointmentCustomer.OpenCurrentAppointment(screen, fromDealerPage);
@@ -314,15 +313,15 @@ namespace ZalreRen.Tests.Jobs
             Assert.Empty((await Backend.Get<IDealerService>().GetAppointmentAsync(customer.Email)).Result);
             Assert.Equal("", Preferences.Get("dmsAppointment", "") + Preferences.Get("bookingAppointment", ""));
             if (!fromDealerPage)
-                AppointmentCustomer.CloseHomePopup(screen);
+                Customers.ClosePopup(screen);
         }
 
         [Fact]
         public async Task F7_answering_no_keeps_the_appointment()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-2");
+            var customer = await Customers.Onboard(_backend, "dlr-2");
             await AppointmentCustomer.BookThroughLibrary(customer, "dlr-2", 2);
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var screen = await Customers.StartAtHome(customer);
             screen.WaitFor("Ver Cita Previa");
             AppointmentCustomer.OpenCurrentAppointment(screen, false);
 
@@ -332,15 +331,15 @@ namespace ZalreRen.Tests.Jobs
 
             Assert.Contains("tap \"Ver Cita Previa\"", screen.WaitFor("(HomePage)"));
             Assert.Single((await Backend.Get<IDealerService>().GetAppointmentAsync(customer.Email)).Result);
-            AppointmentCustomer.CloseHomePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         [Fact]
         public async Task F7_a_dms_appointment_the_workshop_no_longer_holds_is_dropped_with_an_error()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-1");
+            var customer = await Customers.Onboard(_backend, "dlr-1");
             var pin = await AppointmentCustomer.BookThroughLibrary(customer, "dlr-1", 2);
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var screen = await Customers.StartAtHome(customer);
             screen.WaitFor("Ver Cita Previa");
             AppointmentCustomer.OpenCurrentAppointment(screen, false);
             await Backend.Get<IDealerAppointmentService>().DeleteDmsAppointment(pin);
@@ -356,7 +355,7 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("answer Aceptar");
             Assert.Contains("tap \"Cita Previa\"", screen.WaitFor("tap \"Cita Previa\""));
             Assert.Equal("", Preferences.Get("dmsAppointment", ""));
-            AppointmentCustomer.CloseHomePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         [Theory]
@@ -364,8 +363,8 @@ namespace ZalreRen.Tests.Jobs
         [InlineData(false, "? alert \"Atención\": No se ha podido crear el recordatorio.")]
         public async Task F8_the_reminder_goes_into_the_phones_calendar(bool calendarAllowed, string shown)
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-2");
-            var screen = await AppointmentCustomer.StartAtHome(customer, calendarAllowed);
+            var customer = await Customers.Onboard(_backend, "dlr-2");
+            var screen = await Customers.StartAtHome(customer, calendarAllowed: calendarAllowed);
 
             var hour = AppointmentCustomer.BookWithFewestSteps(screen, calendarAllowed ? 5 : 6, 2);
             Assert.Contains("¿Deseas añadir un recordatorio", screen.WaitFor("recordatorio"));
@@ -375,7 +374,7 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("answer Ok");
             screen.WaitFor("mediante Chat");
             screen.Execute("answer No");
-            AppointmentCustomer.CloseHomePopup(screen);
+            Customers.ClosePopup(screen);
             var events = Phone.Store("calendar").Get("events");
             if (!calendarAllowed)
             {
@@ -396,8 +395,8 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task F9_the_chat_with_the_workshop_opens_right_after_booking()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-2");
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var customer = await Customers.Onboard(_backend, "dlr-2");
+            var screen = await Customers.StartAtHome(customer);
 
             AppointmentCustomer.BookWithFewestSteps(screen, 7, 3);
             screen.WaitFor("recordatorio");
@@ -408,14 +407,14 @@ namespace ZalreRen.Tests.Jobs
             var chat = screen.WaitFor("(ChatPage)");
             Assert.Contains("label: Jordi Puig", chat);
             Assert.Contains("label: Valvivia Barcelona Diagonal", chat);
-            AppointmentCustomer.CloseHomePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         [Fact]
         public async Task Each_step_refuses_to_go_on_without_its_choice()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-1");
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var customer = await Customers.Onboard(_backend, "dlr-1");
+            var screen = await Customers.StartAtHome(customer);
             screen.Execute("tap Cita Previa");
             screen.WaitFor("(AssessorPage)");
 
@@ -442,8 +441,8 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task The_hours_of_a_dms_day_are_the_chosen_advisors_free_slots()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-4");
-            var other = await AppointmentCustomer.Onboard(_backend, "dlr-4");
+            var customer = await Customers.Onboard(_backend, "dlr-4");
+            var other = await Customers.Onboard(_backend, "dlr-4");
             var day = AppointmentCustomer.Weekday(6);
             var slots = await Backend.Get<IDealerAppointmentService>().GetDealerBetweenDatesAvailabilitiesDmsAsync(new AvailabilityRequest
             {
@@ -451,7 +450,7 @@ namespace ZalreRen.Tests.Jobs
             });
             var taken = slots.First(s => s.AssessorCode == "S201");
             await Backend.Get<IDealerAppointmentService>().CreateDmsAppointment(AppointmentCustomer.DmsRequest(other, "dlr-4", taken));
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var screen = await Customers.StartAtHome(customer);
 
             screen.Execute("tap Cita Previa");
             screen.WaitFor("(AssessorPage)");
@@ -469,15 +468,15 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task A_booked_slot_of_a_one_bay_workshop_is_no_longer_offered()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-3");
-            var other = await AppointmentCustomer.Onboard(_backend, "dlr-3");
+            var customer = await Customers.Onboard(_backend, "dlr-3");
+            var other = await Customers.Onboard(_backend, "dlr-3");
             var day = AppointmentCustomer.Weekday(7);
             var slot = (await Backend.Get<IDealerAppointmentService>().GetDealerAvailabilitiesBookingModeAsync(new AvailabilityRequest
             {
                 DealerId = "dlr-3", StartDate = day.ToUnixTime(), EndDate = day.AddDays(1).ToUnixTime(),
             })).First();
             await Backend.Get<IDealerService>().PostBookingConfirmAppointmentAsync(AppointmentCustomer.BookingRequest(other, "dlr-3", slot.ToUnixTime()), "taller@example.com");
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var screen = await Customers.StartAtHome(customer);
 
             screen.Execute("tap Cita Previa");
             screen.WaitFor("(CalendarPage)");
@@ -492,8 +491,8 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task A_dealer_without_slots_ends_the_booking_with_its_message()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-2");
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var customer = await Customers.Onboard(_backend, "dlr-2");
+            var screen = await Customers.StartAtHome(customer);
             screen.Execute("tap Recibir Asistencia");
             screen.WaitFor("(AssistancePage)");
             screen.Execute("tap Cita Previa");
@@ -505,14 +504,14 @@ namespace ZalreRen.Tests.Jobs
             Assert.Contains("Tu Servicio Oficial Valvivia no dispone de Slots disponibles", screen.WaitFor("no dispone de Slots"));
             screen.Execute("answer Aceptar");
             Assert.Contains("(HomePage)", screen.WaitFor("(HomePage)"));
-            AppointmentCustomer.CloseHomePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         [Fact]
         public async Task A_dealer_that_takes_no_bookings_now_shows_its_notice()
         {
-            var customer = await AppointmentCustomer.Onboard(_backend, "dlr-5");
-            var screen = await AppointmentCustomer.StartAtHome(customer);
+            var customer = await Customers.Onboard(_backend, "dlr-5");
+            var screen = await Customers.StartAtHome(customer);
 
             screen.Execute("tap Cita Previa");
 
@@ -522,77 +521,10 @@ namespace ZalreRen.Tests.Jobs
         }
     }
 
-    /// <summary>An onboarded customer of the appointment tests and the steps of its bookings.</summary>
+    /// <summary>The steps of the appointment tests' bookings for an onboarded customer.</summary>
     internal static class AppointmentCustomer
     {
-        private const string Password = "secreta1";
-        private static readonly Random Random = new Random();
         private static readonly CultureInfo Spanish = new CultureInfo("es-ES");
-
-        internal class Onboarded
-        {
-            public string Email, Id, FavoriteVehicleId, Plate, SecondVehicleId, SecondPlate;
-        }
-
-        /// <summary>Registers, activates, accepts the terms and finishes the onboarding through the library.</summary>
-        public static async Task<Onboarded> Onboard(Backend backend, string dealerId, bool secondVehicle = false)
-        {
-            var email = await backend.NewActiveAccount(Password);
-            var authentication = Backend.Get<IAuthenticationService>();
-            await authentication.RequestLogin(email, Password);
-            var customers = Backend.Get<ICustomerService>();
-            await customers.PutCustomerRgpdAsync(true);
-            var plate = NewPlate();
-            await customers.PostRegistrationOnBoardingAsync(new OnBoarding
-            {
-                AccountId = authentication.Account.Id,
-                Customer = new Customer { Name = "Ana", Surnames = "Ruiz", MobilePhone = "600111222", PrefixMobilePhone = "+34", FavoriteDealerId = dealerId },
-                Vehicle = new CustomerVehicle { Plate = plate, Name = "Ana", ModelCode = "VU1", ModelName = "Valvivia Urbano", Vin = "VVA0U1AB2LM9" + plate.Substring(0, 4) + "1" },
-            });
-            var onboarded = new Onboarded { Email = email };
-            if (secondVehicle)
-            {
-                onboarded.SecondPlate = NewPlate();
-                onboarded.SecondVehicleId = (await customers.PostCustomerVehicleAsync(new CustomerVehicle { Plate = onboarded.SecondPlate, Name = "Luis", ModelName = "Valvivia Sport" })).Result.Id;
-            }
-            var customer = await customers.GetCustomerAsync();
-            onboarded.Id = customer.Id;
-            onboarded.FavoriteVehicleId = customer.FavoriteVehicleId;
-            onboarded.Plate = plate;
-            return onboarded;
-        }
-
-        /// <summary>Starts the app with the stored credentials and closes the popup of the home tab.</summary>
-        public static async Task<Screen> StartAtHome(Onboarded customer, bool calendarAllowed = true)
-        {
-            Phones.New();
-            Phone.Gps = new Position(40.4168, -3.7038);
-            Phone.Permissions["LocationWhenInUse"] = true;
-            Phone.Permissions["Calendar"] = calendarAllowed;
-            Phone.Permissions["Storage"] = true;
-            Phone.Permissions["Camera"] = true;
-            Preferences.Set("OnBoardSeen", true);
-            await SecureStorage.SetAsync("UserName", customer.Email);
-            await SecureStorage.SetAsync("Password", Password);
-            var screen = Phones.Start();
-            screen.WaitFor("(HomePage)");
-            CloseHomePopup(screen);
-            return screen;
-        }
-
-        /// <summary>
-        /// The home tab opens a popup about the new app a moment after it shows; back closes it.
-        /// A home tab left by an earlier test may still open one late, so this waits for quiet.
-        /// </summary>
-        public static void CloseHomePopup(Screen screen)
-        {
-            var seconds = 20;
-            while (screen.WaitFor("(AlertPopupPage)", seconds).Contains("(AlertPopupPage)"))
-            {
-                screen.Execute("back");
-                seconds = 3;
-            }
-        }
 
         /// <summary>Opens the stored appointment from the home tile or from the dealer tab.</summary>
         public static string OpenCurrentAppointment(Screen screen, bool fromDealerPage)
@@ -693,7 +625,7 @@ namespace ZalreRen.Tests.Jobs
             screen.WaitFor("mediante Chat");
             screen.Execute("answer " + chat);
             screen.WaitFor("(HomePage)");
-            CloseHomePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         /// <summary>
@@ -701,7 +633,7 @@ namespace ZalreRen.Tests.Jobs
         /// index-th last free slot of its first advisor, else the index-th last booking slot.
         /// Returns the pin code or booking reference.
         /// </summary>
-        public static async Task<string> BookThroughLibrary(Onboarded customer, string dealerId, int index)
+        public static async Task<string> BookThroughLibrary(Customers.Onboarded customer, string dealerId, int index)
         {
             var request = new AvailabilityRequest { DealerId = dealerId, StartDate = DateTime.Now.AddDays(20).ToUnixTime(), EndDate = DateTime.Now.AddDays(60).ToUnixTime() };
             if (dealerId == "dlr-1" || dealerId == "dlr-4")
@@ -716,7 +648,7 @@ namespace ZalreRen.Tests.Jobs
             return booked.Id;
         }
 
-        public static DmsAppointment DmsRequest(Onboarded customer, string dealerId, DmsDealerAvailability slot)
+        public static DmsAppointment DmsRequest(Customers.Onboarded customer, string dealerId, DmsDealerAvailability slot)
         {
             return new DmsAppointment
             {
@@ -726,7 +658,7 @@ namespace ZalreRen.Tests.Jobs
             };
         }
 
-        public static Appointment BookingRequest(Onboarded customer, string dealerId, long slot)
+        public static Appointment BookingRequest(Customers.Onboarded customer, string dealerId, long slot)
         {
             return new Appointment
             {
@@ -745,27 +677,6 @@ namespace ZalreRen.Tests.Jobs
                 var url = "http://127.0.0.1:" + Backend.Port + "/api/dms/dealers/" + dealerId + "/offline/" + (offline ? "true" : "false");
                 (await http.PutAsync(url, null)).EnsureSuccessStatusCode();
             }
-        }
-
-        /// <summary>The number of the first element whose line starts with the text.</summary>
-        public static string Number(string shown, string line)
-        {
-            return Regex.Match(shown, @"\[(\d+)\] " + Regex.Escape(line)).Groups[1].Value;
-        }
-
-        public static string NewPlate()
-        {
-            const string letters = "BCDFGHJKLMNPRSTVWXYZ";
-            lock (Random)
-                return Random.Next(1000, 10000) + new string(new[] { letters[Random.Next(20)], letters[Random.Next(20)], letters[Random.Next(20)] });
-        }
-
-        /// <summary>A small picture for the phone's gallery.</summary>
-        public static string Picture()
-        {
-            var path = Path.Combine(Phone.DataFolder, "damage.png");
-            File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg=="));
-            return path;
         }
     }
 }

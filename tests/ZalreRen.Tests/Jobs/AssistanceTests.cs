@@ -1,9 +1,7 @@
-using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DeviceStandIn;
-using Xamarin.Essentials;
 using Xunit;
 using ZalreRen.Library.Contracts;
 using ZalreRen.Library.Dtos;
@@ -28,7 +26,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task G1_the_assistance_page_shows_the_favourite_vehicle_and_the_status_of_an_open_request()
         {
-            var customer = await AssistanceCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             await Backend.Get<IAssistanceService>().PostAssistanceAsync(new Assistance
             {
                 CustomerId = customer.Id, VehicleId = customer.FavoriteVehicleId, MishapLatitude = 40.4168f, MishapLongitude = -3.7038f,
@@ -46,7 +44,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task G2_calling_hands_the_assistance_number_to_the_dialer()
         {
-            var screen = await AssistanceCustomer.StartAtAssistance(await AssistanceCustomer.Onboard(_backend));
+            var screen = await AssistanceCustomer.StartAtAssistance(await Customers.Onboard(_backend));
 
             Assert.Contains("toast: tel:900000000", screen.Execute("tap Llamar"));
         }
@@ -56,7 +54,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData(false, "40.4155, -3.7074")]
         public async Task G3_a_request_posts_the_mishap_at_the_phones_position_or_the_fallback_address_and_opens_the_map(bool gpsOn, string position)
         {
-            var customer = await AssistanceCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = await AssistanceCustomer.StartAtAssistance(customer);
             screen.Execute(gpsOn ? "gps 40.4168 -3.7038" : "gps off");
 
@@ -70,14 +68,14 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task G4_the_map_follows_the_crane_and_keeps_the_apps_status_when_refreshed()
         {
-            var screen = AssistanceCustomer.RequestFor(await AssistanceCustomer.StartAtAssistance(await AssistanceCustomer.Onboard(_backend)), "Accidente");
+            var screen = AssistanceCustomer.RequestFor(await AssistanceCustomer.StartAtAssistance(await Customers.Onboard(_backend)), "Accidente");
             var shown = screen.WaitFor("pin \"Asistencia\"");
             Assert.Contains("label: En estado: Pendiente", shown);
             Assert.Matches(@"label: \d+ min", shown);
             var crane = Regex.Match(shown, "pin \"Asistencia\": [^\n]*").Value;
 
             // The page refreshes every 30 seconds: the crane has moved on, the status reads the same.
-            shown = AssistanceCustomer.WaitUntil(screen, s => !s.Contains(crane), 45);
+            shown = Customers.WaitUntil(screen, s => !s.Contains(crane), 45);
             Assert.Contains("pin \"Asistencia\"", shown);
             Assert.Contains("label: En estado: Pendiente", shown);
         }
@@ -85,7 +83,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task G5_finishing_the_follow_up_cancels_the_request_and_clears_the_home_tile()
         {
-            var customer = await AssistanceCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = AssistanceCustomer.RequestFor(await AssistanceCustomer.StartAtAssistance(customer), "Otros/as");
             screen.WaitFor("(AssistanceMapPage)");
 
@@ -98,7 +96,7 @@ namespace ZalreRen.Tests.Jobs
             Assert.Contains("tap \"Recibir Asistencia\"", screen.WaitFor("(HomePage)"));
             var assigned = await Backend.Get<IAssistanceService>().GetAssignedAssistanceAsync(customer.Id, customer.FavoriteVehicleId);
             Assert.Equal("Cancelado", assigned.Status);
-            AssistanceCustomer.CloseHomePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         [Theory]
@@ -106,7 +104,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData("answer Cancel")]
         public async Task G5_dismissing_or_cancelling_the_finish_question_keeps_following(string command)
         {
-            var customer = await AssistanceCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = AssistanceCustomer.RequestFor(await AssistanceCustomer.StartAtAssistance(customer), "Avería");
             screen.WaitFor("(AssistanceMapPage)");
 
@@ -123,10 +121,10 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task G6_a_photo_of_the_damage_from_the_camera_is_shown()
         {
-            var screen = await AssistanceCustomer.StartAtAssistance(await AssistanceCustomer.Onboard(_backend));
+            var screen = await AssistanceCustomer.StartAtAssistance(await Customers.Onboard(_backend));
             Phone.Permissions["Camera"] = true;
             Phone.Permissions["Storage"] = true;
-            Phone.PhotoFile = AssistanceCustomer.Picture();
+            Phone.PhotoFile = Customers.Picture();
 
             screen.Execute("tap Enviar fotos");
             screen.WaitFor("(StatementCarImagePage)");
@@ -140,7 +138,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task G3_cancelling_the_mishap_question_posts_nothing_and_goes_back()
         {
-            var customer = await AssistanceCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = await AssistanceCustomer.StartAtAssistance(customer);
 
             screen = AssistanceCustomer.RequestFor(screen, "Cancelar");
@@ -150,7 +148,7 @@ namespace ZalreRen.Tests.Jobs
             screen.WaitFor("(HomePage)");
             var assigned = await Backend.Get<IAssistanceService>().GetAssignedAssistanceAsync(customer.Id, customer.FavoriteVehicleId);
             Assert.Equal("Sin asistencia", assigned.Status);
-            AssistanceCustomer.CloseHomePopup(screen);
+            Customers.ClosePopup(screen);
         }
 
         [Theory]
@@ -158,7 +156,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData(true, false, "No se ha podido obtener tu ubicación. Puedes iniciarla con una llamada.")]
         public async Task G3_a_refused_request_shows_the_backends_reason(bool withVehicle, bool locationAllowed, string reason)
         {
-            var customer = await AssistanceCustomer.Onboard(_backend, withVehicle);
+            var customer = await Customers.Onboard(_backend, withVehicle: withVehicle);
             var screen = await AssistanceCustomer.StartAtAssistance(customer, locationAllowed);
 
             screen = AssistanceCustomer.RequestFor(screen, "Accidente");
@@ -169,14 +167,14 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task G1_the_page_follows_a_favourite_vehicle_changed_after_it_was_first_opened()
         {
-            var customer = await AssistanceCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = await AssistanceCustomer.StartAtAssistance(customer);
             screen.Execute("tap ic_onboarding_arrow_left_black");
-            AssistanceCustomer.CloseHomePopup(screen);
+            Customers.ClosePopup(screen);
 
             // As "Mi Valvivia" does: a second vehicle marked favourite, then the customer reloaded.
             var customers = Backend.Get<ICustomerService>();
-            var plate = AssistanceCustomer.NewPlate();
+            var plate = Customers.NewPlate();
             var added = await customers.PostCustomerVehicleAsync(new CustomerVehicle { Plate = plate, Name = "Luis", ModelName = "Valvivia Sport" });
             await customers.PutFavoriteVehicle(new CustomerFavoriteVehicle { CustomerId = customer.Id, VehicleId = added.Result.Id });
             await customers.GetCustomerAsync();
@@ -186,65 +184,16 @@ namespace ZalreRen.Tests.Jobs
         }
     }
 
-    /// <summary>An onboarded customer of the assistance tests and the way to its assistance page.</summary>
+    /// <summary>The way of the assistance tests to the assistance page.</summary>
     internal static class AssistanceCustomer
     {
-        private const string Password = "secreta1";
-        private static readonly Random Random = new Random();
-
-        internal class Onboarded
-        {
-            public string Email, Id, FavoriteVehicleId, Plate;
-        }
-
-        /// <summary>Registers, activates, accepts the terms and finishes the onboarding through the library.</summary>
-        public static async Task<Onboarded> Onboard(Backend backend, bool withVehicle = true)
-        {
-            var email = await backend.NewActiveAccount(Password);
-            var authentication = Backend.Get<IAuthenticationService>();
-            await authentication.RequestLogin(email, Password);
-            var customers = Backend.Get<ICustomerService>();
-            await customers.PutCustomerRgpdAsync(true);
-            var plate = NewPlate();
-            await customers.PostRegistrationOnBoardingAsync(new OnBoarding
-            {
-                AccountId = authentication.Account.Id,
-                Customer = new Customer { Name = "Ana", Surnames = "Ruiz", MobilePhone = "600111222", PrefixMobilePhone = "+34", FavoriteDealerId = "dlr-1" },
-                Vehicle = withVehicle ? new CustomerVehicle { Plate = plate, Name = "Ana", ModelCode = "VU1", ModelName = "Valvivia Urbano", Vin = "VVA0U1AB2LM9" + plate.Substring(0, 4) + "1" } : null,
-            });
-            var customer = await customers.GetCustomerAsync();
-            return new Onboarded { Email = email, Id = customer.Id, FavoriteVehicleId = customer.FavoriteVehicleId, Plate = plate };
-        }
-
         /// <summary>Starts the app with the stored credentials and opens the assistance from the home tab.</summary>
-        public static async Task<Screen> StartAtAssistance(Onboarded customer, bool locationAllowed = true)
+        public static async Task<Screen> StartAtAssistance(Customers.Onboarded customer, bool locationAllowed = true)
         {
-            Phones.New();
-            Phone.Gps = new Position(40.4168, -3.7038);
-            Phone.Permissions["LocationWhenInUse"] = locationAllowed;
-            Preferences.Set("OnBoardSeen", true);
-            await SecureStorage.SetAsync("UserName", customer.Email);
-            await SecureStorage.SetAsync("Password", Password);
-            var screen = Phones.Start();
-            screen.WaitFor("(HomePage)");
-            CloseHomePopup(screen);
+            var screen = await Customers.StartAtHome(customer, locationAllowed);
             screen.Execute("tap Recibir Asistencia");
             screen.WaitFor("label: Ana - ");
             return screen;
-        }
-
-        /// <summary>
-        /// The home tab opens a popup about the new app a moment after it shows; back closes it.
-        /// A home tab left by an earlier test may still open one late, so this waits for quiet.
-        /// </summary>
-        public static void CloseHomePopup(Screen screen)
-        {
-            var seconds = 20;
-            while (screen.WaitFor("(AlertPopupPage)", seconds).Contains("(AlertPopupPage)"))
-            {
-                screen.Execute("back");
-                seconds = 3;
-            }
         }
 
         /// <summary>Starts a request and answers the mishap question.</summary>
@@ -256,33 +205,6 @@ namespace ZalreRen.Tests.Jobs
             Assert.Contains("[Accidente | Avería | Otros/as | Cancelar]", screen.WaitFor("Motivo de la asistencia"));
             screen.Execute("answer " + mishap);
             return screen;
-        }
-
-        public static string WaitUntil(Screen screen, Func<string, bool> shows, int seconds)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            var shown = screen.Render();
-            while (!shows(shown) && DateTime.UtcNow < until)
-            {
-                System.Threading.Thread.Sleep(500);
-                shown = screen.Render();
-            }
-            return shown;
-        }
-
-        public static string NewPlate()
-        {
-            const string letters = "BCDFGHJKLMNPRSTVWXYZ";
-            lock (Random)
-                return Random.Next(1000, 10000) + new string(new[] { letters[Random.Next(20)], letters[Random.Next(20)], letters[Random.Next(20)] });
-        }
-
-        /// <summary>A small picture for the phone's camera.</summary>
-        public static string Picture()
-        {
-            var path = Path.Combine(Phone.DataFolder, "damage.png");
-            File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg=="));
-            return path;
         }
     }
 }

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using DeviceStandIn;
 using Newtonsoft.Json.Linq;
 using Quobject.SocketIoClientDotNet.Client;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 using ZalreRen.Library.Configuration;
@@ -50,7 +49,7 @@ namespace ZalreRen.Tests.Jobs
             using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
                 manager.Say("Su coche está listo.");
 
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
             var shown = OpenChatTab(screen, ManagerRow);
 
             Assert.Matches(Regex.Escape(ManagerRow) + @" \| [^|]+, \d\d:\d\d \| 1 <http://127\.0\.0\.1:5080/media/gestores/mgr-1\.jpg>", shown);
@@ -66,7 +65,7 @@ namespace ZalreRen.Tests.Jobs
             using (var manager = await ChatMember.Join(customer, "dlr-2", "mgr-2", "Jordi Puig"))
                 manager.Say("Gracias por su visita.");
 
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
             var shown = OpenChatTab(screen, ManagerRow);
 
             Assert.Contains("Jordi Puig | Valvivia Barcelona Diagonal | ", shown);
@@ -79,7 +78,7 @@ namespace ZalreRen.Tests.Jobs
             var customer = await ChatCustomer();
             using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
                 manager.Say("Su coche está listo.");
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
             OpenChatTab(screen, ManagerRow);
 
             screen.Execute("tap " + ManagerRow);
@@ -96,7 +95,7 @@ namespace ZalreRen.Tests.Jobs
         public async Task H3_a_sent_message_reaches_the_manager_and_the_answer_is_shown()
         {
             var customer = await ChatCustomer();
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
             OpenChatTab(screen, ManagerRow);
             using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
             {
@@ -117,9 +116,9 @@ namespace ZalreRen.Tests.Jobs
         public async Task H4_a_photo_is_uploaded_and_shown_as_a_picture_message()
         {
             var customer = await ChatCustomer();
-            var picture = PictureFile();
+            var picture = Customers.Picture();
             Phone.PhotoFile = picture;
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
             OpenChatTab(screen, ManagerRow);
             using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
             {
@@ -144,7 +143,7 @@ namespace ZalreRen.Tests.Jobs
         {
             var customer = await ChatCustomer();
             await UploadAsManager(customer, "dlr-1", "mgr-1", Manager, "Así quedó");
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
             OpenChatTab(screen, ManagerRow);
             screen.Execute("tap " + ManagerRow);
             var shown = screen.WaitFor(MediaUrl);
@@ -159,7 +158,7 @@ namespace ZalreRen.Tests.Jobs
         public async Task M1_a_chat_push_in_the_background_opens_that_room()
         {
             var customer = await ChatCustomer();
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
 
             screen.Execute("sleep");
             screen.Execute("push TYPE=CHAT room=room_" + customer.Id + "_dlr-1");
@@ -174,7 +173,7 @@ namespace ZalreRen.Tests.Jobs
         public async Task M1_a_chat_push_in_the_foreground_opens_the_room_after_the_start_flow()
         {
             var customer = await ChatCustomer();
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
             global::ZalreRen.App._onSleep = false;
 
             screen.Execute("push TYPE=CHAT room=room_" + customer.Id + "_dlr-1");
@@ -190,7 +189,7 @@ namespace ZalreRen.Tests.Jobs
         public async Task A_push_for_a_dealer_without_a_manager_shows_that_nobody_can_attend()
         {
             var customer = await ChatCustomer();
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
 
             screen.Execute("sleep");
             screen.Execute("push TYPE=CHAT room=room_" + customer.Id + "_dlr-5");
@@ -211,7 +210,7 @@ namespace ZalreRen.Tests.Jobs
             var customer = await ChatCustomer();
             using (var manager = await ChatMember.Join(customer, "dlr-2", "mgr-2", "Jordi Puig"))
                 manager.Say("Gracias por su visita.");
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
             OpenChatTab(screen, "Jordi Puig | Valvivia Barcelona Diagonal");
 
             screen.Execute("tap Jordi Puig | Valvivia Barcelona Diagonal");
@@ -228,7 +227,7 @@ namespace ZalreRen.Tests.Jobs
         public async Task After_the_connection_drops_the_chat_reconnects_and_rejoins_its_room()
         {
             var customer = await ChatCustomer();
-            var screen = StartOnTabs();
+            var screen = await StartOnTabs(customer);
             OpenChatTab(screen, ManagerRow);
             using (var proxy = new ChatCutProxy())
             using (var manager = await ChatMember.Join(customer, "dlr-1", "mgr-1", Manager))
@@ -259,38 +258,16 @@ namespace ZalreRen.Tests.Jobs
         }
 
         /// <summary>
-        /// A customer who finished the onboarding with Madrid Norte (manager Lucía) as favourite
-        /// and accepted the terms, whose credentials the phone keeps, as after a first login.
+        /// A customer who finished the onboarding with Madrid Norte (manager Lucía) as favourite and
+        /// accepted the terms.
         /// </summary>
-        private async Task<Customer> ChatCustomer()
-        {
-            var email = await _backend.NewActiveAccount("secreta1");
-            var account = await Backend.Get<IAuthenticationService>().RequestLogin(email, "secreta1");
-            var customers = Backend.Get<ICustomerService>();
-            await customers.PostRegistrationOnBoardingAsync(new OnBoarding
-            {
-                AccountId = account.Id,
-                Customer = new Customer { Name = "Ana", Surnames = "López", FavoriteDealerId = "dlr-1" },
-            });
-            await customers.PutCustomerRgpdAsync(true);
+        private Task<Customers.Onboarded> ChatCustomer() => Customers.Onboard(_backend, withVehicle: false);
 
-            Phones.New();
-            Phone.Permissions["LocationWhenInUse"] = true;
-            Phone.Permissions["Storage"] = true;
-            Preferences.Set("OnBoardSeen", true);
-            await SecureStorage.SetAsync("UserName", email);
-            await SecureStorage.SetAsync("Password", "secreta1");
+        /// <summary>Starts the app on a new phone that keeps the customer's credentials, as after a first login, at the home tab.</summary>
+        private static Task<Screen> StartOnTabs(Customers.Onboarded customer)
+        {
             global::ZalreRen.App._openByNotification = false;
-            return new Customer { Id = account.CustomerId, Name = "Ana" };
-        }
-
-        /// <summary>Starts the app and closes the redirect popup the home page shows.</summary>
-        private static Screen StartOnTabs()
-        {
-            var screen = Phones.Start();
-            Assert.Contains("(AlertPopupPage)", screen.WaitFor("(AlertPopupPage)"));
-            screen.Execute("back");
-            return screen;
+            return Customers.StartAtHome(customer);
         }
 
         private static string OpenChatTab(Screen screen, string row)
@@ -329,13 +306,6 @@ namespace ZalreRen.Tests.Jobs
             return condition();
         }
 
-        private static string PictureFile()
-        {
-            var path = Path.Combine(Path.GetTempPath(), "zalreren-chat-" + Guid.NewGuid().ToString("N") + ".jpg");
-            File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 4, 5, 0xFF, 0xD9 });
-            return path;
-        }
-
         /// <summary>A token from the token endpoint, with the app's credentials.</summary>
         private static async Task<string> ChatToken()
         {
@@ -354,7 +324,7 @@ namespace ZalreRen.Tests.Jobs
         }
 
         /// <summary>The manager sends a picture to the room through the chat upload.</summary>
-        private static async Task UploadAsManager(Customer customer, string dealerId, string managerId, string name, string caption)
+        private static async Task UploadAsManager(Customers.Onboarded customer, string dealerId, string managerId, string name, string caption)
         {
             var form = new MultipartFormDataContent();
             foreach (var field in new Dictionary<string, string>
@@ -363,7 +333,7 @@ namespace ZalreRen.Tests.Jobs
                 { "type", ChatViewModel.ImageMessageType.ToString() }, { "msg", caption }, { "timestamp", "0" },
             })
                 form.Add(new StringContent(field.Value), field.Key);
-            form.Add(new ByteArrayContent(File.ReadAllBytes(PictureFile())), "sampleFile", "foto.jpg");
+            form.Add(new ByteArrayContent(File.ReadAllBytes(Customers.Picture())), "sampleFile", "foto.jpg");
             var token = await ChatToken();
             using (var http = new HttpClient())
             {
@@ -411,7 +381,7 @@ namespace ZalreRen.Tests.Jobs
                 get { lock (_messages) return _messages.ToList(); }
             }
 
-            public static async Task<ChatMember> Join(Customer customer, string dealerId, string managerId, string name)
+            public static async Task<ChatMember> Join(Customers.Onboarded customer, string dealerId, string managerId, string name)
             {
                 var room = new ChatRoom { Room = "room_" + customer.Id + "_" + dealerId };
                 var manager = new ChatMember(await ChatToken(), new ChatSwitchRoom { User = new ChatUser { Id = managerId, Name = name }, CurrentRoom = room, NextRoom = room });

@@ -1,10 +1,7 @@
-using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Essentials;
 using Xunit;
 using ZalreRen.Library.Contracts;
-using ZalreRen.Library.Dtos;
 using ZalreRen.ViewModels;
 using Screen = DeviceScreen.Screen;
 
@@ -51,11 +48,11 @@ namespace ZalreRen.Tests.Jobs
             var shown = screen.Execute("tap ic_search_my_service_valvivia");
             shown = screen.WaitFor("(DealersMapPage)");
             Assert.Contains("pin \"Valvivia Bilbao Deusto\"", shown);
-            shown = screen.Execute("type " + DealerNumberOf(shown, "entry \"Búsqueda...\"") + " barcelona");
+            shown = screen.Execute("type " + Customers.Number(shown, "entry \"Búsqueda...\"") + " barcelona");
             Assert.Contains("list: 1 items", shown);
-            shown = screen.Execute("tap " + DealerNumberOf(shown, "item: Valvivia Barcelona Diagonal"));
+            shown = screen.Execute("tap " + Customers.Number(shown, "item: Valvivia Barcelona Diagonal"));
             Assert.Contains("a 502,28 km", shown);
-            screen.Execute("tap " + DealerNumberOf(shown, "tap \"Valvivia Barcelona Diagonal\""));
+            screen.Execute("tap " + Customers.Number(shown, "tap \"Valvivia Barcelona Diagonal\""));
             shown = screen.WaitFor("tap \"502,28 km\"");
             Assert.Contains("Paso de ITV", shown);
             Assert.Contains("Valvivia Barcelona Diagonal", shown);
@@ -96,8 +93,7 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("tab 0");
             Assert.Contains("Neumáticos | Disfrute de la oferta: 0 €", screen.WaitFor("Neumáticos"));
             // Home shows the new app's notice again; it is closed so it doesn't cover the next test.
-            screen.WaitFor("(AlertPopupPage)");
-            screen.Execute("back");
+            Customers.ClosePopup(screen);
         }
 
         [Theory]
@@ -256,30 +252,7 @@ namespace ZalreRen.Tests.Jobs
         /// </summary>
         internal static async Task<Screen> DealerStartOnDealerTab(Backend backend, string dealerId)
         {
-            var email = await backend.NewActiveAccount("secreta1");
-            var authentication = Backend.Get<IAuthenticationService>();
-            await authentication.RequestLogin(email, "secreta1");
-            var customers = Backend.Get<ICustomerService>();
-            var random = new Random();
-            var plate = random.Next(1000, 10000) + new string(Enumerable.Range(0, 3).Select(i => "BCDFGHJKLMNPRSTVWXYZ"[random.Next(20)]).ToArray());
-            await customers.PostRegistrationOnBoardingAsync(new OnBoarding
-            {
-                AccountId = authentication.Account.Id,
-                Customer = new Customer { Name = "Ana", Surnames = "López", PrefixMobilePhone = "+34", MobilePhone = "600000000", FavoriteDealerId = dealerId },
-                Vehicle = new CustomerVehicle { Plate = plate, ModelCode = "VU1", Name = "Mi coche" }
-            });
-            await customers.PutCustomerRgpdAsync(true);
-
-            Phones.New();
-            Preferences.Set("OnBoardSeen", true);
-            await SecureStorage.SetAsync("UserName", email);
-            await SecureStorage.SetAsync("Password", "secreta1");
-            var screen = Phones.Start();
-
-            // Home asks for the position and shows the new app's notice over everything.
-            var shown = screen.WaitFor("(AlertPopupPage)", 30);
-            for (var i = 0; i < 5 && (shown.Contains("? permission") || shown.Contains("(AlertPopupPage)")); i++)
-                shown = screen.Execute(shown.Contains("? permission") ? "answer Permitir" : "back");
+            var screen = await Customers.StartAtHome(await Customers.Onboard(backend, dealerId));
             screen.Execute("tab 2");
             // The distance to the dealer comes last, once the tab has loaded.
             screen.WaitFor(" km\"");
@@ -292,21 +265,13 @@ namespace ZalreRen.Tests.Jobs
             var screen = await DealerStartOnDealerTab(backend, favouriteId);
             screen.Execute("tap ic_search_my_service_valvivia");
             var shown = screen.WaitFor("(DealersMapPage)");
-            shown = screen.Execute("type " + DealerNumberOf(shown, "entry \"Búsqueda...\"") + " " + otherName);
-            shown = screen.Execute("tap " + DealerNumberOf(shown, "item: " + otherName));
-            screen.Execute("tap " + DealerNumberOf(shown, "tap \"" + otherName + "\""));
+            shown = screen.Execute("type " + Customers.Number(shown, "entry \"Búsqueda...\"") + " " + otherName);
+            shown = screen.Execute("tap " + Customers.Number(shown, "item: " + otherName));
+            screen.Execute("tap " + Customers.Number(shown, "tap \"" + otherName + "\""));
             screen.WaitFor("Marcar favorito");
             // Its distance comes last, once the page has loaded.
             screen.WaitFor(" km\"");
             return screen;
-        }
-
-        /// <summary>The number the screen gives the first element shown with the text.</summary>
-        private static string DealerNumberOf(string shown, string text)
-        {
-            var line = shown.Split('\n').FirstOrDefault(l => l.Contains(text))?.Trim();
-            Assert.True(line != null, "no \"" + text + "\" on the screen:\n" + shown);
-            return line.Substring(1, line.IndexOf(']') - 1);
         }
     }
 }

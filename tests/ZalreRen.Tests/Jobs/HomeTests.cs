@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -36,8 +35,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData("dlr-3", "VU1", 0)]
         public async Task Home_greets_the_customer_and_shows_the_promotions_of_the_dealer_for_the_favourite_vehicle(string dealer, string model, int promos)
         {
-            var email = await HomeAreaPhone.Onboarded(_backend, dealer, HomeAreaPhone.NewPlate(), model);
-            var shown = (await HomeAreaPhone.StartHome(email)).Render();
+            var shown = (await Customers.StartAtHome(await Customers.Onboard(_backend, dealer, modelCode: model))).Render();
 
             Assert.Contains("tap \"Recibir Asistencia\"", shown);
             Assert.Contains("tap \"Cita Previa\"", shown);
@@ -48,7 +46,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task Ver_promocion_opens_the_promotion()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
 
             screen.Execute("tap Ver promoción");
 
@@ -61,9 +59,9 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task Saving_where_I_parked_keeps_the_position_and_the_photo()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             Phone.Gps = new Position(40.4531, -3.6883);
-            Phone.PhotoFile = HomeAreaPhone.PhotoFile();
+            Phone.PhotoFile = Customers.Picture();
 
             screen.Execute("tap Localiza tu Valvivia");
             Assert.Contains("map: centre 40.4531, -3.6883", screen.WaitFor("(LocalizationPage)"));
@@ -73,7 +71,7 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("tap Guardar localización");
 
             Assert.Contains("tap \"Ver ubicación guardada\"", screen.WaitFor("Ver ubicación guardada"));
-            HomeAreaPhone.CloseInstallPopup(screen);
+            Customers.ClosePopup(screen);
             Assert.Equal(40.4531, double.Parse(Preferences.Get("VehicleLatitude", "")));
             Assert.Equal(-3.6883, double.Parse(Preferences.Get("VehicleLongitude", "")));
             Assert.Equal(Phone.PhotoFile, Xamarin.Forms.Application.Current.Properties["photoVehicleStoped"]);
@@ -82,7 +80,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task Without_a_position_the_parking_spot_is_not_opened()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             screen.Execute("gps off");
 
             screen.Execute("tap Localiza tu Valvivia");
@@ -98,8 +96,8 @@ namespace ZalreRen.Tests.Jobs
         [InlineData("No", false)]
         public async Task A_saved_parking_spot_is_shown_where_it_was_saved_and_finished_after_the_confirmation(string answer, bool finished)
         {
-            var email = await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate());
-            var screen = await HomeAreaPhone.StartHome(email, () =>
+            var customer = await Customers.Onboard(_backend, "dlr-1");
+            var screen = await Customers.StartAtHome(customer, beforeStart: () =>
             {
                 Preferences.Set("VehicleLatitude", 40.4531.ToString());
                 Preferences.Set("VehicleLongitude", (-3.6883).ToString());
@@ -120,7 +118,7 @@ namespace ZalreRen.Tests.Jobs
             if (finished)
             {
                 Assert.Contains("tap \"Localiza tu Valvivia\"", screen.WaitFor("Localiza tu Valvivia\""));
-                HomeAreaPhone.CloseInstallPopup(screen);
+                Customers.ClosePopup(screen);
             }
             else
                 Assert.Contains("(LocalizationPage)", screen.Render());
@@ -130,7 +128,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task Clean_and_safe_opens_the_health_measures()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
 
             var shown = screen.Execute("tap Conocer más detalles >");
 
@@ -140,7 +138,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task The_install_popup_opens_the_store_and_back_closes_it()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()), closePopup: false);
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"), closePopup: false);
             Assert.Contains("¡Te esperamos en la app myValvivia&Me!", screen.WaitFor("(AlertPopupPage)"));
 
             Assert.Contains("Abre: https://play.google.com/store/apps/details?id=", screen.Execute("tap Instalar"));
@@ -151,14 +149,14 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task An_active_home_notice_is_shown_once()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             Backend.Get<IAlertsService>().Alerts.Find(a => a.Name == "TextHomeCovid19").IsActive = true;
 
             screen.Execute("tab 1");
             screen.Execute("tab 0");
             Assert.Contains("Nuestros talleres aplican medidas de limpieza y desinfección en cada vehículo.", screen.WaitFor("Medidas de seguridad"));
             screen.Execute("answer Aceptar");
-            HomeAreaPhone.CloseInstallPopup(screen);
+            Customers.ClosePopup(screen);
             screen.Execute("tab 1");
             screen.Execute("tab 0");
 
@@ -169,7 +167,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task An_active_dealer_notice_is_shown_on_the_dealer_tab()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             Backend.Get<IAlertsService>().Alerts.Find(a => a.Name == "TextDealerCovid19").IsActive = true;
 
             screen.Execute("tab 2");
@@ -181,7 +179,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task Booking_at_a_dealer_without_slots_shows_the_server_notice_instead()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-5", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-5"));
 
             screen.Execute("tap Cita Previa");
 
@@ -194,7 +192,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task The_appointment_tile_follows_the_booking_on_the_server()
         {
-            var email = await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate());
+            var customer = await Customers.Onboard(_backend, "dlr-1");
             var customers = Backend.Get<ICustomerService>();
             await customers.GetCompleteCustomerAsync(Backend.Get<IAuthenticationService>().Account.CustomerId);
             var dealers = Backend.Get<IDealerService>();
@@ -210,11 +208,11 @@ namespace ZalreRen.Tests.Jobs
                 Reason = new AppointmentOperation { Code = "MANT", Description = "Mantenimiento" },
             }, "taller@example.com");
 
-            var screen = await HomeAreaPhone.StartHome(email);
+            var screen = await Customers.StartAtHome(customer);
             Assert.Contains("tap \"Ver Cita Previa\"", screen.WaitFor("Ver Cita Previa"));
 
             await Backend.Get<IDealerService>().PostBookingCancelAppointmentAsync(new ZalreRen.Library.Dtos.Appointment { Id = booked.Id, CustomerId = booked.CustomerId }, "taller@example.com");
-            var shown = HomeAreaPhone.BackToHome(screen);
+            var shown = BackToHome(screen);
 
             Assert.Contains("tap \"Cita Previa\"", shown);
             Assert.Equal("", Preferences.Get("bookingAppointment", ""));
@@ -227,7 +225,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData("dmsAppointment", -2, true)]
         public async Task A_stored_appointment_is_dropped_a_day_after_its_slot(string key, int hours, bool kept)
         {
-            await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             var home = Backend.Get<HomeViewModel>();
             var slot = DateTime.UtcNow.AddHours(hours).ToUnixTime();
             Preferences.Set(key, Backend.Get<ISerializer>().Serialize(new AppointmentResponse
@@ -257,7 +255,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task The_assistance_tile_follows_the_assistance_on_the_server()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             var customer = Backend.Get<ICustomerService>().Customer;
             var assistance = Backend.Get<IAssistanceService>();
             var mishaps = await assistance.GetMihsaps();
@@ -274,112 +272,22 @@ namespace ZalreRen.Tests.Jobs
             screen.WaitFor("(AssistancePage)");
             screen.Execute("back");
             Assert.Contains("tap \"Asistencia en camino\"", screen.WaitFor("Asistencia en camino"));
-            HomeAreaPhone.CloseInstallPopup(screen);
+            Customers.ClosePopup(screen);
 
             var assigned = await assistance.GetAssignedAssistanceAsync(customer.Id, customer.FavoriteVehicleId);
             await assistance.CancelAssistance(new AssistanceCancellationRequestTO { CustomerId = customer.Id, ServiceId = assigned.AssistanceAssignedId, VehicleId = customer.FavoriteVehicleId });
-            var shown = HomeAreaPhone.BackToHome(screen);
+            var shown = BackToHome(screen);
 
             Assert.Contains("tap \"Recibir Asistencia\"", shown);
         }
-    }
-
-    /// <summary>
-    /// Home and vehicles tests: a customer who finished onboarding (data protection accepted,
-    /// favourite dealer, first vehicle), on a phone that starts into the tabs.
-    /// </summary>
-    internal static class HomeAreaPhone
-    {
-        internal const string Password = "secreta1";
-        private static readonly Random Random = new Random();
-
-        /// <summary>A plate of the 0000BBB form that the plate registry does not know.</summary>
-        internal static string NewPlate()
-        {
-            const string letters = "BCDFGHJKLMNPRSTVWXYZ";
-            lock (Random)
-                return Random.Next(1000, 10000) + new string(Enumerable.Range(0, 3).Select(_ => letters[Random.Next(letters.Length)]).ToArray());
-        }
-
-        /// <summary>A VIN of 17 characters of the given model.</summary>
-        internal static string NewVin(string modelCode)
-        {
-            lock (Random)
-                return "VVA0" + modelCode + "ZZ9" + Random.Next(1000000, 10000000);
-        }
-
-        /// <summary>Registers, activates and onboards a customer through the library services, as OnBoardViewModel does.</summary>
-        internal static async Task<string> Onboarded(Backend backend, string dealerId, string plate, string modelCode = "VU1")
-        {
-            var email = await backend.NewActiveAccount(Password);
-            var account = await Backend.Get<IAuthenticationService>().RequestLogin(email, Password);
-            var customers = Backend.Get<ICustomerService>();
-            await customers.PutCustomerRgpdAsync(true);
-            var models = await Backend.Get<IVehicleModelsService>().GetVehicleModelsAsync();
-            var done = await customers.PostRegistrationOnBoardingAsync(new OnBoarding
-            {
-                AccountId = account.Id,
-                Customer = new Customer { Name = "Ana", Surnames = "López", PrefixMobilePhone = "+34", MobilePhone = "600111222", FavoriteDealerId = dealerId },
-                Vehicle = new CustomerVehicle { ModelCode = modelCode, ModelName = models.First(m => m.Id == modelCode).Name, Name = "Mi coche", Plate = plate, Vin = NewVin(modelCode) },
-            });
-            Assert.True(done.OnboardingComplete);
-            return email;
-        }
-
-        /// <summary>
-        /// Starts the app on a new phone with the customer's credentials stored and the location
-        /// and calendar permissions given; waits for Home and closes the install popup.
-        /// </summary>
-        internal static async Task<Screen> StartHome(string email, Action beforeStart = null, bool closePopup = true)
-        {
-            Phones.New();
-            Preferences.Set("OnBoardSeen", true);
-            await SecureStorage.SetAsync("UserName", email);
-            await SecureStorage.SetAsync("Password", Password);
-            lock (Phone.Permissions)
-            {
-                foreach (var permission in new[] { "LocationWhenInUse", "Calendar", "Camera", "Storage" })
-                    Phone.Permissions[permission] = true;
-            }
-            Phone.Gps = new Position(40.4168, -3.7038);
-            beforeStart?.Invoke();
-
-            var screen = Phones.Start();
-            Assert.Contains("Hola, Ana", screen.WaitFor("Hola, Ana", 40));
-            if (closePopup)
-                CloseInstallPopup(screen);
-            return screen;
-        }
-
-        /// <summary>Waits for the popup that each Home appearance opens, and closes it with back.</summary>
-        internal static void CloseInstallPopup(Screen screen)
-        {
-            Assert.Contains("(AlertPopupPage)", screen.WaitFor("(AlertPopupPage)"));
-            screen.Execute("back");
-        }
 
         /// <summary>Goes to the vehicles tab and back to Home, so Home appears again, and closes the install popup.</summary>
-        internal static string BackToHome(Screen screen)
+        private static string BackToHome(Screen screen)
         {
             screen.Execute("tab 1");
             screen.Execute("tab 0");
-            CloseInstallPopup(screen);
+            Customers.ClosePopup(screen);
             return screen.Render();
-        }
-
-        /// <summary>A picture file for the camera and the gallery of the phone.</summary>
-        internal static string PhotoFile()
-        {
-            var path = Path.Combine(Phone.DataFolder, "coche.png");
-            File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
-            return path;
-        }
-
-        /// <summary>The number shown before the first element that shows the text, for type and swipe.</summary>
-        internal static string Number(Screen screen, string text)
-        {
-            var line = screen.Render().Split('\n').First(l => l.Contains(text));
-            return Regex.Match(line, @"\[(\d+)\]").Groups[1].Value;
         }
     }
 }

@@ -2,13 +2,11 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DeviceStandIn;
 using Xamarin.Essentials;
 using Xunit;
 using ZalreRen.Library.Contracts;
-using ZalreRen.Library.Dtos;
 using ZalreRen.ViewModels;
 using ZalreRen.Views;
 using Screen = DeviceScreen.Screen;
@@ -115,7 +113,7 @@ namespace ZalreRen.Tests.Jobs
         public async Task The_model_is_picked_from_the_catalogue_and_handed_back()
         {
             var screen = await OnboardingAtVehicle();
-            screen.Execute("tap " + (OnboardingNumber(screen, @"entry ""Modelo"" \(read only\)") + 1));
+            screen.Execute("tap " + (int.Parse(Customers.Number(screen.Render(), "entry \"Modelo\" (read only)")) + 1));
             Assert.Contains("Valvivia Urbano", screen.WaitFor("(ModelSelectionPage)"));
 
             screen.Execute("tap Seleccionar");
@@ -166,7 +164,7 @@ namespace ZalreRen.Tests.Jobs
             try
             {
                 var screen = await OnboardingAtVehicle();
-                var plate = OnboardingPlate();
+                var plate = Customers.NewPlate();
                 screen.Execute("gps 41.39 2.17");
                 OnboardingVehicleDetails(screen, plate);
 
@@ -184,8 +182,8 @@ namespace ZalreRen.Tests.Jobs
 
                 screen.Execute("tap ic_onboarding_map");
                 screen.WaitFor("(DealersMapPage)");
-                screen.Execute("tap " + OnboardingNumber(screen, @"pin ""Valvivia Valencia Puerto"""));
-                screen.Execute("tap " + OnboardingNumber(screen, @"tap ""Valvivia Valencia Puerto"""));
+                screen.Execute("tap " + Customers.Number(screen.Render(), "pin \"Valvivia Valencia Puerto\""));
+                screen.Execute("tap " + Customers.Number(screen.Render(), "tap \"Valvivia Valencia Puerto\""));
                 Assert.Contains("entry \"Búsqueda...\": Valvivia Valencia Puerto", screen.WaitFor("(OnBoardDealerPage)"));
 
                 screen.Execute("tap ic_onboarding_arrow_right");
@@ -197,7 +195,7 @@ namespace ZalreRen.Tests.Jobs
                 Assert.Equal("612345678", customer.Customer.MobilePhone);
                 Assert.Equal(new[] { plate + " " + Vin17 + " VU1" }, customer.Vehicles.Select(v => v.Plate + " " + v.Vin + " " + v.ModelCode));
                 Assert.Equal("secreta1", await SecureStorage.GetAsync("Password"));
-                OnboardingClosePopup(screen);
+                Customers.ClosePopup(screen);
             }
             finally
             {
@@ -249,23 +247,11 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task A_customer_whose_dealer_closed_chooses_another()
         {
-            var email = await _backend.NewActiveAccount();
-            var authentication = Backend.Get<IAuthenticationService>();
-            var account = await authentication.RequestLogin(email, "secreta1");
-            await Backend.Get<ICustomerService>().PutCustomerRgpdAsync(true);
-            await Backend.Get<ICustomerService>().PostRegistrationOnBoardingAsync(new OnBoarding
-            {
-                AccountId = account.Id,
-                Customer = new Customer { Name = "Ana", Surnames = "Pérez", MobilePhone = "612345678", FavoriteDealerId = "dlr-5" },
-                Vehicle = new CustomerVehicle { Name = "Ana", Plate = OnboardingPlate(), Vin = Vin17, ModelCode = "VU1" }
-            });
+            var onboarded = await Customers.Onboard(_backend, "dlr-5");
             await OnboardingCloseDealer("dlr-5", true);
             try
             {
-                Phones.New();
-                Preferences.Set("OnBoardSeen", true);
-                await SecureStorage.SetAsync("UserName", email);
-                await SecureStorage.SetAsync("Password", "secreta1");
+                await Customers.SignIn(onboarded.Email, allowed: false);
                 var screen = Phones.Start();
 
                 Assert.Contains("Su concesionario ya no existe, por favor selecciona otro.", screen.WaitFor("? alert"));
@@ -280,9 +266,9 @@ namespace ZalreRen.Tests.Jobs
                 screen.Execute("tap Valvivia Madrid Norte");
                 screen.Execute("tap ic_onboarding_arrow_right");
                 Assert.Contains("(HomePage)", screen.WaitFor("(HomePage)"));
-                var customer = await Backend.Get<ICustomerService>().GetCustomerByIdAsync(account.CustomerId);
+                var customer = await Backend.Get<ICustomerService>().GetCustomerByIdAsync(onboarded.Id);
                 Assert.Equal("dlr-1", customer.FavoriteDealerId);
-                OnboardingClosePopup(screen);
+                Customers.ClosePopup(screen);
             }
             finally
             {
@@ -295,16 +281,12 @@ namespace ZalreRen.Tests.Jobs
         /// <summary>A new active account with stored credentials, started and past the legal warning.</summary>
         private async Task<Screen> OnboardingStart()
         {
-            var email = await _backend.NewActiveAccount();
-            Phones.New();
-            Preferences.Set("OnBoardSeen", true);
-            await SecureStorage.SetAsync("UserName", email);
-            await SecureStorage.SetAsync("Password", "secreta1");
+            await Customers.SignIn(await _backend.NewActiveAccount(), allowed: false);
             var screen = Phones.Start();
             screen.WaitFor("(LegalWarningPage)");
             screen.Execute("scroll");
             screen.Execute("tap Aceptar");
-            var shown = OnboardingWaitFor(screen, "(OnBoardUserPage)", "? alert");
+            var shown = Customers.WaitUntil(screen, s => s.Contains("(OnBoardUserPage)") || s.Contains("? alert"));
             if (shown.Contains("? alert"))
                 screen.Execute("answer Aceptar");
             Assert.Contains("(OnBoardUserPage)", screen.WaitFor("(OnBoardUserPage)"));
@@ -331,7 +313,7 @@ namespace ZalreRen.Tests.Jobs
         private static void OnboardingVehicleDetails(Screen screen, string plate)
         {
             OnboardingType(screen, "Conductor", "Ana");
-            screen.Execute("tap " + (OnboardingNumber(screen, @"entry ""Modelo"" \(read only\)") + 1));
+            screen.Execute("tap " + (int.Parse(Customers.Number(screen.Render(), "entry \"Modelo\" (read only)")) + 1));
             screen.WaitFor("(ModelSelectionPage)");
             screen.Execute("tap Valvivia Urbano");
             screen.Execute("tap Seleccionar");
@@ -340,14 +322,6 @@ namespace ZalreRen.Tests.Jobs
             OnboardingType(screen, "Número de bastidor", Vin17);
             screen.Execute("tap ic_onboarding_arrow_right");
             Assert.Contains("(OnBoardDealerPage)", screen.WaitFor("(OnBoardDealerPage)"));
-        }
-
-        /// <summary>Closes the install popup that Home opens two seconds after it appears.</summary>
-        private static void OnboardingClosePopup(Screen screen)
-        {
-            screen.WaitFor("(AlertPopupPage)");
-            while (screen.Render().Contains("(AlertPopupPage)"))
-                screen.Execute("back");
         }
 
         /// <summary>A new phone on the welcome page with the page pushed on top.</summary>
@@ -359,29 +333,9 @@ namespace ZalreRen.Tests.Jobs
             return screen;
         }
 
-        private static string OnboardingWaitFor(Screen screen, params string[] texts)
-        {
-            var until = DateTime.UtcNow.AddSeconds(20);
-            var shown = screen.Render();
-            while (!texts.Any(shown.Contains) && DateTime.UtcNow < until)
-            {
-                System.Threading.Thread.Sleep(200);
-                shown = screen.Render();
-            }
-            return shown;
-        }
-
-        /// <summary>The number the screen shows for the first element matching the pattern.</summary>
-        private static int OnboardingNumber(Screen screen, string pattern)
-        {
-            var found = Regex.Match(screen.Render(), @"\[(\d+)\] " + pattern);
-            Assert.True(found.Success, "nothing on screen matches " + pattern);
-            return int.Parse(found.Groups[1].Value);
-        }
-
         private static void OnboardingType(Screen screen, string placeholder, string text)
         {
-            screen.Execute("type " + OnboardingNumber(screen, "entry \"" + Regex.Escape(placeholder) + "\"") + " " + text);
+            screen.Execute("type " + Customers.Number(screen.Render(), "entry \"" + placeholder + "\"") + " " + text);
         }
 
         /// <summary>
@@ -394,12 +348,6 @@ namespace ZalreRen.Tests.Jobs
             screen.Quiet = TimeSpan.FromSeconds(1);
             OnboardingType(screen, "Matrícula", plate);
             screen.Quiet = quiet;
-        }
-
-        /// <summary>A plate of the right form that no other test registers.</summary>
-        private static string OnboardingPlate()
-        {
-            return new Random().Next(0, 10000).ToString("0000") + "XQ" + (char)('A' + new Random().Next(26));
         }
 
         private static async Task OnboardingCloseDealer(string dealerId, bool closed)

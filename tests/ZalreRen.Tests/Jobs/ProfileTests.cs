@@ -33,7 +33,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task J1_the_profile_tab_shows_the_customer_the_default_photo_and_the_menu()
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var shown = (await ProfileCustomer.StartAtProfile(customer)).WaitFor("image default_profile");
 
             Assert.Contains("label: Ana Ruiz", shown);
@@ -46,7 +46,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task J2_saving_the_edited_data_stores_it_and_the_profile_shows_it()
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
 
             screen.Execute("type 2 Ana María");
@@ -75,7 +75,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData(4, "ana@", Literals.InvalidEmail)]
         public async Task J2_a_wrong_field_is_named_and_nothing_is_saved(int field, string text, string fault)
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
 
             screen.Execute("type " + field + " " + text);
@@ -92,7 +92,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData(Literals.SaveChanges, "Perfil actualizado", "Eva")]
         public async Task J2_leaving_the_edit_page_discards_saves_or_stays(string answer, string shows, string storedName)
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
 
             screen.Execute("type 2 Eva");
@@ -109,10 +109,10 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task J3_a_photo_from_the_gallery_is_uploaded_and_shown_on_the_profile()
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
             Phone.Permissions["Storage"] = true;
-            var picture = ProfileCustomer.Picture();
+            var picture = Customers.Picture();
 
             screen.Execute("photo " + picture);
             screen.Execute("tap default_profile");
@@ -135,11 +135,11 @@ namespace ZalreRen.Tests.Jobs
         [InlineData("Escoger de la galería", "Storage", "Permisos de Biblioteca denegados.")]
         public async Task J3_a_refused_permission_offers_the_settings_and_keeps_the_photo(string source, string permission, string title)
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
             Phone.Permissions[permission] = false;
 
-            screen.Execute("photo " + ProfileCustomer.Picture());
+            screen.Execute("photo " + Customers.Picture());
             screen.Execute("tap default_profile");
             screen.Execute("answer " + source);
 
@@ -150,7 +150,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task J4_a_new_email_sends_a_confirmation_mail_whose_link_changes_it()
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
             var email = "nuevo" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
 
@@ -172,7 +172,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData(false, "No")]
         public async Task J4_an_email_in_use_or_a_refused_change_sends_no_mail(bool inUse, string answer)
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var email = inUse ? await _backend.NewActiveAccount() : "libre" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
             var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
 
@@ -192,7 +192,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task J5_the_questionnaire_asks_for_an_option_and_saves_all_answers_and_the_family()
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = await ProfileCustomer.StartAtProfile(customer);
 
             screen.Execute("tap " + Literals.PrefAndLikes);
@@ -228,7 +228,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task J6_one_preference_and_the_family_are_changed_from_the_edit_page()
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             await Backend.Get<ICustomerService>().PostCustomerProfileAsync(new[] { new CustomerPreference { Type = "waitingTime", Value = "wifi" }, new CustomerPreference { Type = "preferedChannel", Value = "phone" } }.ToList());
             var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
             Assert.Contains("label: Teléfono", screen.Render());
@@ -253,7 +253,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task I1_the_notifications_page_lists_the_customers_notifications_newest_first()
         {
-            var screen = await ProfileCustomer.StartAtProfile(await ProfileCustomer.Onboard(_backend));
+            var screen = await ProfileCustomer.StartAtProfile(await Customers.Onboard(_backend));
 
             screen.Execute("tap " + Literals.Notifications);
             var shown = screen.WaitFor("Cuenta activada");
@@ -265,7 +265,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task L1_about_shows_the_heads_version_and_goes_back()
         {
-            var screen = await ProfileCustomer.StartAtProfile(await ProfileCustomer.Onboard(_backend));
+            var screen = await ProfileCustomer.StartAtProfile(await Customers.Onboard(_backend));
 
             screen.Execute("tap " + Literals.About);
             var device = Backend.Get<IDeviceInfo>();
@@ -281,7 +281,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData(false)]
         public async Task L2_the_legal_terms_accepted_go_back_rejected_sign_out(bool accept)
         {
-            var customer = await ProfileCustomer.Onboard(_backend);
+            var customer = await Customers.Onboard(_backend);
             var screen = await ProfileCustomer.StartAtProfile(customer);
 
             screen.Execute("tap " + Literals.LegalAdvice);
@@ -303,7 +303,7 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task L3_the_welcome_slides_replay_and_skipping_goes_back_to_the_profile()
         {
-            var screen = await ProfileCustomer.StartAtProfile(await ProfileCustomer.Onboard(_backend));
+            var screen = await ProfileCustomer.StartAtProfile(await Customers.Onboard(_backend));
 
             screen.Execute("tap " + Literals.WelcomeSlides);
             Assert.Contains("carousel: position 0 of 3", screen.WaitFor("(WelcomePage)"));
@@ -316,46 +316,10 @@ namespace ZalreRen.Tests.Jobs
 
     internal static class ProfileCustomer
     {
-        private const string Password = "secreta1";
-        private static readonly Random Random = new Random();
-
-        internal class Onboarded
-        {
-            public string Email, Id;
-        }
-
-        /// <summary>Registers, activates, accepts the terms and finishes the onboarding through the library.</summary>
-        public static async Task<Onboarded> Onboard(Backend backend)
-        {
-            var email = await backend.NewActiveAccount(Password);
-            var authentication = Backend.Get<IAuthenticationService>();
-            await authentication.RequestLogin(email, Password);
-            var customers = Backend.Get<ICustomerService>();
-            await customers.PutCustomerRgpdAsync(true);
-            string plate;
-            lock (Random)
-                plate = Random.Next(1000, 10000) + new string(Enumerable.Range(0, 3).Select(i => "BCDFGHJKLMNPRSTVWXYZ"[Random.Next(20)]).ToArray());
-            await customers.PostRegistrationOnBoardingAsync(new OnBoarding
-            {
-                AccountId = authentication.Account.Id,
-                Customer = new Customer { Name = "Ana", Surnames = "Ruiz", MobilePhone = "600111222", PrefixMobilePhone = "+34", FavoriteDealerId = "dlr-1" },
-                Vehicle = new CustomerVehicle { Plate = plate, ModelCode = "VU1", ModelName = "Valvivia Urbano" },
-            });
-            return new Onboarded { Email = email, Id = authentication.Account.CustomerId };
-        }
-
         /// <summary>Starts the app with the stored credentials and opens the profile tab.</summary>
-        public static async Task<Screen> StartAtProfile(Onboarded customer)
+        public static async Task<Screen> StartAtProfile(Customers.Onboarded customer)
         {
-            Phones.New();
-            Phone.Permissions["LocationWhenInUse"] = true;
-            Preferences.Set("OnBoardSeen", true);
-            await SecureStorage.SetAsync("UserName", customer.Email);
-            await SecureStorage.SetAsync("Password", Password);
-            var screen = Phones.Start();
-            screen.WaitFor("(HomePage)");
-            // The home tab opens a popup about the new app a moment after it shows; back closes it.
-            AssistanceCustomer.CloseHomePopup(screen);
+            var screen = await Customers.StartAtHome(customer);
             screen.Execute("tab 4");
             screen.WaitFor("label: " + customer.Email);
             return screen;
@@ -374,15 +338,6 @@ namespace ZalreRen.Tests.Jobs
         {
             var after = shown.Substring(shown.IndexOf("label: " + title, StringComparison.Ordinal));
             return Regex.Match(after, "\\[(\\d+)\\] tap \"BoxView\"").Groups[1].Value;
-        }
-
-        /// <summary>A small picture for the phone's camera and gallery.</summary>
-        public static string Picture()
-        {
-            Directory.CreateDirectory(Phone.DataFolder);
-            var path = Path.Combine(Phone.DataFolder, "face.png");
-            File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg=="));
-            return path;
         }
     }
 }

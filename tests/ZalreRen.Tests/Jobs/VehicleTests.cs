@@ -25,14 +25,14 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task The_vehicles_tab_shows_my_vehicle()
         {
-            var plate = HomeAreaPhone.NewPlate();
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", plate));
+            var customer = await Customers.Onboard(_backend, "dlr-1", vehicleName: "Mi coche");
+            var screen = await Customers.StartAtHome(customer);
 
             var shown = OpenVehicles(screen);
 
             Assert.Contains("label: Valvivia Urbano", shown);
             Assert.Contains("label: Mi coche", shown);
-            Assert.Contains("label: " + plate, shown);
+            Assert.Contains("label: " + customer.Plate, shown);
             Assert.Contains("label: VVA0VU1ZZ9", shown);
             Assert.Contains("image ic_favorite_white_selected", shown);
         }
@@ -40,17 +40,17 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task A_vehicle_is_added_by_plate_with_its_model_vin_and_photo()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             OpenVehicles(screen);
-            var plate = HomeAreaPhone.NewPlate();
-            var vin = HomeAreaPhone.NewVin("VS3");
-            Phone.PhotoFile = HomeAreaPhone.PhotoFile();
+            var plate = Customers.NewPlate();
+            var vin = Customers.NewVin("VS3");
+            Phone.PhotoFile = Customers.Picture();
 
             screen.Execute("tap Añadir vehículo");
             screen.WaitFor("Nuevo Valvivia");
             var typed = FillNewVehicle(screen, "Coche de Luis", plate);
             Assert.Contains("Numero de bastidor", Toasted(screen, typed, "Bastidor no encontrado. Introdúcelo manualmente."));
-            screen.Execute("type " + HomeAreaPhone.Number(screen, "entry \"Numero de bastidor\"") + " " + vin);
+            screen.Execute("type " + Customers.Number(screen.Render(), "entry \"Numero de bastidor\"") + " " + vin);
             screen.Execute("tap ic_camera_new_valvivia");
             screen.Execute("answer Hacer una foto");
             screen.Execute("answer Disparar");
@@ -67,12 +67,12 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task A_plate_of_the_registry_fills_the_vin()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             OpenVehicles(screen);
             screen.Execute("tap Añadir vehículo");
             screen.WaitFor("Nuevo Valvivia");
 
-            var shown = screen.Execute("type " + HomeAreaPhone.Number(screen, "entry \"Matrícula\"") + " M1234AB");
+            var shown = screen.Execute("type " + Customers.Number(screen.Render(), "entry \"Matrícula\"") + " M1234AB");
 
             shown = Toasted(screen, shown, "Bastidor encontrado.");
             Assert.Contains("Bastidor encontrado.", shown);
@@ -84,13 +84,13 @@ namespace ZalreRen.Tests.Jobs
         [InlineData("Coche de Luis", 16, "El bastidor es incorrecto, debe tener 17 dígitos.")]
         public async Task A_new_vehicle_needs_every_field_and_a_vin_of_17(string name, int vinLength, string alert)
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             OpenVehicles(screen);
             screen.Execute("tap Añadir vehículo");
             screen.WaitFor("Nuevo Valvivia");
 
-            Toasted(screen, FillNewVehicle(screen, name, HomeAreaPhone.NewPlate()), "Bastidor no encontrado. Introdúcelo manualmente.");
-            screen.Execute("type " + HomeAreaPhone.Number(screen, "entry \"Numero de bastidor\"") + " " + HomeAreaPhone.NewVin("VS3").Substring(0, vinLength));
+            Toasted(screen, FillNewVehicle(screen, name, Customers.NewPlate()), "Bastidor no encontrado. Introdúcelo manualmente.");
+            screen.Execute("type " + Customers.Number(screen.Render(), "entry \"Numero de bastidor\"") + " " + Customers.NewVin("VS3").Substring(0, vinLength));
             screen.Execute("tap Aceptar");
 
             Assert.Contains(alert, screen.WaitFor(alert));
@@ -101,15 +101,15 @@ namespace ZalreRen.Tests.Jobs
         [Fact]
         public async Task Editing_my_vehicle_saves_its_name_and_photo()
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate()));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
             OpenVehicles(screen);
-            Phone.PhotoFile = HomeAreaPhone.PhotoFile();
+            Phone.PhotoFile = Customers.Picture();
 
             screen.Execute("tap ic_edit_car");
             var shown = screen.WaitFor("Editar mi Valvivia");
             // The favourite vehicle cannot be deleted.
             Assert.DoesNotContain("ic_delete_car_black", shown);
-            screen.Execute("type " + HomeAreaPhone.Number(screen, "entry \"Conductor\"") + " Coche de Marta");
+            screen.Execute("type " + Customers.Number(screen.Render(), "entry \"Conductor\"") + " Coche de Marta");
             screen.Execute("tap model_valvivia_urbano");
             screen.Execute("answer Escoger de la galería");
             screen.Execute("answer Elegir");
@@ -182,7 +182,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData(null, "En estos momentos no hay ningún vídeo de Valvivia CAM disponible.")]
         public async Task ValviviaCam_lists_the_videos_of_my_vehicles(string plate, string shownText)
         {
-            var screen = await HomeAreaPhone.StartHome(await HomeAreaPhone.Onboarded(_backend, "dlr-1", plate ?? HomeAreaPhone.NewPlate(), "VS3"));
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1", plate, "VS3"));
             try
             {
                 OpenVehicles(screen);
@@ -192,7 +192,7 @@ namespace ZalreRen.Tests.Jobs
                 var shown = screen.WaitFor(shownText);
                 Assert.Contains(shownText, shown);
                 if (plate != null)
-                    Assert.Contains("/valviviacam/watch/", screen.Execute("tap " + HomeAreaPhone.Number(screen, "Valvivia Barcelona Diagonal")));
+                    Assert.Contains("/valviviacam/watch/", screen.Execute("tap " + Customers.Number(screen.Render(), "Valvivia Barcelona Diagonal")));
                 else
                     screen.Execute("answer Aceptar");
             }
@@ -208,13 +208,13 @@ namespace ZalreRen.Tests.Jobs
         /// <summary>The onboarded customer also has a Valvivia Sedán 3 "Coche de Luis", added before the start.</summary>
         private async Task<Screen> StartWithSecondVehicle()
         {
-            var email = await HomeAreaPhone.Onboarded(_backend, "dlr-1", HomeAreaPhone.NewPlate());
+            var customer = await Customers.Onboard(_backend, "dlr-1", vehicleName: "Mi coche");
             var added = await Backend.Get<ICustomerService>().PostCustomerVehicleAsync(new CustomerVehicle
             {
-                ModelCode = "VS3", ModelName = "Valvivia Sedán 3", Name = "Coche de Luis", Plate = HomeAreaPhone.NewPlate(), Vin = HomeAreaPhone.NewVin("VS3"),
+                ModelCode = "VS3", ModelName = "Valvivia Sedán 3", Name = "Coche de Luis", Plate = Customers.NewPlate(), Vin = Customers.NewVin("VS3"),
             });
             Assert.NotNull(added.Result.Id);
-            return await HomeAreaPhone.StartHome(email);
+            return await Customers.StartAtHome(customer);
         }
 
         private static string OpenVehicles(Screen screen)
@@ -227,13 +227,13 @@ namespace ZalreRen.Tests.Jobs
         private static string FillNewVehicle(Screen screen, string name, string plate)
         {
             if (name.Length > 0)
-                screen.Execute("type " + HomeAreaPhone.Number(screen, "entry \"Conductor\"") + " " + name);
+                screen.Execute("type " + Customers.Number(screen.Render(), "entry \"Conductor\"") + " " + name);
             screen.Execute("tap ic_arrow_assistance_home");
             screen.WaitFor("Selecciona tu modelo");
             screen.Execute("tap Valvivia Sedán 3");
             screen.Execute("tap Seleccionar");
             screen.WaitFor("(VehicleDetailPage)");
-            return screen.Execute("type " + HomeAreaPhone.Number(screen, "entry \"Matrícula\"") + " " + plate);
+            return screen.Execute("type " + Customers.Number(screen.Render(), "entry \"Matrícula\"") + " " + plate);
         }
 
         /// <summary>The screen that showed the toast: the one after the command, else the next one that shows it.</summary>
