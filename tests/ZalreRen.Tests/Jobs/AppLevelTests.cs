@@ -82,11 +82,14 @@ namespace ZalreRen.Tests.Jobs
             // Home appearing without network opens the connection error page.
             screen.Execute("tab 1");
             Assert.Contains("(VehiclePage)", screen.Render());
+            // Each time home appears, its install popup comes two seconds later: close it before a tap.
             screen.Execute("tab 0");
+            Customers.ClosePopup(screen);
             AppLevelClosePopups(screen, "(ConnectionErrorPage)");
 
             // A retry while still offline comes back to the error page.
             screen.Execute("tap Reintentar");
+            Customers.ClosePopup(screen);
             AppLevelClosePopups(screen, "(ConnectionErrorPage)");
 
             screen.Execute("net on");
