@@ -476,17 +476,18 @@ route('GET', '/api/booking/appointments/:email', ({ res, params }) => send(res, 
 // The back office takes a dealer's DMS offline (true) or back online (false); the app never calls this. Without DMS the
 // dealer shows no advisors or slots, and a DMS-recommended dealer takes requests for a part of a day instead (partial DMS).
 const dmsOffline = new Set();
+const dmsAvailable = (d) => d.advisors.length > 0 && !dmsOffline.has(d.id);
 route('PUT', '/api/dms/dealers/:id/offline/:value', ({ res, params }) => {
   const d = dealerOr404(res, params.id);
   if (!d) return;
   if (params.value === 'true') dmsOffline.add(d.id); else dmsOffline.delete(d.id);
-  send(res, 200, { dmsAvailable: !dmsOffline.has(d.id) && d.advisors.length > 0 });
+  send(res, 200, { dmsAvailable: dmsAvailable(d) });
 });
 
 route('GET', '/api/dms/dealers/:id/information', ({ res, params }) => {
   const d = dealerOr404(res, params.id);
   if (!d) return;
-  const dms = d.advisors.length > 0 && !dmsOffline.has(d.id);
+  const dms = dmsAvailable(d);
   send(res, 200, { dmsAvailable: dms, assessors: dms ? [S.options.anyAdvisor, ...d.advisors] : [],
     interventions: S.options.interventions, dayMoments: S.options.dayMoments.map(({ code, name }) => ({ code, name })) });
 });

@@ -132,10 +132,7 @@ namespace ZalreRen.Tests.Jobs
                 screen.WaitFor("(ReasonPage)");
                 screen.Execute("tap Carrocería");
                 screen.Execute("tap Aceptar");
-                screen.WaitFor("(MobilityPrestigePage)");
-                screen.Execute("tap Aceptar");
-                screen.WaitFor("(PromoSelectionPage)");
-                screen.Execute("tap Aceptar");
+                AppointmentCustomer.SkipServicesAndPromotions(screen);
                 screen.WaitFor("(InsuranceTypeSelectionPage)");
                 Assert.Contains("? alert \"Atención\": Debes seleccionar el tipo de seguro", screen.Execute("tap Aceptar"));
                 screen.Execute("answer Aceptar");
@@ -180,10 +177,7 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("tap Aceptar");
             AppointmentCustomer.PickDay(screen, 3);
             AppointmentCustomer.PickHour(screen, 1);
-            screen.WaitFor("(MobilityPrestigePage)");
-            screen.Execute("tap Aceptar");
-            screen.WaitFor("(PromoSelectionPage)");
-            screen.Execute("tap Aceptar");
+            AppointmentCustomer.SkipServicesAndPromotions(screen);
             screen.WaitFor("(InsuranceTypeSelectionPage)");
             screen.Execute("tap Seguro a todo riesgo");
             screen.Execute("tap Aceptar");
@@ -257,10 +251,7 @@ namespace ZalreRen.Tests.Jobs
             screen.WaitFor("(ReasonPage)");
             screen.Execute("tap Carrocería");
             screen.Execute("tap Aceptar");
-            screen.WaitFor("(MobilityPrestigePage)");
-            screen.Execute("tap Aceptar");
-            screen.WaitFor("(PromoSelectionPage)");
-            screen.Execute("tap Aceptar");
+            AppointmentCustomer.SkipServicesAndPromotions(screen);
             screen.WaitFor("(InsuranceTypeSelectionPage)");
             // Third party asks who was responsible; without an answer the step refuses to go on.
             screen.Execute("tap Seguro a terceros");
@@ -589,6 +580,15 @@ namespace ZalreRen.Tests.Jobs
             return hours[index].Groups[2].Value;
         }
 
+        /// <summary>Goes on from the services and the promotions without choosing any.</summary>
+        public static void SkipServicesAndPromotions(Screen screen)
+        {
+            screen.WaitFor("(MobilityPrestigePage)");
+            screen.Execute("tap Aceptar");
+            screen.WaitFor("(PromoSelectionPage)");
+            screen.Execute("tap Aceptar");
+        }
+
         /// <summary>A booking at the favourite booking-mode dealer: day, hour, "Avería", no services or promotions, confirmed.</summary>
         public static string BookWithFewestSteps(Screen screen, int day, int hour)
         {
@@ -598,10 +598,7 @@ namespace ZalreRen.Tests.Jobs
             screen.WaitFor("(ReasonPage)");
             screen.Execute("tap Avería");
             screen.Execute("tap Aceptar");
-            screen.WaitFor("(MobilityPrestigePage)");
-            screen.Execute("tap Aceptar");
-            screen.WaitFor("(PromoSelectionPage)");
-            screen.Execute("tap Aceptar");
+            SkipServicesAndPromotions(screen);
             screen.WaitFor("(SummaryPage)");
             screen.Execute("tap Confirmar Cita Previa");
             screen.WaitFor("Solicitud de cita tramitada");
