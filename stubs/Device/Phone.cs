@@ -2,7 +2,6 @@
 // its position, its network, the photo its camera or gallery gives, its permission answers,
 // and the UI thread. The plugin stand-ins read this state; the device screen sets it.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace DeviceStandIn
@@ -52,8 +51,11 @@ namespace DeviceStandIn
         /// <summary>The picture file the camera or gallery hands over next, or null to cancel.</summary>
         public static string PhotoFile { get; set; }
 
-        /// <summary>Permissions the user has answered, by name; unanswered ones are asked on screen.</summary>
-        public static Dictionary<string, bool> Permissions { get; } = new Dictionary<string, bool>();
+        /// <summary>
+        /// Permissions the user has answered, by name; unanswered ones are asked on screen. Kept in
+        /// the data folder, as a phone keeps them from one launch to the next.
+        /// </summary>
+        public static PermissionAnswers Permissions { get; } = new PermissionAnswers();
 
         /// <summary>Whether the app is in the foreground.</summary>
         public static bool Awake { get; set; } = true;
@@ -63,6 +65,28 @@ namespace DeviceStandIn
         public static Screen Screen { get; } = new Screen();
 
         public static KeyValueStore Store(string name) => new KeyValueStore(Path.Combine(DataFolder, name + ".json"));
+    }
+
+    /// <summary>The permission answers, in a file of the phone's data folder.</summary>
+    public class PermissionAnswers
+    {
+        private static KeyValueStore Answers => Phone.Store("permissions");
+
+        public bool this[string name]
+        {
+            set { Answers.Set(name, value.ToString()); }
+        }
+
+        public bool TryGetValue(string name, out bool granted)
+        {
+            var answer = Answers.Get(name);
+            granted = answer == bool.TrueString;
+            return answer != null;
+        }
+
+        public bool ContainsKey(string name) => Answers.Contains(name);
+
+        public void Clear() => Answers.Clear();
     }
 
     public class Position

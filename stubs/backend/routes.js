@@ -328,6 +328,15 @@ function sendMedia(res, key) {
 }
 route('GET', '/api/media/content', ({ res, query }) => sendMedia(res, query.uri), true);
 route('GET', '/api/media/app/:key', ({ res, params }) => sendMedia(res, params.key), true);
+// The images the seed data names (managers, services, publications) are art that can't be had here: each is a blank placeholder.
+const BLANK_IMAGE = Buffer.from('iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAQAAAC1HAwCAAAAC0lEQVR42mP8/x8AAwMCAO+ip1sAAAAASUVORK5CYII=', 'base64');
+const seedImages = new Set([...S.serviceCatalog.map((s) => s.iconSrc),
+  ...[...dealers.values()].flatMap((d) => [d.customerManager && d.customerManager.srcPhoto, ...(d.publications || []).map((p) => p.iconSrc)])]);
+route('GET', '/media/:folder/:file', ({ res, params }) => {
+  const name = `${params.folder}/${params.file}`;
+  if (!seedImages.has(name)) return fail(res, 404, `La imagen ${name} no existe.`);
+  send(res, 200, BLANK_IMAGE, 'image/png');
+}, true);
 
 // ---------- dealers ----------
 route('GET', '/api/dealers', ({ res }) => send(res, 200, [...dealers.values()].map(S.dealerView)));

@@ -1,19 +1,21 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using CommonServiceLocator;
+using ZalreRen.Library.Configuration;
 
 namespace ZalreRen.Resources
 {
     /// <summary>
     /// Names of the app's images, as the platform projects store them (lowercase, no extension),
-    /// for code and for XAML through x:Static. Every member is a const, like in Literals.
+    /// for code and for XAML through x:Static. Every member but the media address is a const, like in Literals.
     /// </summary>
     public static class ImageStore
     {
         /// <summary>
         /// Prefix for the relative media paths the backend returns (card service icons,
-        /// publication and profile photos).
+        /// publication and profile photos), on the backend's address from the settings.
         /// </summary>
-        public const string ProfileMediaBaseUrl = "http://127.0.0.1:5080/media/";
+        public static string ProfileMediaBaseUrl => ServiceLocator.Current.GetInstance<IPrestigeConfiguration>().PrestigeBaseUrl + "/media/";
 
         #region Camera file names
         /// <summary>

@@ -455,7 +455,21 @@ namespace ZalreRen.ViewModels
 
         private static Task PopAsync() => Application.Current.MainPage.Navigation.PopAsync();
 
-        public ICommand PreviousCommand => new Command(async () => await PopAsync());
+        /// <summary>
+        /// Leaves a poll without accepting: its options go back to the stored preferences.
+        /// </summary>
+        public ICommand PreviousCommand => new Command(async () =>
+        {
+            var saved = _customerService.Preferences ?? new List<CustomerPreference>();
+            var poll = Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault();
+            if (poll is WaitingPollPage)
+                SelectSaved(WaitingTastes, WaitingPreference, saved);
+            else if (poll is ChannelPollPage)
+                SelectSaved(ChannelTastes, ChannelPreference, saved);
+            else if (poll is FavoriteDrinkPollPage)
+                SelectSaved(FavoriteDrinkTastes, FavoriteDrinkPreference, saved);
+            await PopAsync();
+        });
 
         // Questionnaire: waiting time, channel, drink, family, then everything is saved.
         public ICommand NextPollPreferPageCommand => new Command(async () =>

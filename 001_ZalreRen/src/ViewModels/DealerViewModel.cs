@@ -200,14 +200,6 @@ namespace ZalreRen.ViewModels
                 if (id == null)
                     id = Customer.FavoriteDealerId;
 
-                var devices = _customerService.Devices;
-                if (devices != null && devices.Count > 0)
-                {
-                    var deviceId = devices[0].Id;
-                    var favoriteVehicleId = Customer.FavoriteVehicleId;
-                    await LoadPromos(id, deviceId, favoriteVehicleId);
-                }
-
                 // Computed before LoadDealer overwrites Dealer.Id; afterwards the old id is gone.
                 // False on the first load, when Dealer.Id is still null, so the home and chat
                 // reloads only run when switching from one loaded dealer to another.
@@ -215,6 +207,15 @@ namespace ZalreRen.ViewModels
 
                 // Dealer
                 await LoadDealer(id);
+
+                // Promotions carry the phone of the dealer just loaded.
+                var devices = _customerService.Devices;
+                if (devices != null && devices.Count > 0)
+                {
+                    var deviceId = devices[0].Id;
+                    var favoriteVehicleId = Customer.FavoriteVehicleId;
+                    await LoadPromos(id, deviceId, favoriteVehicleId);
+                }
 
                 //Home
                 if (Dealer.IsFavorite)

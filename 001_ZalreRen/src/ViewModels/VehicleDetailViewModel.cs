@@ -210,6 +210,7 @@ namespace ZalreRen.ViewModels
       if (await Application.Current.MainPage.DisplayAlert("Atención", "¿Descartas la información introducida?", "Sí", "No"))
       {
         await App.Current.MainPage.Navigation.PopAsync();
+        await VehicleViewModel.LoadCustomerVehicles(true);
       }
     });
 

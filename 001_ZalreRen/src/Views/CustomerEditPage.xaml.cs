@@ -283,11 +283,11 @@ namespace ZalreRen.Views
             // The comparison uses the literal button texts, so these must match the action sheet
             // entries exactly. Cancel, or a dismissed sheet, matches neither branch and does
             // nothing.
-            if (result.Equals("Hacer una foto"))
+            if (result == "Hacer una foto")
             {
                 await OnTapCamera();
             }
-            else if (result.Equals("Escoger de la galería"))
+            else if (result == "Escoger de la galería")
             {
                 await OnTapPhoto();
             }

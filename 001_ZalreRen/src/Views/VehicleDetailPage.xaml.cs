@@ -195,11 +195,11 @@ namespace ZalreRen.Views
         async void OnSelectRequest(object sender, EventArgs args)
         {
             string action = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet("¿Qué deseas hacer?", "Cancelar", null, new string[] { "Hacer una foto", "Escoger de la galería" });
-            if (action.Equals("Hacer una foto"))
+            if (action == "Hacer una foto")
             {
                 await OnTapCamera();
             }
-            else if (action.Equals("Escoger de la galería"))
+            else if (action == "Escoger de la galería")
             {
                 await OnTapPhoto();
             }

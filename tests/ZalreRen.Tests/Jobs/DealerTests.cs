@@ -188,6 +188,21 @@ namespace ZalreRen.Tests.Jobs
         }
 
         [Fact]
+        public async Task E7_asking_about_another_dealers_promotion_offers_to_call_that_dealer()
+        {
+            var screen = await DealerOpenOtherDealer(_backend, "dlr-1", "Valvivia Sevilla Nervión");
+
+            screen.Execute("tap Promociones");
+            screen.WaitFor("(PromoPage)");
+            screen.Execute("tap Pre-Itv");
+            screen.WaitFor("(PromoDetailPage)");
+            screen.Execute("tap Solicitar información");
+            screen.WaitFor("¿Deseas llamar a este Servicio Oficial Valvivia?");
+
+            Assert.Contains("toast: tel:950000404", screen.Execute("answer Sí"));
+        }
+
+        [Fact]
         public async Task E8_the_service_card_shows_prices_free_ones_as_sin_coste_and_asking_opens_the_chat()
         {
             var screen = await DealerStartOnDealerTab(_backend, "dlr-1");

@@ -148,6 +148,20 @@ namespace ZalreRen.Tests.Jobs
         }
 
         [Fact]
+        public async Task J3_the_photo_menu_left_with_back_keeps_the_edit_page()
+        {
+            var customer = await Customers.Onboard(_backend);
+            var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
+
+            screen.Execute("tap default_profile");
+            screen.WaitFor("? sheet \"¿Qué deseas hacer?\"");
+            var shown = screen.Execute("back");
+
+            Assert.DoesNotContain("! error", shown);
+            Assert.Contains("(CustomerEditPage)", shown);
+        }
+
+        [Fact]
         public async Task J4_a_new_email_sends_a_confirmation_mail_whose_link_changes_it()
         {
             var customer = await Customers.Onboard(_backend);
@@ -248,6 +262,29 @@ namespace ZalreRen.Tests.Jobs
             var preferences = await Backend.Get<ICustomerService>().GetCustomerProfileByIdAsync(customer.Id);
             Assert.Equal(new[] { "preferedChannel=email", "waitingTime=wifi" }, preferences.Select(x => x.Type + "=" + x.Value).OrderBy(x => x));
             Assert.Equal(1, (await Backend.Get<ICustomerService>().GetCustomerByIdAsync(customer.Id)).NumberOfAdultChildren);
+        }
+
+        [Fact]
+        public async Task J6_a_poll_left_with_the_arrow_keeps_its_stored_options()
+        {
+            var customer = await Customers.Onboard(_backend);
+            await Backend.Get<ICustomerService>().PostCustomerProfileAsync(new[] { new CustomerPreference { Type = "preferedChannel", Value = "phone" } }.ToList());
+            var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
+
+            screen.Execute("tap " + ProfileCustomer.Row(screen.Render(), "Canal preferente"));
+            screen.WaitFor("(ChannelPollPage)");
+            screen.Execute("tap Chat");
+            screen.Execute("tap ic_onboarding_arrow_left_black");
+            screen.WaitFor("(CustomerEditPage)");
+            screen.Execute("tap " + ProfileCustomer.Row(screen.Render(), "Bebida Favorita"));
+            screen.WaitFor("(FavoriteDrinkPollPage)");
+            screen.Execute("tap Agua");
+            screen.Execute("tap Aceptar");
+
+            var shown = screen.WaitFor("label: Agua");
+            Assert.Contains("label: Teléfono\n", shown + "\n");
+            var preferences = await Backend.Get<ICustomerService>().GetCustomerProfileByIdAsync(customer.Id);
+            Assert.Equal(new[] { "favoriteDrink=water", "preferedChannel=phone" }, preferences.Select(x => x.Type + "=" + x.Value).OrderBy(x => x));
         }
 
         [Fact]

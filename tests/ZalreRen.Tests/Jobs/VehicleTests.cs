@@ -123,6 +123,24 @@ namespace ZalreRen.Tests.Jobs
             Assert.NotNull(saved.PhotoSrc);
         }
 
+        [Fact]
+        public async Task Discarding_the_edit_of_my_vehicle_shows_its_stored_name_again()
+        {
+            var screen = await Customers.StartAtHome(await Customers.Onboard(_backend, "dlr-1"));
+            OpenVehicles(screen);
+
+            screen.Execute("tap ic_edit_car");
+            screen.WaitFor("Editar mi Valvivia");
+            screen.Execute("type " + Customers.Number(screen.Render(), "entry \"Conductor\"") + " Coche de Marta");
+            screen.Execute("tap ic_onboarding_arrow_left_black");
+            screen.WaitFor("¿Descartas la información introducida?");
+            screen.Execute("answer Sí");
+
+            var shown = Customers.WaitUntil(screen, s => s.Contains("(VehiclePage)") && !s.Contains("Coche de Marta"));
+            Assert.DoesNotContain("Coche de Marta", shown);
+            Assert.Contains("label: Ana", shown);
+        }
+
         [Theory]
         [InlineData("Sí", 1)]
         [InlineData("No", 2)]
