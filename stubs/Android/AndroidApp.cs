@@ -1,7 +1,9 @@
 // Stand-in for Android.App (Mono.Android): the application context, activities and the system's calls into their life cycle.
+using System;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
+using Android.Runtime;
 using Android.Views;
 using DeviceStandIn;
 
@@ -18,8 +20,18 @@ namespace Android.App
         {
         }
 
+        /// <summary>The constructor the system calls for a head's own application class.</summary>
+        protected Application(IntPtr javaReference, JniHandleOwnership transfer)
+        {
+        }
+
         /// <summary>The application context, alive as long as the app.</summary>
         public static Context Context => Instance;
+
+        /// <summary>Called once as the app's process starts, before any activity.</summary>
+        public virtual void OnCreate()
+        {
+        }
     }
 
     /// <summary>
@@ -36,6 +48,9 @@ namespace Android.App
         }
 
         public Window Window { get; }
+
+        /// <summary>The intent that started the activity: the launcher's, or a tapped notification's with its data.</summary>
+        public Intent Intent { get; set; }
 
         /// <summary>
         /// The view with focus, or null. Focus in the stand-in is held by Forms elements, not by
@@ -59,6 +74,14 @@ namespace Android.App
         {
         }
 
+        /// <summary>
+        /// Android calls it with the answers to a permission request; the stand-in phone keeps each
+        /// answer itself (Phone.Permissions) as the user gives it, so it never calls it.
+        /// </summary>
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+        {
+        }
+
         internal void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
 
         internal void PerformStart() => OnStart();
@@ -74,6 +97,11 @@ namespace Android.App
     /// </summary>
     public class Instrumentation
     {
+        public void CallApplicationOnCreate(Application app)
+        {
+            app.OnCreate();
+        }
+
         public void CallActivityOnCreate(Activity activity, Bundle icicle)
         {
             activity.PerformCreate(icicle);
@@ -95,5 +123,16 @@ namespace Android.App
             Phone.Awake = false;
             activity.PerformPause();
         }
+    }
+}
+
+namespace Android.Runtime
+{
+    /// <summary>
+    /// Who owns the Java object behind a handle; the stand-in has no Java side.
+    /// </summary>
+    public enum JniHandleOwnership
+    {
+        DoNotTransfer = 0
     }
 }

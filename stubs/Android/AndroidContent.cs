@@ -56,6 +56,16 @@ namespace Android.Content
         }
 
         internal string Action { get; }
+
+        /// <summary>The data the intent carries, or null when it carries none.</summary>
+        public OS.Bundle Extras { get; private set; }
+
+        public Intent PutExtra(string name, string value)
+        {
+            Extras = Extras ?? new OS.Bundle();
+            Extras.PutString(name, value);
+            return this;
+        }
     }
 
     public class ActivityNotFoundException : Util.AndroidRuntimeException

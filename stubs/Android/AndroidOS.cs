@@ -1,11 +1,21 @@
 // Stand-in for Android.OS (Mono.Android): the saved-state bundle, the build of the stand-in phone, binder tokens.
+using System.Collections.Generic;
+
 namespace Android.OS
 {
     /// <summary>
-    /// State an activity saved before it was destroyed; a fresh start gets none.
+    /// Keys and values: the state an activity saved before it was destroyed (a fresh start gets
+    /// none), or the data an intent carries.
     /// </summary>
     public sealed class Bundle : Java.Lang.Object
     {
+        private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
+
+        public void PutString(string key, string value) => _values[key] = value;
+
+        public string GetString(string key) => _values.TryGetValue(key, out var value) ? value : null;
+
+        public ICollection<string> KeySet() => _values.Keys;
     }
 
     /// <summary>

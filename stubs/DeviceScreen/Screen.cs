@@ -9,6 +9,8 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
+using Android.Content;
+using Android.Runtime;
 using CarouselView.FormsPlugin.Abstractions;
 using DeviceStandIn;
 using Plugin.FirebasePushNotification;
@@ -73,11 +75,14 @@ namespace DeviceScreen
         public Page CurrentPage => OnUi(() => PageChain().LastOrDefault());
 
         /// <summary>
-        /// Launches the app as Android does: the data folder from ZALREREN_DEVICE_DIR, then the
-        /// activity created, started and resumed on the UI thread; waits until the app is idle.
+        /// Launches the app as Android does: the data folder from ZALREREN_DEVICE_DIR, then on the
+        /// UI thread the application created, then the activity created with the launcher's intent
+        /// (a tapped notification's when its key=value data is given), started and resumed; waits
+        /// until the app is idle.
         /// </summary>
-        public void Start()
+        public void Start(params string[] notification)
         {
+            var data = KeyValues(notification) ?? throw new ArgumentException("a notification is given as key=value ...", nameof(notification));
             var folder = Environment.GetEnvironmentVariable("ZALREREN_DEVICE_DIR");
             if (!string.IsNullOrEmpty(folder))
                 Phone.DataFolder = folder;
@@ -90,7 +95,11 @@ namespace DeviceScreen
             Phone.Screen.Loading = null;
             OnUi(() =>
             {
+                _instrumentation.CallApplicationOnCreate(new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer));
                 Activity = _createActivity();
+                Activity.Intent = new Intent("android.intent.action.MAIN");
+                foreach (var pair in data)
+                    Activity.Intent.PutExtra(pair.Key, (string)pair.Value);
                 _instrumentation.CallActivityOnCreate(Activity, null);
                 _instrumentation.CallActivityOnStart(Activity);
                 _instrumentation.CallActivityOnResume(Activity);
@@ -655,19 +664,28 @@ namespace DeviceScreen
         /// <summary>A push notification arrives and the user taps it (which brings a sleeping app back).</summary>
         private string Push(string rest)
         {
-            var data = new Dictionary<string, object>();
-            foreach (var pair in Words(rest))
-            {
-                var equals = pair.IndexOf('=');
-                if (equals <= 0)
-                    return "! push key=value ...";
-                data[pair.Substring(0, equals)] = pair.Substring(equals + 1);
-            }
+            var data = KeyValues(Words(rest));
+            if (data == null)
+                return "! push key=value ...";
             CrossFirebasePushNotification.Deliver(data, true);
             // Tapping it brings the app back to the foreground, after it has been handed over.
             if (!Phone.Awake)
                 OnUi(() => _instrumentation.CallActivityOnResume(Activity));
             return null;
+        }
+
+        /// <summary>The data of key=value words, or null when a word has no key.</summary>
+        private static Dictionary<string, object> KeyValues(IEnumerable<string> words)
+        {
+            var data = new Dictionary<string, object>();
+            foreach (var pair in words)
+            {
+                var equals = pair.IndexOf('=');
+                if (equals <= 0)
+                    return null;
+                data[pair.Substring(0, equals)] = pair.Substring(equals + 1);
+            }
+            return data;
         }
 
         /// <summary>Words split at spaces; double quotes keep spaces in a word and are dropped.</summary>

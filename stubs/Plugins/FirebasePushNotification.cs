@@ -1,6 +1,9 @@
 // Stand-in for Plugin.FirebasePushNotification 2.x (CrossFirebasePushNotification): push token and messages of the phone stand-in.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Content;
 using DeviceStandIn;
 using Plugin.FirebasePushNotification.Abstractions;
 
@@ -30,9 +33,30 @@ namespace Plugin.FirebasePushNotification
     }
 
     /// <summary>
-    /// The phone's push registration: its token is made once, when the phone first has a
-    /// network, and kept in the phone's "push" store; the app hears of it through
-    /// <see cref="OnTokenRefresh"/> in every run, as the plugin registers at each start.
+    /// The plugin's Android part, which the head starts: the push service with the application,
+    /// and the notification that started the activity.
+    /// </summary>
+    public static class FirebasePushNotificationManager
+    {
+        /// <summary>Starts the phone's push registration; the head keeps the token it has (no reset).</summary>
+        public static void Initialize(Context context, bool resetToken)
+        {
+            ((PhonePushNotification)CrossFirebasePushNotification.Current).Start();
+        }
+
+        /// <summary>Hands over, as opened, the data of the notification whose tap started the activity.</summary>
+        public static void ProcessIntent(Activity activity, Intent intent)
+        {
+            var extras = intent?.Extras;
+            if (extras != null)
+                CrossFirebasePushNotification.Deliver(extras.KeySet().ToDictionary(key => key, key => (object)extras.GetString(key)), true);
+        }
+    }
+
+    /// <summary>
+    /// The phone's push registration: started with the application, its token is made once, when
+    /// the phone first has a network, and kept in the phone's "push" store; the app hears of it
+    /// through <see cref="OnTokenRefresh"/> in every run, as the plugin registers at each start.
     /// </summary>
     internal class PhonePushNotification : IFirebasePushNotification
     {
@@ -41,15 +65,21 @@ namespace Plugin.FirebasePushNotification
         private FirebasePushNotificationTokenEventHandler _onTokenRefresh;
         private string _newToken;
 
-        public PhonePushNotification()
+        internal void Start()
         {
-            var stored = Phone.Store("push").Get(TokenKey);
-            if (!string.IsNullOrEmpty(stored))
+            lock (_gate)
             {
-                _newToken = stored;
-                return;
+                if (_newToken != null)
+                    return;
+                var stored = Phone.Store("push").Get(TokenKey);
+                if (!string.IsNullOrEmpty(stored))
+                {
+                    _newToken = stored;
+                    return;
+                }
+                Phone.NetworkChanged -= OnNetworkChanged;
+                Phone.NetworkChanged += OnNetworkChanged;
             }
-            Phone.NetworkChanged += OnNetworkChanged;
             if (Phone.NetworkOn)
                 Register();
         }

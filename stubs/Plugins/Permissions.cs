@@ -13,7 +13,7 @@ namespace Plugin.Permissions
     public static class CrossPermissions
     {
         /// <summary>The permissions of the phone.</summary>
-        public static IPermissions Current { get; } = new PhonePermissions();
+        public static IPermissions Current => PermissionsImplementation.Current;
     }
 
     /// <summary>
@@ -21,12 +21,24 @@ namespace Plugin.Permissions
     /// A permission never answered is asked on the screen (kind "permission", options
     /// "Permitir"/"Denegar") and the answer kept, as the phone remembers it.
     /// </summary>
-    internal class PhonePermissions : IPermissions
+    public class PermissionsImplementation : IPermissions
     {
         internal const string Allow = "Permitir";
         internal const string Deny = "Denegar";
 
         private readonly Dictionary<Permission, Task<PermissionStatus>> _asking = new Dictionary<Permission, Task<PermissionStatus>>();
+
+        internal PermissionsImplementation()
+        {
+        }
+
+        /// <summary>The permissions of the phone, as the head hands them the answers.</summary>
+        public static PermissionsImplementation Current { get; } = new PermissionsImplementation();
+
+        /// <summary>Nothing to take: each answer is kept as the user gives it on the screen.</summary>
+        public void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
+        {
+        }
 
         public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission)
         {

@@ -13,6 +13,11 @@ namespace Acr.UserDialogs
     {
         /// <summary>The dialogs of the phone.</summary>
         public static IUserDialogs Instance { get; } = new PhoneUserDialogs();
+
+        /// <summary>Nothing to keep: the dialogs are shown on the phone stand-in's screen, not over an activity.</summary>
+        public static void Init(Android.App.Activity activity)
+        {
+        }
     }
 
     /// <summary>

@@ -19,13 +19,14 @@ namespace ZalreRen.Tests
             Phone.NetworkOn = true;
         }
 
-        public static Screen Start()
+        /// <summary>Launches the app, from a tapped notification when its key=value data is given.</summary>
+        public static Screen Start(params string[] notification)
         {
             // The apps of earlier tests are not killed as a phone kills a process: let their
             // pending work (delayed popups, answers on their way) finish before this one starts.
             Phone.MainThread.WaitIdle(TimeSpan.FromSeconds(2.5));
             var screen = new Screen();
-            screen.Start();
+            screen.Start(notification);
             return screen;
         }
 

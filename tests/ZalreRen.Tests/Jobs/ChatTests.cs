@@ -186,6 +186,20 @@ namespace ZalreRen.Tests.Jobs
         }
 
         [Fact]
+        public async Task M1_a_chat_push_that_starts_the_app_opens_the_room_after_the_automatic_sign_in()
+        {
+            var customer = await ChatCustomer();
+            await Customers.SignIn(customer.Email);
+            // A new process: the app was not in the background.
+            global::ZalreRen.App._onSleep = false;
+
+            var screen = Phones.Start("TYPE=CHAT", "room=room_" + customer.Id + "_dlr-1");
+
+            Assert.Contains("label: " + Manager, screen.WaitFor("(ChatPage)", 40));
+            Assert.False(global::ZalreRen.App._openByNotification);
+        }
+
+        [Fact]
         public async Task A_push_for_a_dealer_without_a_manager_shows_that_nobody_can_attend()
         {
             var customer = await ChatCustomer();
