@@ -160,8 +160,9 @@ namespace ZalreRen.Tests.Jobs
             {
                 screen.WaitFor("Se ha eliminado el vehículo.");
                 screen.Execute("answer Aceptar");
-                var shown = screen.WaitFor("(VehiclePage)");
-                Assert.Contains("carousel: position 0 of 1", shown);
+                // The tab shows again before its vehicles are reloaded.
+                var shown = screen.WaitFor("carousel: position 0 of 1");
+                Assert.Contains("(VehiclePage)", shown);
                 Assert.Contains("label: Mi coche", shown);
             }
             else
