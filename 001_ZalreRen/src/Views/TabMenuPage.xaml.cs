@@ -82,12 +82,17 @@ namespace ZalreRen.Views
 
             chatRoomViewModel.OpenPageDeepLink(_room);
             chatRoomViewModel.OnCollectionChangedDeepLink(this, null);
+            _room = null;
         }
 
+        /// <summary>
+        /// The loaded change can be raised again while it is being raised (the list's refresh
+        /// binding sets IsLoading back), so the room is opened only while it is still pending.
+        /// </summary>
         private void OnChatRoomsLoaded(object sender, PropertyChangedEventArgs args)
         {
             var chatRoomViewModel = (ChatRoomViewModel)sender;
-            if (args.PropertyName == nameof(ChatRoomViewModel.IsLoading) && !chatRoomViewModel.IsLoading)
+            if (args.PropertyName == nameof(ChatRoomViewModel.IsLoading) && !chatRoomViewModel.IsLoading && _room != null)
             {
                 chatRoomViewModel.PropertyChanged -= OnChatRoomsLoaded;
                 OpenRoom();

@@ -197,6 +197,9 @@ namespace ZalreRen.Tests.Jobs
 
             Assert.Contains("label: " + Manager, screen.WaitFor("(ChatPage)", 40));
             Assert.False(global::ZalreRen.App._openByNotification);
+            // The room was opened once: one back arrow shows the chat tab.
+            screen.Execute("tap ic_onboarding_arrow_left_black");
+            Assert.Contains("*3 Chat", screen.WaitFor("(ChatListPage)"));
         }
 
         [Fact]

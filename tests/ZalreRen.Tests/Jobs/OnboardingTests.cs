@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DeviceStandIn;
 using Xamarin.Essentials;
@@ -168,9 +169,12 @@ namespace ZalreRen.Tests.Jobs
                 screen.Execute("gps 41.39 2.17");
                 OnboardingVehicleDetails(screen, plate);
 
+                // The dealers are listed before the location is asked for; their distances come after the answer.
+                screen.WaitFor("? permission");
                 screen.Execute("answer Permitir");
-                var shown = screen.WaitFor("list: 5 items");
-                Assert.Matches(@"item: Valvivia Barcelona Diagonal \| a [\d,]+ km[\s\S]*item: Valvivia Valencia Puerto[\s\S]*item: Valvivia Madrid Norte", shown);
+                const string byDistance = @"item: Valvivia Barcelona Diagonal \| a [\d,]+ km[\s\S]*item: Valvivia Valencia Puerto[\s\S]*item: Valvivia Madrid Norte";
+                var shown = Customers.WaitUntil(screen, s => Regex.IsMatch(s, byDistance));
+                Assert.Matches(byDistance, shown);
                 screen.Execute("tap ic_onboarding_arrow_right");
                 Assert.Contains("Debes seleccionar un Servicio Oficial Valvivia.", screen.WaitFor("? alert"));
                 screen.Execute("answer Aceptar");
