@@ -96,7 +96,7 @@ namespace ZalreRen.Library.Analytics
                 }
                 catch (Exception exception)
                 {
-                    System.Console.WriteLine("Analytics - LogViewDisplayed: Error " + exception.Message, exception);
+                    System.Console.WriteLine("Analytics - LogViewDisplayed: Error {0}", exception);
                 }
             });
         }
@@ -142,7 +142,7 @@ namespace ZalreRen.Library.Analytics
                 }
                 catch (Exception exception)
                 {
-                    System.Console.WriteLine("Analytics - LogViewHidden: Error " + exception.Message, exception);
+                    System.Console.WriteLine("Analytics - LogViewHidden: Error {0}", exception);
                 }
             });
         }
@@ -202,7 +202,7 @@ namespace ZalreRen.Library.Analytics
                 }
                 catch (Exception exceptionAPI)
                 {
-                    System.Console.WriteLine("Analytics - LogError: Error " + exceptionAPI.Message, exceptionAPI);
+                    System.Console.WriteLine("Analytics - LogError: Error {0}", exceptionAPI);
                 }
             });
         }
@@ -248,7 +248,7 @@ namespace ZalreRen.Library.Analytics
                 }
                 catch (Exception exception)
                 {
-                    System.Console.WriteLine("Analytics - LogEvent: Error " + exception.Message, exception);
+                    System.Console.WriteLine("Analytics - LogEvent: Error {0}", exception);
                 }
             });
         }

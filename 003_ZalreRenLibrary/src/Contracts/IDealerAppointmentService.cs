@@ -47,7 +47,8 @@ namespace ZalreRen.Library.Contracts
         Task<ApiResponse<List<AppointmentResponse>>> GetDmsAppointment(string username);
 
         /// <summary>
-        /// This returns a plain Task, so the caller gets no response data from the upload.
+        /// This returns a plain Task, so the caller gets no response data from the upload; a failed
+        /// upload is thrown.
         /// </summary>
         Task UploadDmsAppointmentImage(byte[] file, string appointmentPinCode);
     }

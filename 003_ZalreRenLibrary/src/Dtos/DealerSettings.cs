@@ -24,6 +24,6 @@ namespace ZalreRen.Library.Dtos
         public bool Prestige { get; set; }
 
         [JsonProperty(PropertyName = "dealerId")]
-        public bool DealerId { get; set; }
+        public string DealerId { get; set; }
     }
 }

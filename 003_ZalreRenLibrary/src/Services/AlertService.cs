@@ -53,9 +53,9 @@ namespace ZalreRen.Library.Services
 
 			var response = await _apiManagerService.GetAsync<List<Alert>>(request);
 
-			// The cache is overwritten even when the call fails, so Alerts becomes the default
-			// Result, typically null.
-			Alerts = response.Result;
+			// A failed call keeps the alerts already known.
+			if (response.IsSuccess)
+				Alerts = response.Result;
 
 			return response.Result;
 		}

@@ -127,9 +127,10 @@ namespace ZalreRen.Library.Services
 					var jsonResponse = await response.Content.ReadAsStringAsync();
 					var genericResult = _serializer.Deserialize<TOutput>(jsonResponse);
 
-					// IsSuccess is true whatever the HTTP status; only thrown exceptions count as
-					// failures.
-					return new ApiResponse<TOutput> { IsSuccess = true, Result = genericResult };
+					// Success follows the HTTP status, as in PUT; an error body is still parsed into
+					// Result and its text kept as the exception message.
+					return new ApiResponse<TOutput> { IsSuccess = response.IsSuccessStatusCode, Result = genericResult,
+						ExceptionMessage = response.IsSuccessStatusCode ? null : new Exception(jsonResponse) };
 				}
 			}
 			catch (Exception exception)

@@ -210,9 +210,11 @@ namespace ZalreRen.Library.Services
                 Url = _prestigeConfiguration.PrestigeBaseUrl + _prestigeConfiguration.PostDmsAppointment + "/" + appointmentPinCode
             };
 
-            // Nothing from the response is read, so this method does not report upload failures to
-            // its caller.
-            await _apiManagerService.PostPhotoAsync<MultipartFormDataContent, NullRequest>(response, form);
+            // A failed upload is thrown, as the other calls here do, so the caller does not take
+            // the image as stored.
+            var result = await _apiManagerService.PostPhotoAsync<MultipartFormDataContent, NullRequest>(response, form);
+            if (!result.IsSuccess)
+                throw result.ExceptionMessage ?? new Exception("Error inesperado en el servidor.");
         }
     }
 }

@@ -169,9 +169,8 @@ namespace ZalreRen.Library.Services
                 throw response.ExceptionMessage;
             }
 
-            // Add throws if the same key was inserted meanwhile, for example by two overlapping
-            // calls for the same pair.
-            Promos.Add(new Tuple<string, string>(dealerId, vehicleId), response.Result);
+            // Stored by key, so two overlapping calls for the same pair both keep the list.
+            Promos[new Tuple<string, string>(dealerId, vehicleId)] = response.Result;
 
             return response.Result;
         }

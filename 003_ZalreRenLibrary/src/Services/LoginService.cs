@@ -139,8 +139,7 @@ namespace ZalreRen.Library.Services
         }
 
         /// <summary>
-        /// IsSuccess means only that no exception was thrown. The HTTP status code is never
-        /// inspected, so an error response with a parseable body counts as success.
+        /// IsSuccess follows the HTTP status; an error response's body is still parsed into Result.
         /// </summary>
         public async Task<ApiResponse<TOutput>> PostAsync<TInput, TOutput>(HttpRequest<TInput> request)
             where TInput : class where TOutput : class
@@ -158,7 +157,7 @@ namespace ZalreRen.Library.Services
                     var result = await client.PostAsync(request.Url, new StringContent(_serializer.Serialize(request.Data, request.JsonSerializerSettings), Encoding.UTF8, request.ApiDefaultMediaType));
                     var content = await result.Content.ReadAsStringAsync();
                     var deserializedContent = _serializer.Deserialize<TOutput>(content);
-                    return new ApiResponse<TOutput> { IsSuccess = true, Result = deserializedContent };
+                    return new ApiResponse<TOutput> { IsSuccess = result.IsSuccessStatusCode, Result = deserializedContent };
                 }
             }
             catch (Exception ex)
@@ -186,7 +185,7 @@ namespace ZalreRen.Library.Services
                     var result = await client.PostAsync(request.Url, new StringContent(_serializer.Serialize(request.Data, request.JsonSerializerSettings), Encoding.UTF8, request.ApiDefaultMediaType));
                     var content = await result.Content.ReadAsStringAsync();
                     var deserializedContent = _serializer.Deserialize<TOutput>(content);
-                    return new ApiResponse<TOutput> { IsSuccess = true, Result = deserializedContent };
+                    return new ApiResponse<TOutput> { IsSuccess = result.IsSuccessStatusCode, Result = deserializedContent };
                 }
             }
             catch (Exception ex)

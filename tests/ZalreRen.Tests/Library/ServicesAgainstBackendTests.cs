@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 using ZalreRen.Library.Configuration;
@@ -54,6 +55,29 @@ namespace ZalreRen.Tests.Library
             Assert.False(response.IsSuccess);
             Assert.Equal(404, response.StatusCode);
             Assert.Contains("cus-none", response.ExceptionMessage.Message);
+        }
+
+        [Fact]
+        public async Task A_post_answered_with_an_error_status_is_a_failure_that_keeps_the_body()
+        {
+            var configuration = Backend.Get<IPrestigeConfiguration>();
+            await Backend.Get<IAuthenticationService>().Authenticate();
+            var request = new HttpRequest<Email>
+            {
+                ApiDefaultMediaType = configuration.ApiDefaultMediaType,
+                ApiPlatformChannel = configuration.ApiPlatformChannel,
+                Data = new Email { TheEmail = "nadie@example.com" },
+                JsonSerializerSettings = configuration.DefaultJsonSerializerSettings,
+                Url = configuration.PrestigeBaseUrl + "/api/registration/none",
+            };
+
+            var posted = await Backend.Get<IApiManagerService>().PostAsync<Email, BasicResponse>(request);
+            var loginPosted = await ((LoginService)Backend.Get<ILoginService>()).PostAsync<Email, BasicResponse>(request);
+
+            Assert.False(posted.IsSuccess);
+            Assert.Contains("Ruta no encontrada", posted.Result.Messages.Single());
+            Assert.False(loginPosted.IsSuccess);
+            Assert.Contains("Ruta no encontrada", loginPosted.Result.Messages.Single());
         }
 
         [Fact]
