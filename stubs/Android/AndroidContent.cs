@@ -32,11 +32,11 @@ namespace Android.Content
 
         /// <summary>
         /// Opens the screen the intent asks for. Outside an activity Android 9 and later want the
-        /// intent to start a new task, which no intent here asks, and refuse.
+        /// intent to start a new task, and refuse it otherwise.
         /// </summary>
         public void StartActivity(Intent intent)
         {
-            if (!(this is App.Activity))
+            if (!(this is App.Activity) && (intent.Flags & ActivityFlags.NewTask) == 0)
                 throw new Util.AndroidRuntimeException("startActivity() outside an Activity context needs the FLAG_ACTIVITY_NEW_TASK flag");
             if (intent.Action == Settings.ActionSettings)
                 Phone.Screen.Toast("Ajustes");
@@ -57,6 +57,14 @@ namespace Android.Content
 
         internal string Action { get; }
 
+        internal ActivityFlags Flags { get; private set; }
+
+        public Intent AddFlags(ActivityFlags flags)
+        {
+            Flags |= flags;
+            return this;
+        }
+
         /// <summary>The data the intent carries, or null when it carries none.</summary>
         public OS.Bundle Extras { get; private set; }
 
@@ -66,6 +74,12 @@ namespace Android.Content
             Extras.PutString(name, value);
             return this;
         }
+    }
+
+    [System.Flags]
+    public enum ActivityFlags
+    {
+        NewTask = 0x10000000,
     }
 
     public class ActivityNotFoundException : Util.AndroidRuntimeException

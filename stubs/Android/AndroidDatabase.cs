@@ -14,6 +14,8 @@ namespace Android.Database
         int GetColumnIndex(string columnName);
 
         int GetInt(int columnIndex);
+
+        void Close();
     }
 
     public class CursorIndexOutOfBoundsException : Java.Lang.RuntimeException
@@ -54,6 +56,11 @@ namespace Android.Database
                 throw new Java.Lang.IllegalStateException("Couldn't read row " + _position + ", col " + columnIndex + " from the cursor");
             var value = _rows[_position][columnIndex];
             return value == null ? 0 : Convert.ToInt32(value);
+        }
+
+        public void Close()
+        {
+            _rows.Clear();
         }
     }
 }

@@ -17,9 +17,10 @@ namespace ZalreRen.Droid.DependencyServices
 
         public void OpenSettings()
         {
-            // Started from the application context, outside any activity task.
+            // Started from the application context, outside any activity task, so it starts a
+            // task of its own.
             Android.App.Application.Context.StartActivity(
-                         new Intent(Android.Provider.Settings.ActionSettings)); 
+                         new Intent(Android.Provider.Settings.ActionSettings).AddFlags(ActivityFlags.NewTask)); 
 
         }
     }

@@ -75,8 +75,9 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
             global::Android.Net.Uri uriEvent = Android.App.Application.Context.ContentResolver.Insert(CalendarContract.Events.ContentUri, eventValues);
 
             long id = 0;
-            // The inserted event's id is the last segment of the returned URI.
-            if (!long.TryParse(uriEvent.LastPathSegment, out id))
+            // The inserted event's id is the last segment of the returned URI; a refused insert
+            // gives no URI.
+            if (!long.TryParse(uriEvent?.LastPathSegment, out id))
             {
                 tcs.SetResult(string.Empty);
             }
@@ -132,7 +133,7 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
             global::Android.Net.Uri uriEvent = Android.App.Application.Context.ContentResolver.Insert(CalendarContract.Events.ContentUri, eventValues);
 
             long id = 0;
-            if (!long.TryParse(uriEvent.LastPathSegment, out id))
+            if (!long.TryParse(uriEvent?.LastPathSegment, out id))
             {
                 tcs.SetResult(false);
                 return tcs.Task;
@@ -165,9 +166,9 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
             Android.Support.V4.Content.CursorLoader cursorLoader = new Android.Support.V4.Content.CursorLoader(Android.App.Application.Context, calendars, calendarsProjection, null, null, null);
             ICursor cursor = (ICursor)cursorLoader.LoadInBackground();
 
-            // The first row taken is the default; with no rows the read below has nothing to take.
-            cursor.MoveToFirst();
-            defaultCalendarId = cursor.GetInt(cursor.GetColumnIndex(calendarsProjection[0]));
+            // The first row taken is the default; with no rows, or no cursor, none is read.
+            defaultCalendarId = cursor != null && cursor.MoveToFirst() ? cursor.GetInt(cursor.GetColumnIndex(calendarsProjection[0])) : 0;
+            cursor?.Close();
 
         }
 
