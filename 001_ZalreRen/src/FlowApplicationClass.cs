@@ -94,12 +94,12 @@ namespace ZalreRen
             catch (System.Exception)
             {
             }
-            bool onboardingComplete = authenticationService.Account.OnboardingComplete;
+            bool onboardingComplete = authenticationService.Account?.OnboardingComplete ?? false;
 
             var dealerService = CommonServiceLocator.ServiceLocator.Current.GetInstance<IDealerService>();
             await dealerService.PopulateDealersAsync();
 
-            string dealerId = customerService.Customer.FavoriteDealerId;
+            string dealerId = customerService.Customer?.FavoriteDealerId;
             bool deprecated = false;
             // Dealer details and promotions load only after onboarding. Otherwise deprecated stays
             // false.

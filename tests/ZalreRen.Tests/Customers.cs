@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using DeviceStandIn;
 using Xamarin.Essentials;
 using Xunit;
+using ZalreRen.Library.Configuration;
 using ZalreRen.Library.Contracts;
 using ZalreRen.Library.Dtos;
 using Screen = DeviceScreen.Screen;
@@ -127,6 +128,30 @@ namespace ZalreRen.Tests
             var line = shown.Split('\n').FirstOrDefault(l => l.Contains(text));
             Assert.True(line != null, "no \"" + text + "\" on the screen:\n" + shown);
             return Regex.Match(line, @"\[(\d+)\]").Groups[1].Value;
+        }
+
+        /// <summary>
+        /// Points the running app's settings at a port where nothing listens, as a phone without a
+        /// connection meets the backend, until disposed.
+        /// </summary>
+        public static IDisposable Unreachable()
+        {
+            var configuration = (PrestigeConfiguration)Backend.Get<IPrestigeConfiguration>();
+            var (baseUrl, authUrl) = (configuration.PrestigeBaseUrl, configuration.AuthEndpointUrl);
+            configuration.PrestigeBaseUrl = configuration.AuthEndpointUrl = "http://127.0.0.1:9";
+            return new Restore(() => (configuration.PrestigeBaseUrl, configuration.AuthEndpointUrl) = (baseUrl, authUrl));
+        }
+
+        private sealed class Restore : IDisposable
+        {
+            private readonly Action _restore;
+
+            public Restore(Action restore)
+            {
+                _restore = restore;
+            }
+
+            public void Dispose() => _restore();
         }
 
         /// <summary>A plate of the 0000BBB form that the plate registry does not know.</summary>

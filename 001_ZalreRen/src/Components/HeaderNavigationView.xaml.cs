@@ -7,8 +7,8 @@ namespace ZalreRen.Components
         #region BindableProperties
 
         /// <summary>
-        /// Default is string.Empty, so the handler runs only when a different value is set. The
-        /// value must be non-null because the handler calls ToString on it.
+        /// Default is string.Empty, so the handler runs only when a different value is set; null
+        /// leaves the title empty.
         /// </summary>
         public static readonly BindableProperty NavigationTextProperty =
      BindableProperty.Create("NavigationText", typeof(string), typeof(HeaderNavigationView), defaultValue: string.Empty, propertyChanged: NavigationTextPropertyChanged, defaultBindingMode: BindingMode.TwoWay);
@@ -91,7 +91,7 @@ namespace ZalreRen.Components
         private static void NavigationTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var control = (HeaderNavigationView)bindable;
-            control.Label.Text = newValue.ToString();
+            control.Label.Text = newValue?.ToString();
         }
 
         private static void IconSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)

@@ -10,15 +10,15 @@ namespace ZalreRen.Mappers
     {
         
 		/// <summary>
-		/// Dates are written as DateTime.Ticks. IconSrc, DealerId, PhoneDealer and IsSelected are
-		/// not carried over.
+		/// Dates are written as Unix time, as they are read. IconSrc, DealerId, PhoneDealer and
+		/// IsSelected are not carried over.
 		/// </summary>
 		public static Promo MapPromoModelToPromoDto(PromoModel promoModel) => new Promo
 		{
             Id = promoModel.Id,
             Discount = promoModel.Discount,
-            StartDate = promoModel.StartDate.Ticks,
-            EndDate = promoModel.EndDate.Ticks,
+            StartDate = promoModel.StartDate.ToUnixTime(),
+            EndDate = promoModel.EndDate.ToUnixTime(),
             Price = promoModel.Price,
             Text = promoModel.Text,
             Title = promoModel.Title,

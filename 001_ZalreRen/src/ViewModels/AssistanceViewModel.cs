@@ -213,12 +213,20 @@ namespace ZalreRen.ViewModels
                         Application.Current.Properties[CurrentAssignedAssistance.Status] = CurrentAssignedAssistance.Status;
                         await Application.Current.SavePropertiesAsync();
 
+                        // A location that can't be read is told, and the map is not opened.
+                        try
+                        {
+                            CurrentAssistanceLocation = await _assistanceService.GetAssistanceLocationAsync(CurrentAssignedAssistance.AssistanceAssignedId);
+                            CurrentAssistanceLocationModel = MapAssignedAssistance(CurrentAssistanceLocation);
 
-                        CurrentAssistanceLocation = await _assistanceService.GetAssistanceLocationAsync(CurrentAssignedAssistance.AssistanceAssignedId);
-                        CurrentAssistanceLocationModel = MapAssignedAssistance(CurrentAssistanceLocation);
 
-
-                        await Application.Current.MainPage.Navigation.PushAsync(new AssistanceMapPage(CurrentAssistanceLocationModel.AssistanceAssignedId, CurrentAssignedAssistance.Status, CurrentAssistanceLocationModel.EstimatedTime, _assistanceService) );
+                            await Application.Current.MainPage.Navigation.PushAsync(new AssistanceMapPage(CurrentAssistanceLocationModel.AssistanceAssignedId, CurrentAssignedAssistance.Status, CurrentAssistanceLocationModel.EstimatedTime, _assistanceService) );
+                        }
+                        catch (Exception ex)
+                        {
+                            Log.Error(GetType().Name, "Error opening the assistance in progress.", ex, false);
+                            await Application.Current.MainPage.DisplayAlert("Asistencia", "No ha sido posible la localización de la asistencia ", "Aceptar");
+                        }
                     }
                     else
                     {

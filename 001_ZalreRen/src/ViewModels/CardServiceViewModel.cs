@@ -66,7 +66,7 @@ namespace ZalreRen.ViewModels
 
         /// <summary>
         /// Null or empty numbers do nothing. Numbers longer than nine characters lose their spaces
-        /// and are cut to nine, e.g. "912 345 678" becomes "912345678".
+        /// and keep their last nine, e.g. "+34 912 345 678" becomes "912345678".
         /// </summary>
         public void CallPhone(string Phone)
         {
@@ -77,7 +77,7 @@ namespace ZalreRen.ViewModels
                 if (phoneDial.Length > 9)
                 {
                     phoneDial = phoneDial.Replace(" ", "");
-                    phoneDial = phoneDial.Substring(0, 9);
+                    phoneDial = phoneDial.Substring(Math.Max(0, phoneDial.Length - 9));
                 }
                 // A malformed number or a missing dialer is logged and swallowed so the command
                 // never throws.

@@ -1,5 +1,7 @@
 using ZalreRen.Library.Contracts;
 using ZalreRen.Library.Dtos;
+using ZalreRen.Library.Logging;
+using ZalreRen.Resources;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -60,8 +62,8 @@ namespace ZalreRen.ViewModels
                     }
                     else
                     {
-                        // EndLoad runs in the finally block, so the loading state is cleared even
-                        // when a service call throws.
+                        // A failed call is shown and leaves the page open; EndLoad runs in the
+                        // finally block in every case.
                         BeginLoad();
                         try
                         {
@@ -84,6 +86,11 @@ namespace ZalreRen.ViewModels
                             // The page closes after either outcome, but only if no call above
                             // threw.
                             await Application.Current.MainPage.Navigation.PopAsync();
+                        }
+                        catch (Exception ex)
+                        {
+                            Log.Error(GetType().Name, "Error recovering the password.", ex);
+                            await Application.Current.MainPage.DisplayAlert(Literals.Error, Literals.Unexpected, Literals.Accept);
                         }
                         finally
                         {

@@ -1,6 +1,7 @@
 using ZalreRen.Library.Contracts;
 using ZalreRen.Library.Dtos;
 using ZalreRen.Models;
+using ZalreRen.Resources;
 using ZalreRen.Views;
 using System;
 using System.Linq;
@@ -152,9 +153,8 @@ namespace ZalreRen.ViewModels
             vehicle.ModelCode = ValviviaModelId;
             vehicle.ModelName = ValviviaModel;
 
-            // The result of the update is not checked, so the success alert always follows once
-            // the call returns.
-            await _customerService.PutCustomerVehicleAsync(new CustomerVehicle
+            // A refused update shows the server's message and keeps the page with the edits.
+            var updated = await _customerService.PutCustomerVehicleAsync(new CustomerVehicle
             {
                 Id = Id,
                 Plate = PlateNumber,
@@ -163,6 +163,11 @@ namespace ZalreRen.ViewModels
                 ModelCode = ValviviaModelId,
                 ModelName = ValviviaModel,
             });
+            if (updated?.Messages?.Count > 0)
+            {
+                await Application.Current.MainPage.DisplayAlert("Mi Valvivia", updated.Messages.FirstOrDefault(), "Aceptar");
+                return;
+            }
             if (_filePath != null)
             {
                 // Not awaited because SavePhotoVehicle is async void, so the alert and page pop
@@ -177,7 +182,11 @@ namespace ZalreRen.ViewModels
 
         public ICommand DeleteVehicleCommand => new Command(async () =>
         {
-            await _customerService.DeleteCustomerVehicle(_authenticationService.Account.CustomerId, Id);
+            if (!await _customerService.DeleteCustomerVehicle(_authenticationService.Account.CustomerId, Id))
+            {
+                await Application.Current.MainPage.DisplayAlert(Literals.Error, Literals.Unexpected, Literals.Accept);
+                return;
+            }
             // Reloads the customer after the delete so the stored vehicle list no longer has this
             // vehicle before the page closes.
             await _customerService.GetCustomerAsync();

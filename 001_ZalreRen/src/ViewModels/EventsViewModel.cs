@@ -35,8 +35,7 @@ namespace ZalreRen.ViewModels
                 {
                     var ChatService = ServiceLocator.Current.GetInstance<ChatRoomViewModel>();
                     bool chatFound = false;
-                    // The loop does not stop at the first match, so every chat user with this
-                    // DealerId pushes its own ChatPage onto the stack.
+                    // The first chat user with this DealerId opens its ChatPage.
                     foreach (var chatUser in ChatService.ChatUsers)
                     {
                         if (chatUser.DealerId == DealerId)
@@ -44,6 +43,7 @@ namespace ZalreRen.ViewModels
                             chatFound = true;
                             await Application.Current.MainPage.Navigation.PushAsync(
                                  new ChatPage(chatUser, "Me interesaría tener más información de: " + Title));
+                            break;
                         }
                     }
 

@@ -403,12 +403,12 @@ namespace ZalreRen.ViewModels
         {
             // The whole block is repeated on failure, including customer mapping and device
             // lookup, up to five retries after the first attempt. A toast tells the user each
-            // time.
-            await Policy.Handle<Exception>().RetryAsync(5, (exception, retryCount) =>
+            // time, and the next attempt comes two seconds later without holding the thread.
+            await Policy.Handle<Exception>().RetryAsync(5, async (exception, retryCount) =>
             {
                 Log.Error(GetType().Name, "Error Loading Home View Model.", exception);
                 UserDialogs.Instance.Toast("Se ha producido un error inesperado. Reintentando operación ...");
-                System.Threading.Thread.Sleep(2000);
+                await Task.Delay(2000);
             })
             .ExecuteAsync(async () =>
             {
@@ -437,7 +437,7 @@ namespace ZalreRen.ViewModels
                 {
                     using (UserDialogs.Instance.Loading("Cargando datos del usuario ..."))
                     {
-                        await this._customerService.GetDevicesByIdAsync(this._authenticationService.Account.CustomerId);
+                        devices = await this._customerService.GetDevicesByIdAsync(this._authenticationService.Account.CustomerId);
                     }
                 }
 

@@ -123,10 +123,9 @@ namespace ZalreRen.ViewModels
                 }
                 else
                 {
-                    await AuthenticateUser();
-
                     try
                     {
+                        await AuthenticateUser();
                         var account = await RequestLogin();
                         // A null CustomerId means the server rejected the login, and its first
                         // message explains why.

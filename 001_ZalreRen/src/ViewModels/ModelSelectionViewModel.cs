@@ -44,9 +44,8 @@ namespace ZalreRen.ViewModels
                     _vehicleModelSelected = value;
                     _vehicleModelSelectedReal = value;
 
-                    // Only the models currently shown are cleared; a model hidden by the search
-                    // keeps its IsSelected flag.
-                    foreach (var model in VehicleModelsSearched)
+                    // Every model is cleared, also one hidden by the search.
+                    foreach (var model in VehicleModels)
                     {
                         if (model != _vehicleModelSelected)
                         {

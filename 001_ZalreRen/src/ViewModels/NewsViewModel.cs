@@ -31,14 +31,14 @@ namespace ZalreRen.ViewModels
 
             bool chatFound = false;
 
-            // Every chat with the same dealer pushes a chat page, so duplicate dealers open
-            // several pages.
+            // The first chat with the same dealer opens its page.
             foreach (var chat in ViewModel.ChatUsers)
             {
                 if (chat.DealerId == this.DealerId)
                 {
                     chatFound = true;
                     await Application.Current.MainPage.Navigation.PushAsync(new ChatPage(chat, "Me interesaría tener más información de: "+Title));
+                    break;
                 }
             };
 
@@ -54,8 +54,8 @@ namespace ZalreRen.ViewModels
         });
 
         /// <summary>
-        /// Numbers longer than nine characters lose spaces and are cut to nine digits, e.g. "+34
-        /// 912 345 678" becomes "+34912345"; shorter ones keep their spaces.
+        /// Numbers longer than nine characters lose spaces and keep their last nine digits, e.g.
+        /// "+34 912 345 678" becomes "912345678"; shorter ones keep their spaces.
         /// </summary>
         public void CallPhone(string Phone)
         {
@@ -66,7 +66,7 @@ namespace ZalreRen.ViewModels
                 if (phone.Length > 9)
                 {
                     phone = phone.Replace(" ", "");
-                    phone = phone.Substring(0, 9);
+                    phone = phone.Substring(Math.Max(0, phone.Length - 9));
                 }
 
                 try

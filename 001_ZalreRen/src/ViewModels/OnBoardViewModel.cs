@@ -5,6 +5,7 @@ using ZalreRen.Library.Dtos;
 using ZalreRen.Library.Logging;
 using ZalreRen.Library.Validators;
 using ZalreRen.Models;
+using ZalreRen.Resources;
 using ZalreRen.Views;
 using CommonServiceLocator;
 using Essentials.Location.Models;
@@ -754,66 +755,75 @@ namespace ZalreRen.ViewModels
             get => new Command(
                 async () =>
                 {
-                    // DealerSelectedReal is checked because DealerSelected is always reset to null
-                    // after a choice.
-                    if (DealerSelectedReal == null)
+                    try
                     {
-                        await Application.Current.MainPage.DisplayAlert("Atención", "Debes seleccionar un Servicio Oficial Valvivia.", "Aceptar");
-                    }
-                    else if (DealerState == 0)
-                    {
-                        OnBoarding onboarding = new OnBoarding()
+                        // DealerSelectedReal is checked because DealerSelected is always reset to null
+                        // after a choice.
+                        if (DealerSelectedReal == null)
                         {
-                            AccountId = _authenticationService.Account.Id,
-                            Customer = new Customer
+                            await Application.Current.MainPage.DisplayAlert("Atención", "Debes seleccionar un Servicio Oficial Valvivia.", "Aceptar");
+                        }
+                        else if (DealerState == 0)
+                        {
+                            OnBoarding onboarding = new OnBoarding()
                             {
-                                Name = FirstName,
-                                Surnames = LastName,
-                                MobilePhone = Mobile,
-                                FavoriteDealerId = DealerSelectedReal.Id,
-                                PrefixMobilePhone = PrefixMobile
-                            },
-                            Vehicle = new CustomerVehicle
-                            {
-                                ModelCode = ModelCode,
-                                Vin = VinNumber,
-                                ModelName = ModelName,
-                                Name = Owner,
-                                Plate = Plate
-                            }
-                        };
-                        // Registration must succeed before the credentials are stored and the
-                        // customer data is loaded; an exception here stops the rest of the
-                        // sequence.
-                        await _customerService.PostRegistrationOnBoardingAsync(onboarding);
+                                AccountId = _authenticationService.Account.Id,
+                                Customer = new Customer
+                                {
+                                    Name = FirstName,
+                                    Surnames = LastName,
+                                    MobilePhone = Mobile,
+                                    FavoriteDealerId = DealerSelectedReal.Id,
+                                    PrefixMobilePhone = PrefixMobile
+                                },
+                                Vehicle = new CustomerVehicle
+                                {
+                                    ModelCode = ModelCode,
+                                    Vin = VinNumber,
+                                    ModelName = ModelName,
+                                    Name = Owner,
+                                    Plate = Plate
+                                }
+                            };
+                            // Registration must succeed before the credentials are stored and the
+                            // customer data is loaded; an exception here stops the rest of the
+                            // sequence.
+                            await _customerService.PostRegistrationOnBoardingAsync(onboarding);
 
-                        string userName = _authenticationService.UserName;
-                        string password = _authenticationService.Password;
+                            string userName = _authenticationService.UserName;
+                            string password = _authenticationService.Password;
 
-                        SaveCredentials(userName, password);
+                            SaveCredentials(userName, password);
 
-                        await _customerService.GetCustomerAsync();
-                        // Runs after the customer data has been fetched, so the services start
-                        // from the newly registered customer.
-                        AutofacBootstrap.InitializeServicesData();
+                            await _customerService.GetCustomerAsync();
+                            // Runs after the customer data has been fetched, so the services start
+                            // from the newly registered customer.
+                            AutofacBootstrap.InitializeServicesData();
 
-                        // The logged event data is the whole onboarding payload, personal details
-                        // included.
-                        TraceAnalyticsEventLog(new AnalyticsEventLog { ViewName = GetType().Name, EventName = nameof(OnBoardFinishCommand), EventData = JsonConvert.SerializeObject(onboarding) });
+                            // The logged event data is the whole onboarding payload, personal details
+                            // included.
+                            TraceAnalyticsEventLog(new AnalyticsEventLog { ViewName = GetType().Name, EventName = nameof(OnBoardFinishCommand), EventData = JsonConvert.SerializeObject(onboarding) });
 
-                        // Replacing MainPage discards the onboarding navigation stack, so Back
-                        // cannot return to these pages.
-                        Application.Current.MainPage = new NavigationPage(new TabMenuPage());
+                            // Replacing MainPage discards the onboarding navigation stack, so Back
+                            // cannot return to these pages.
+                            Application.Current.MainPage = new NavigationPage(new TabMenuPage());
+                        }
+                        else if (DealerState == 1)
+                        {
+                            var customerId = _authenticationService.Account.CustomerId;
+                            await _dealerService.PutFavoriteDealer(new CustomerFavoriteDealer { DealerId = DealerSelectedReal.Id, CustomerId = _authenticationService.Account.CustomerId });
+
+                            await _customerService.GetCustomerAsync();
+                            AutofacBootstrap.InitializeServicesData();
+
+                            Application.Current.MainPage = new NavigationPage(new TabMenuPage());
+                        }
                     }
-                    else if (DealerState == 1)
+                    catch (Exception ex)
                     {
-                        var customerId = _authenticationService.Account.CustomerId;
-                        await _dealerService.PutFavoriteDealer(new CustomerFavoriteDealer { DealerId = DealerSelectedReal.Id, CustomerId = _authenticationService.Account.CustomerId });
-
-                        await _customerService.GetCustomerAsync();
-                        AutofacBootstrap.InitializeServicesData();
-
-                        Application.Current.MainPage = new NavigationPage(new TabMenuPage());
+                        // A failed registration or dealer change is shown; the user stays on this step.
+                        Log.Error(GetType().Name, "Error finishing the onboarding.", ex);
+                        await Application.Current.MainPage.DisplayAlert(Literals.Error, Literals.Unexpected, Literals.Accept);
                     }
                 });
         }

@@ -38,14 +38,14 @@ namespace ZalreRen.ViewModels
                     ChatRoomViewModel chatRoomViewModel = ServiceLocator.Current.GetInstance<ChatRoomViewModel>();
 
                     bool chatFound = false;
-                    // The loop does not stop at a match, so if several chats share this dealer a
-                    // chat page is pushed for each one.
+                    // The first chat with this dealer opens its page.
                     foreach (ChatViewModel chat in chatRoomViewModel.ChatUsers)
                     {
                         if (chat.DealerId == DealerId)
                         {
                             chatFound = true;
                             await Application.Current.MainPage.Navigation.PushAsync(new ChatPage(chat, "Me interesaría tener más información de: " + Title));
+                            break;
                         }
                     }
 
@@ -65,13 +65,13 @@ namespace ZalreRen.ViewModels
             if (!string.IsNullOrEmpty(Phone))
             {
                 string callPhone = Phone;
-                // Numbers longer than 9 characters lose their spaces and keep only the first 9
-                // characters, for example "912 345 678" becomes "912345678"; any country prefix is
-                // cut off together with the end of the number.
+                // Numbers longer than 9 characters lose their spaces and keep only the last 9
+                // characters, for example "912 345 678" becomes "912345678"; a country prefix is
+                // cut off.
                 if (callPhone.Length > 9)
                 {
                     callPhone = callPhone.Replace(" ", "");
-                    callPhone = callPhone.Substring(0, 9);
+                    callPhone = callPhone.Substring(System.Math.Max(0, callPhone.Length - 9));
                 }
 
                 try

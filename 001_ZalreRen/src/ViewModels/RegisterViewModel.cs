@@ -131,13 +131,11 @@ namespace ZalreRen.ViewModels
                     else
                     {
                         BeginLoad();
-                        // Runs before the try, so an exception here skips the error alert and the
-                        // finally block, leaving the loading state on.
-                        await AuthenticateUser();
                         try
                         {
                             try
                             {
+                                await AuthenticateUser();
                                 Account account = await RegisterQuickSignIn();
                                 // Any message returned with the account means the registration did
                                 // not go ahead normally; an account with no messages goes on to

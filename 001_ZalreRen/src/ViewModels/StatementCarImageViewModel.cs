@@ -122,6 +122,7 @@ namespace ZalreRen.ViewModels
       if (file == null) return;
       var image = file.Path;
       Image = image;
+      file.Dispose();
     }
 
     private async Task SendPhoto()

@@ -197,7 +197,11 @@ namespace ZalreRen.ViewModels
       if (await Application.Current.MainPage.DisplayAlert("Atención", "¿Estas seguro que quieres eliminar este vehículo?", "Sí", "No"))
       {
         await _customerService.RemoveVehiclePhoto(Id);
-        await _customerService.DeleteCustomerVehicle(_authenticationService.Account.CustomerId, Id);
+        if (!await _customerService.DeleteCustomerVehicle(_authenticationService.Account.CustomerId, Id))
+        {
+          await Application.Current.MainPage.DisplayAlert(Literals.Error, Literals.Unexpected, Literals.Accept);
+          return;
+        }
         await Application.Current.MainPage.DisplayAlert("Mi Valvivia", "Se ha eliminado el vehículo.", "Aceptar");
         await App.Current.MainPage.Navigation.PopAsync();
         await VehicleViewModel.LoadCustomerVehicles(true);

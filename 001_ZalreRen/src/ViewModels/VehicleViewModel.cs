@@ -66,8 +66,7 @@ namespace ZalreRen.ViewModels
             }
             customer = _customerService.Customer;
 
-            // When the fetch returns null, the list is left as it was and EndLoad is not reached,
-            // so the loading state started above stays on.
+            // When the fetch returns null, the list is left as it was and the loading state ends.
             if (vehicles != null)
             {
                 CustomerVehicles.Clear();
@@ -95,8 +94,8 @@ namespace ZalreRen.ViewModels
                 // Videos are loaded after CustomerVehicles is filled, because the video request
                 // goes one vehicle at a time over that collection.
                 await LoadValviviaCam();
-                EndLoad();
             }
+            EndLoad();
         }
 
         public ICommand NewVehicleCommand

@@ -173,11 +173,11 @@ namespace ZalreRen.Views
 
             }
 
-            // Runs after the file has been disposed. The stream factory is called later, when the
-            // image loads, so it asks the disposed media file for a new stream.
+            // The stream factory is called later, when the image loads, after the file has been
+            // disposed, so it streams the bytes read above.
             imageProfile.Source = ImageSource.FromStream(() =>
             {
-                return file.GetStream();
+                return new System.IO.MemoryStream(ViewModel.ProfileImage);
             });
         }
 
@@ -263,7 +263,7 @@ namespace ZalreRen.Views
 
                 imageProfile.Source = ImageSource.FromStream(() =>
                 {
-                    return file.GetStream();
+                    return new System.IO.MemoryStream(ViewModel.ProfileImage);
                 });
             }
             else

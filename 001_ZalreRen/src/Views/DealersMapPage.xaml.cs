@@ -47,7 +47,8 @@ namespace ZalreRen.Views
             foreach (DealerModel d in Dealers)
             {
                 Pin pin = CreatePin(d);
-                this.map.Pins.Add(pin);
+                if (pin != null)
+                    this.map.Pins.Add(pin);
             }
 
             map.PinClicked += (object sender, PinClickedEventArgs e) =>

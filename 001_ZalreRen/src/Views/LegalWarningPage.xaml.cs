@@ -25,8 +25,8 @@ namespace ZalreRen.Views
             MyScrollView = sender as ScrollView;
 
             // Buttons appear once the scroll offset reaches the viewport height, i.e. after
-            // scrolling one screen, not at the end of the text; they are never hidden again.
-            if (MyScrollView.Height <= e.ScrollY)
+            // scrolling one screen, or at the end of a shorter text; they are never hidden again.
+            if (MyScrollView.Height <= e.ScrollY || MyScrollView.ContentSize.Height - MyScrollView.Height <= e.ScrollY)
             {
                 StackOfButtons.IsVisible = true;
             }

@@ -31,8 +31,7 @@ namespace ZalreRen.Views {
             // When popping, this page may still top the stack or already be gone, so the last
             // entry and the one below it are both checked.
             OnBoardVehiclePage onBoardPage = navigationStack[lastIndex] as OnBoardVehiclePage;
-            if (onBoardPage == null) {
-                // Throws if the stack has only one page, since lastIndex - 1 is then -1.
+            if (onBoardPage == null && lastIndex > 0) {
                 onBoardPage = navigationStack[lastIndex - 1] as OnBoardVehiclePage;
             }
             if (onBoardPage != null) {
@@ -43,7 +42,7 @@ namespace ZalreRen.Views {
                 }
             } else {
                 VehicleDetailPage detailPage = navigationStack[lastIndex] as VehicleDetailPage;
-                if (detailPage == null) {
+                if (detailPage == null && lastIndex > 0) {
                     detailPage = navigationStack[lastIndex - 1] as VehicleDetailPage;
                 }
                 if (detailPage != null && selectedModel?.ModelName != null) {

@@ -199,6 +199,47 @@ namespace ZalreRen.Tests.Jobs
             Assert.Contains("(RegisterPage)", screen.Execute("answer Aceptar"));
         }
 
+        [Theory]
+        [InlineData("login", "? alert \"Atención\": No ha sido posible iniciar sesión.", "(LoginPage)")]
+        [InlineData("register", "? alert \"Registro no completado\": No ha sido posible hacer el registro.", "(RegisterPage)")]
+        [InlineData("change password", "? alert \"Error\": Error inesperado en la aplicación.", "(ChangePasswordPage)")]
+        public async Task Without_a_connection_signing_in_registering_and_recovering_say_so_and_stay(string from, string shown, string page)
+        {
+            var email = await _backend.NewActiveAccount();
+            var screen = AccountStartAtLogin();
+            string send;
+            if (from == "login")
+            {
+                screen.Execute("type 4 " + email);
+                screen.Execute("type 6 secreta1");
+                send = "tap Entrar";
+            }
+            else if (from == "register")
+            {
+                screen.Execute("tap Registrar");
+                screen.WaitFor("(RegisterPage)");
+                screen.Execute("type 6 " + AccountNewEmail());
+                screen.Execute("type 7 secreta1");
+                screen.Execute("type 8 secreta1");
+                send = "tap 10";
+            }
+            else
+            {
+                screen.Execute("tap Cambiar contraseña");
+                screen.WaitFor("(ChangePasswordPage)");
+                screen.Execute("type 6 " + email);
+                send = "tap Cambiar";
+            }
+
+            using (Customers.Unreachable())
+            {
+                screen.Execute(send);
+                Assert.Contains(shown, screen.WaitFor(shown));
+            }
+            Assert.Contains(page, screen.Execute("answer Aceptar"));
+            Assert.Null(await SecureStorage.GetAsync("UserName"));
+        }
+
         // ---------- A5 ----------
 
         [Theory]

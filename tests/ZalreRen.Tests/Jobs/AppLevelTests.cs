@@ -240,7 +240,7 @@ namespace ZalreRen.Tests.Jobs
         }
 
         /// <summary>An analytics post the app's HTTP client sent, and its answer's status (0 until answered or when it failed).</summary>
-        private sealed class AppLevelPost
+        internal sealed class AppLevelPost
         {
             public string Url;
             public string Body;
@@ -251,7 +251,7 @@ namespace ZalreRen.Tests.Jobs
         /// Listens to the HTTP client's diagnostics and keeps the analytics posts the app sends while
         /// it is alive.
         /// </summary>
-        private sealed class AppLevelRequests : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>, IDisposable
+        internal sealed class AppLevelRequests : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>, IDisposable
         {
             private readonly List<AppLevelPost> _posts = new List<AppLevelPost>();
             private readonly List<IDisposable> _subscriptions = new List<IDisposable>();

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DeviceStandIn;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xamarin.Essentials;
 using Xunit;
 using ZalreRen.Library.Contracts;
@@ -38,6 +39,7 @@ namespace ZalreRen.Tests.Jobs
         {
             var customer = await Customers.Onboard(_backend, "dlr-2", secondVehicle: true);
             var screen = await Customers.StartAtHome(customer);
+            using var requests = new AppLevelTests.AppLevelRequests();
 
             screen.Execute("tap Cita Previa");
             AppointmentCustomer.PickDay(screen, 0);
@@ -74,6 +76,11 @@ namespace ZalreRen.Tests.Jobs
             Assert.Equal(new[] { "Vehículo de sustitución" }, booked.servicesMobility.Select(s => s.Name));
             Assert.Equal(new[] { "Lavado interior y exterior" }, booked.servicesPrestige.Select(s => s.Name));
             Assert.Equal(new[] { "Neumáticos" }, booked.PromoIds.Select(p => p.Title));
+            // The promotion goes back with the dates it was read with, as Unix time.
+            requests.WaitForAnswer("/eventlogs", "Solicitud de cita tramitada.");
+            var sent = JObject.Parse(JObject.Parse(requests.Sent().Last(r => r.Body.Contains("Solicitud de cita tramitada.")).Body).Value<string>("eventData"));
+            var promo = sent["promoIds"].Single();
+            Assert.Equal((booked.PromoIds.Single().StartDate, booked.PromoIds.Single().EndDate), (promo.Value<long>("startDate"), promo.Value<long>("endDate")));
         }
 
         [Fact]
@@ -110,6 +117,42 @@ namespace ZalreRen.Tests.Jobs
             Assert.Equal("A102", booked.DealerSlot.AssessorCode);
             Assert.Equal(hour, booked.DealerSlot.From.FromUnixTime().ToString("HH:mm"));
             Assert.Equal("I-AVER", booked.InterventionTO.Code);
+        }
+
+        [Fact]
+        public async Task F2_a_dms_booking_the_workshop_refuses_is_told_and_goes_no_further()
+        {
+            var customer = await Customers.Onboard(_backend, "dlr-1");
+            var screen = await Customers.StartAtHome(customer);
+            screen.Execute("tap Cita Previa");
+            screen.WaitFor("(AssessorPage)");
+            screen.Execute("tap Marta Gómez");
+            screen.Execute("tap Aceptar");
+            AppointmentCustomer.PickDay(screen, 8);
+            AppointmentCustomer.PickHour(screen, 0);
+            screen.WaitFor("(ReasonPage)");
+            screen.Execute("tap Avería");
+            screen.Execute("tap Aceptar");
+            AppointmentCustomer.SkipServicesAndPromotions(screen);
+            screen.WaitFor("(SummaryPage)");
+
+            await AppointmentCustomer.DmsOffline("dlr-1", true);
+            try
+            {
+                screen.Execute("tap Confirmar Cita Previa");
+                Assert.Contains("? alert \"Atención\": Ha habido un error en la tramitación de la Cita Previa.", screen.WaitFor("Ha habido un error"));
+                screen.Execute("answer Ok");
+                // No chat is offered after a booking that failed.
+                var shown = screen.WaitFor("mediante Chat", 5);
+                Assert.DoesNotContain("mediante Chat", shown);
+                Assert.Contains("(HomePage)", shown);
+            }
+            finally
+            {
+                await AppointmentCustomer.DmsOffline("dlr-1", false);
+            }
+            Assert.Empty((await Backend.Get<IDealerAppointmentService>().GetDmsAppointment(customer.Email)).Result);
+            Customers.ClosePopup(screen);
         }
 
         [Fact]
@@ -350,14 +393,18 @@ namespace ZalreRen.Tests.Jobs
         }
 
         [Theory]
-        [InlineData(true, "? alert \"Recordatorio creado\": Cita previa añadida al calendario")]
-        [InlineData(false, "? alert \"Atención\": No se ha podido crear el recordatorio.")]
-        public async Task F8_the_reminder_goes_into_the_phones_calendar(bool calendarAllowed, string shown)
+        [InlineData("allowed", 5, "? alert \"Recordatorio creado\": Cita previa añadida al calendario")]
+        [InlineData("refused", 6, "? alert \"Atención\": No se ha podido crear el recordatorio.")]
+        [InlineData("no calendar", 8, "? alert \"Atención\": No se ha podido crear el recordatorio ya que no tienes el acceso al Calendario habilitado.")]
+        public async Task F8_the_reminder_goes_into_the_phones_calendar(string calendar, int day, string shown)
         {
+            var calendarAllowed = calendar == "allowed";
             var customer = await Customers.Onboard(_backend, "dlr-2");
-            var screen = await Customers.StartAtHome(customer, calendarAllowed: calendarAllowed);
+            var screen = await Customers.StartAtHome(customer, calendarAllowed: calendar != "refused");
+            if (calendar == "no calendar")
+                Phone.Store("calendar").Set("calendars", "[]");
 
-            var hour = AppointmentCustomer.BookWithFewestSteps(screen, calendarAllowed ? 5 : 6, 2);
+            var hour = AppointmentCustomer.BookWithFewestSteps(screen, day, 2);
             Assert.Contains("¿Deseas añadir un recordatorio", screen.WaitFor("recordatorio"));
             screen.Execute("answer Sí");
 

@@ -23,8 +23,10 @@ namespace ZalreRen.Tests.Jobs
             _backend = backend;
         }
 
-        [Fact]
-        public async Task G1_the_assistance_page_shows_the_favourite_vehicle_and_the_status_of_an_open_request()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task G1_the_assistance_page_shows_the_favourite_vehicle_and_the_status_of_an_open_request(bool connected)
         {
             var customer = await Customers.Onboard(_backend);
             await Backend.Get<IAssistanceService>().PostAssistanceAsync(new Assistance
@@ -37,8 +39,15 @@ namespace ZalreRen.Tests.Jobs
             Assert.Contains("label: Ana - " + customer.Plate + " - Valvivia Urbano", screen.Render());
             screen.Execute("tap Iniciar asistencia en carretera");
             Assert.Contains("? alert \"Asistencia\": En estado: Pendiente", screen.WaitFor("En estado"));
-            screen.Execute("answer Aceptar");
-            Assert.Contains("label: En estado: Pendiente", screen.WaitFor("(AssistanceMapPage)"));
+            // Without a connection the request's location can't be read, which is told.
+            using (connected ? null : Customers.Unreachable())
+            {
+                screen.Execute("answer Aceptar");
+                if (connected)
+                    Assert.Contains("label: En estado: Pendiente", screen.WaitFor("(AssistanceMapPage)"));
+                else
+                    Assert.Contains("? alert \"Asistencia\": No ha sido posible la localización de la asistencia", screen.WaitFor("No ha sido posible"));
+            }
         }
 
         [Fact]

@@ -208,6 +208,24 @@ namespace ZalreRen.Tests.Jobs
         }
 
         [Fact]
+        public async Task Without_a_connection_the_last_step_says_so_and_stays()
+        {
+            var screen = await OnboardingAtVehicle();
+            OnboardingVehicleDetails(screen, Customers.NewPlate());
+            screen.WaitFor("? permission");
+            screen.Execute("answer Permitir");
+            screen.WaitFor("list: 5 items");
+            screen.Execute("tap Valvivia Madrid Norte");
+
+            using (Customers.Unreachable())
+            {
+                screen.Execute("tap ic_onboarding_arrow_right");
+                Assert.Contains("? alert \"Error\": Error inesperado en la aplicación.", screen.WaitFor("Error inesperado"));
+            }
+            Assert.Contains("(OnBoardDealerPage)", screen.Execute("answer Aceptar"));
+        }
+
+        [Fact]
         public async Task The_map_with_location_denied_offers_the_settings()
         {
             var screen = await OnboardingPushed(() => new OnBoardDealerPage(0), "? permission");

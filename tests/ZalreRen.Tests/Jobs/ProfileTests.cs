@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using DeviceStandIn;
 using Xamarin.Essentials;
@@ -106,18 +108,22 @@ namespace ZalreRen.Tests.Jobs
                 Assert.Contains("label: Ana Ruiz", screen.Render());
         }
 
-        [Fact]
-        public async Task J3_a_photo_from_the_gallery_is_uploaded_and_shown_on_the_profile()
+        [Theory]
+        [InlineData("Escoger de la galería")]
+        [InlineData("Hacer una foto")]
+        public async Task J3_a_photo_from_the_gallery_or_the_camera_shows_on_the_edit_page_is_uploaded_and_shown_on_the_profile(string source)
         {
             var customer = await Customers.Onboard(_backend);
             var screen = ProfileCustomer.OpenEdit(await ProfileCustomer.StartAtProfile(customer));
             Phone.Permissions["Storage"] = true;
+            Phone.Permissions["Camera"] = true;
             var picture = Customers.Picture();
 
             screen.Execute("photo " + picture);
             screen.Execute("tap default_profile");
-            screen.Execute("answer Escoger de la galería");
+            screen.Execute("answer " + source);
             screen.Execute("answer ok");
+            Assert.Equal(File.ReadAllBytes(picture), await ProfileCustomer.PhotoShown(screen));
             screen.Execute("tap Guardar");
             screen.WaitFor("Perfil actualizado");
             screen.Execute("answer Aceptar");
@@ -368,6 +374,30 @@ namespace ZalreRen.Tests.Jobs
             // The fields are numbered once the page has appeared and shows the photo.
             screen.WaitFor("[1] tap \"default_profile\"");
             return screen;
+        }
+
+        /// <summary>The bytes of the photo the edit page shows, read from its stream as a renderer loads it.</summary>
+        public static async Task<byte[]> PhotoShown(Screen screen)
+        {
+            var page = screen.CurrentPage;
+            Xamarin.Forms.StreamImageSource photo = null;
+            await Phone.MainThread.Run(() => photo = Descendants(page).OfType<Xamarin.Forms.Image>().Select(i => i.Source).OfType<Xamarin.Forms.StreamImageSource>().Single());
+            using (var stream = await photo.Stream(CancellationToken.None))
+            using (var bytes = new MemoryStream())
+            {
+                stream.CopyTo(bytes);
+                return bytes.ToArray();
+            }
+        }
+
+        private static IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element element)
+        {
+            foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren)
+            {
+                yield return child;
+                foreach (var inner in Descendants(child))
+                    yield return inner;
+            }
         }
 
         /// <summary>The number of the tappable row of a preference on the edit page.</summary>

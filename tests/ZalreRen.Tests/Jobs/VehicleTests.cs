@@ -172,6 +172,36 @@ namespace ZalreRen.Tests.Jobs
             Assert.Equal(left, (await Vehicles()).Count);
         }
 
+        [Theory]
+        [InlineData("discard")]
+        [InlineData("delete")]
+        public async Task Without_a_connection_a_discarded_edit_ends_its_reload_and_a_delete_says_it_failed(string action)
+        {
+            var screen = await StartWithSecondVehicle();
+            OpenVehicles(screen);
+            screen.Execute("swipe 1 1");
+            screen.Execute("tap ic_edit_car");
+            screen.WaitFor("Editar mi Valvivia");
+            screen.Execute(action == "discard" ? "tap ic_onboarding_arrow_left_black" : "tap ic_delete_car_black");
+            screen.WaitFor("? alert");
+
+            using (Customers.Unreachable())
+            {
+                screen.Execute("answer Sí");
+                if (action == "discard")
+                {
+                    // The vehicles tab comes back and stops loading once the reload has failed.
+                    var shown = Customers.WaitUntil(screen, s => s.Contains("(VehiclePage)") && !s.Contains("busy"));
+                    Assert.DoesNotContain("busy", shown);
+                }
+                else
+                    Assert.Contains("? alert \"Error\": Error inesperado en la aplicación.", screen.WaitFor("Error inesperado"));
+            }
+            if (action == "delete")
+                Assert.Contains("(VehicleDetailPage)", screen.Execute("answer Aceptar"));
+            Assert.Equal(2, (await Vehicles()).Count);
+        }
+
         [Fact]
         public async Task Marking_a_vehicle_as_favourite_puts_it_first_and_changes_the_home_promotions()
         {

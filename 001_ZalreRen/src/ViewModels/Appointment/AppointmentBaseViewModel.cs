@@ -369,6 +369,7 @@ namespace ZalreRen.ViewModels.Appointment
                     _slotSelected.IsSelected = true;
                 }
                 OnPropertyChanged("SlotSelected");
+                OnPropertyChanged("DateAndHourSelected");
             }
         }
 

@@ -44,7 +44,7 @@ namespace ZalreRen.ViewModels.Appointment
         /// The base command is run after the booking, so the stored appointments are refreshed from
         /// the server and the chat prompt is offered only once the booking attempt has finished.
         /// The base command is fire-and-forget, so NextPage can start while the refresh and chat
-        /// prompt are still running.
+        /// prompt are still running. A booking that failed goes no further.
         /// </summary>
         public override ICommand NextCommand
         {
@@ -58,12 +58,14 @@ namespace ZalreRen.ViewModels.Appointment
                     {
                         using (UserDialogs.Instance.Loading("Creando Cita ..."))
                         {
-                            await CreateDalvoRixAppointment();
+                            // A booking that threw has shown its error and gone back to the
+                            // root page.
+                            if (!await CreateDalvoRixAppointment())
+                                return;
                         }
 
-                        // Reached even when the booking returned messages or failed, because
-                        // CreateDalvoRixAppointment handles its own errors and does not
-                        // rethrow.
+                        // Reached also when the booking returned messages, which
+                        // CreateDalvoRixAppointment has shown.
                         base.NextCommand.Execute(null);
                         await NextPage();
                     }
@@ -76,11 +78,11 @@ namespace ZalreRen.ViewModels.Appointment
         }
 
         /// <summary>
-        /// Booking errors never reach the caller: a response carrying messages shows the first
-        /// message and clears the stored appointment, and any exception shows an alert and pops to
-        /// the root page.
+        /// Booking errors are handled here: a response carrying messages shows the first message
+        /// and clears the stored appointment, and any exception shows an alert, pops to the root
+        /// page and returns false.
         /// </summary>
-        private async Task CreateDalvoRixAppointment()
+        private async Task<bool> CreateDalvoRixAppointment()
         {
             //CRear el request con los datos del CU y de la web
             Library.Dtos.Appointment appointmentRequest = BuildAppointmentRequest();
@@ -102,7 +104,7 @@ namespace ZalreRen.ViewModels.Appointment
                 {
                     await Application.Current.MainPage.DisplayAlert("Atención", appointmentResponse.Messages.FirstOrDefault(), "Aceptar");
                     _dealerService.Appointment = null;
-                    return;
+                    return true;
 
                 }
                 else
@@ -135,6 +137,7 @@ namespace ZalreRen.ViewModels.Appointment
                         EventName = "Solicitud de cita tramitada.", EventData = JsonConvert.SerializeObject(appointmentRequest) });
                    
                 }
+                return true;
             }
             catch (Exception ex)
             {
@@ -142,6 +145,7 @@ namespace ZalreRen.ViewModels.Appointment
 
                 await Application.Current.MainPage.DisplayAlert("Atención", "Ha habido un error en la tramitación de la Cita Previa.", "Ok");
                 await Application.Current.MainPage.Navigation.PopToRootAsync();
+                return false;
             }
         }
 
@@ -256,7 +260,10 @@ namespace ZalreRen.ViewModels.Appointment
                     {
                         using (UserDialogs.Instance.Loading("Creando Cita ..."))
                         {
-                            await CreateDmsAppointment(IsFullDmsAppointment);
+                            // A booking that failed has shown its error and gone back to the
+                            // root page.
+                            if (!await CreateDmsAppointment(IsFullDmsAppointment))
+                                return;
                         }
 
                         base.NextCommand.Execute(null);
@@ -272,9 +279,9 @@ namespace ZalreRen.ViewModels.Appointment
 
         /// <summary>
         /// The response replaces the request object, and its PinCode is later used both for image
-        /// uploads and for cancelling the booking.
+        /// uploads and for cancelling the booking. Returns false when the booking failed.
         /// </summary>
-        private async Task CreateDmsAppointment(bool isFullDmsAppointment)
+        private async Task<bool> CreateDmsAppointment(bool isFullDmsAppointment)
         {
             try
             {
@@ -300,13 +307,14 @@ namespace ZalreRen.ViewModels.Appointment
 
                 await Application.Current.MainPage.DisplayAlert("Cita Previa", "Solicitud de cita tramitada.", "Aceptar");
                 await AddAppointmentToCalendar();
-
+                return true;
             }
             catch (Exception ex)
             {
                 Log.Error(GetType().Name, "Error General Creating Appointment using Dms Flow.", ex);
                 await Application.Current.MainPage.DisplayAlert("Atención", "Ha habido un error en la tramitación de la Cita Previa.", "Ok");
                 await Application.Current.MainPage.Navigation.PopToRootAsync();
+                return false;
             }
         }
         private async Task AddAppointmentToCalendar()
@@ -432,8 +440,9 @@ namespace ZalreRen.ViewModels.Appointment
 
                     try
                     {
-                        await CancelAppointment();
-                        await NextPage();
+                        // A cancellation that failed has shown its error and stays here.
+                        if (await CancelAppointment())
+                            await NextPage();
                     }
                     finally
                     {
@@ -445,9 +454,10 @@ namespace ZalreRen.ViewModels.Appointment
 
         /// <summary>
         /// The DMS booking takes precedence when both kinds are held. On a failed DMS cancel, the
-        /// local copy is still dropped and the user is told to contact the workshop.
+        /// local copy is still dropped and the user is told to contact the workshop. Returns false
+        /// when the cancellation threw, after telling the user.
         /// </summary>
-        private async Task CancelAppointment()
+        private async Task<bool> CancelAppointment()
         {
             try
             {
@@ -480,7 +490,7 @@ namespace ZalreRen.ViewModels.Appointment
                             Preferences.Remove("dmsAppointment");
                             await Application.Current.MainPage.DisplayAlert("Atención", "Ha habido un error al cancelar la cita, contacte con el taller.", "Aceptar");
 
-                            return;
+                            return true;
                         }
                         else
                         {
@@ -506,10 +516,13 @@ namespace ZalreRen.ViewModels.Appointment
 
                     await Application.Current.MainPage.DisplayAlert("Cita Previa cancelada", "Has cancelado la Cita Previa.", "Aceptar");
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 Log.Error(GetType().Name, "Error on Cancel Command.", ex);
+                await Application.Current.MainPage.DisplayAlert("Atención", "Ha habido un error al cancelar la cita, contacte con el taller.", "Aceptar");
+                return false;
             }
             finally
             {

@@ -144,7 +144,7 @@ namespace ZalreRen.ViewModels.Appointment
         private bool _isDateSelected;
         private List<AppointmentOperation> _availableOperationsForBookingMode;
         private List<InterventionModel> _availableInterventionsForDmsMode;
-        private List<AssessorSlot> _assessorSlots;
+        private List<AssessorSlot> _assessorSlots = new List<AssessorSlot>();
         public ReasonModel _reasonSelected;
         public SlotModel _slotSelected;
         public CustomerVehicleModel _vehicleSelected;
@@ -320,12 +320,15 @@ namespace ZalreRen.ViewModels.Appointment
             Dealers = Dealers.OrderBy(x => x.Distance).ToList();
             // The favourite dealer is pulled out of the distance order and put back at index 0, so
             // it always heads the list and starts selected. SingleOrDefault throws if two dealers
-            // share the id, and returns null if _favDealerId matches no dealer.
+            // share the id; with no favourite in the list the distance order stays.
             DealerModel favoriteDealer = Dealers.SingleOrDefault(d => d.Id == _favDealerId);
-            Dealers.Remove(favoriteDealer);
-            favoriteDealer.IsFavorite = true;
-            favoriteDealer.IsSelected = true;
-            Dealers.Insert(0, favoriteDealer);
+            if (favoriteDealer != null)
+            {
+                Dealers.Remove(favoriteDealer);
+                favoriteDealer.IsFavorite = true;
+                favoriteDealer.IsSelected = true;
+                Dealers.Insert(0, favoriteDealer);
+            }
         }
 
         /// <summary>
@@ -360,9 +363,8 @@ namespace ZalreRen.ViewModels.Appointment
                 if (Dealer.DmsRecommended)
                 {
                     IsFullDms = Dealer.DmsRecommended && DealerAppointmentInformation.DmsAvailable;
-                    // Inside this branch DmsRecommended is true, so IsPartialDms always comes out
-                    // false here.
-                    IsPartialDms = !Dealer.DmsRecommended && DealerAppointmentInformation.DmsAvailable;
+                    // A DMS-recommended dealer without DMS books a part of the day.
+                    IsPartialDms = Dealer.DmsRecommended && !DealerAppointmentInformation.DmsAvailable;
                     LoadAvailableOperationsDmsMode();
                 }
                 else
@@ -1494,8 +1496,8 @@ namespace ZalreRen.ViewModels.Appointment
             {
                 Id = promoModel.Id,
                 Discount = promoModel.Discount,
-                StartDate = promoModel.StartDate.Ticks,
-                EndDate = promoModel.EndDate.Ticks,
+                StartDate = promoModel.StartDate.ToUnixTime(),
+                EndDate = promoModel.EndDate.ToUnixTime(),
                 Price = promoModel.Price,
                 Text = promoModel.Text,
                 Title = promoModel.Title,
@@ -1694,10 +1696,8 @@ namespace ZalreRen.ViewModels.Appointment
 
                 if (!await Application.Current.MainPage.DisplayAlert("Cita Previa", "¿Deseas añadir un recordatorio de tu cita previa en tu calendario?", "No", "Sí"))
                 {
-                    // Partial DMS bookings never set SlotResponse, so this line depends on a slot
-                    // left over from before. If there is none, the exception is caught by the
-                    // outer handler after the booking has already been stored.
-                    var starTime = DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime();
+                    // Partial DMS bookings never set SlotResponse; their reminder takes the date.
+                    var starTime = SlotResponse != null ? DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime() : DateSelected;
 
                     try
                     {
@@ -2061,8 +2061,6 @@ namespace ZalreRen.ViewModels.Appointment
 
         private void ResetSlots()
         {
-            // _assessorSlots must already exist; ClearFullPreviousState creates it before calling
-            // this method.
             _assessorSlots.Clear();
             Slots.Clear();
             _slotSelected = null;

@@ -56,20 +56,20 @@ namespace ZalreRen.ViewModels.Appointment
         {
             using (UserDialogs.Instance.Loading("Cargando slots disponibles ...", maskType: MaskType.Black))
             {
-                // Makes up to six attempts: the first call plus five retries. Each retry blocks
-                // the calling thread for two seconds before the next attempt.
+                // Makes up to six attempts: the first call plus five retries. Each retry waits two
+                // seconds before the next attempt without holding the calling thread.
                 var retryPolicy = Policy.Handle<Exception>().RetryAsync(5,
-                    (exception, retryCount) =>
+                    async (exception, retryCount) =>
                     {
                         Log.Error(GetType().Name, $"Failed trying to load slots availability from dms remote API. {exception.Message}", exception);
                         UserDialogs.Instance.Toast("Se ha producido un error inesperado. Reintentando operación ...");
-                        Task.Delay(2000).Wait();
+                        await Task.Delay(2000);
                     });
                 await retryPolicy.ExecuteAsync(async () =>
                 {
-                    // Availabilities is appended to and never cleared, so dates added before a
-                    // failed attempt stay when the next attempt runs.
+                    // Cleared first, so a retry or a second load does not add the dates again.
                     DmsDealerAvailabilities = await GetAvailableSlots();
+                    Availabilities.Clear();
                     DmsDealerAvailabilities.ForEach(x =>
                     {
                         Availabilities.Add(x.FromDateTime);

@@ -84,6 +84,8 @@ namespace ZalreRen.ViewModels.Appointment
             DealerPrestigeServices.Clear();
             PrestigeServicesSelected.Clear();
             PrestigeServiceSelected = null;
+            IsMobilityVisible = false;
+            IsPrestigeVisible = false;
             completeServices.ForEach(x =>
             {
                 // Only the types "MOBILITY" and "PRESTIGE" are kept; services of any other type
