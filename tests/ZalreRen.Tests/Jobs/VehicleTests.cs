@@ -213,7 +213,9 @@ namespace ZalreRen.Tests.Jobs
             screen.WaitFor("Se ha cambiado el vehículo favorito.");
             screen.Execute("answer Aceptar");
 
-            var shown = screen.WaitFor("(VehiclePage)");
+            // The tab shows before its vehicles reload: wait for the reloaded carousel.
+            var shown = screen.WaitFor("carousel: position 0 of 2");
+            Assert.Contains("(VehiclePage)", shown);
             Assert.Contains("carousel: position 0 of 2", shown);
             Assert.Contains("label: Coche de Luis", shown);
             Assert.Contains("image ic_favorite_white_selected", shown);
