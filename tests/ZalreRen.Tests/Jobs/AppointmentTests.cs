@@ -89,15 +89,7 @@ namespace ZalreRen.Tests.Jobs
             var customer = await Customers.Onboard(_backend, "dlr-1");
             var screen = await Customers.StartAtHome(customer);
 
-            screen.Execute("tap Cita Previa");
-            screen.WaitFor("(AssessorPage)");
-            screen.Execute("tap Marta Gómez");
-            screen.Execute("tap Aceptar");
-            AppointmentCustomer.PickDay(screen, 1);
-            var hour = AppointmentCustomer.PickHour(screen, 2);
-            screen.WaitFor("(ReasonPage)");
-            screen.Execute("tap Avería");
-            screen.Execute("tap Aceptar");
+            var hour = AppointmentCustomer.DmsWithMartaForABreakdown(screen, 1, 2);
             screen.WaitFor("(MobilityPrestigePage)");
             screen.Execute("tap Recogida y entrega");
             screen.Execute("tap Aceptar");
@@ -124,15 +116,7 @@ namespace ZalreRen.Tests.Jobs
         {
             var customer = await Customers.Onboard(_backend, "dlr-1");
             var screen = await Customers.StartAtHome(customer);
-            screen.Execute("tap Cita Previa");
-            screen.WaitFor("(AssessorPage)");
-            screen.Execute("tap Marta Gómez");
-            screen.Execute("tap Aceptar");
-            AppointmentCustomer.PickDay(screen, 8);
-            AppointmentCustomer.PickHour(screen, 0);
-            screen.WaitFor("(ReasonPage)");
-            screen.Execute("tap Avería");
-            screen.Execute("tap Aceptar");
+            AppointmentCustomer.DmsWithMartaForABreakdown(screen, 8, 0);
             AppointmentCustomer.SkipServicesAndPromotions(screen);
             screen.WaitFor("(SummaryPage)");
 
@@ -625,6 +609,21 @@ namespace ZalreRen.Tests.Jobs
             screen.Execute("tap " + hours[index].Groups[1].Value);
             screen.Execute("tap Aceptar");
             return hours[index].Groups[2].Value;
+        }
+
+        /// <summary>A DMS booking with the advisor Marta Gómez: the index-th day and hour, "Avería"; returns the hour picked.</summary>
+        public static string DmsWithMartaForABreakdown(Screen screen, int day, int hour)
+        {
+            screen.Execute("tap Cita Previa");
+            screen.WaitFor("(AssessorPage)");
+            screen.Execute("tap Marta Gómez");
+            screen.Execute("tap Aceptar");
+            PickDay(screen, day);
+            var picked = PickHour(screen, hour);
+            screen.WaitFor("(ReasonPage)");
+            screen.Execute("tap Avería");
+            screen.Execute("tap Aceptar");
+            return picked;
         }
 
         /// <summary>Goes on from the services and the promotions without choosing any.</summary>
