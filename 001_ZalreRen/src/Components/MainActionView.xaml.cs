@@ -11,7 +11,7 @@ namespace ZalreRen.Components
                 propertyChanged: ActionTextPropertyChanged);
 
         /// <summary>
-        /// These defaults are read from application resources when the type is first used, so the
+        /// This default is read from application resources when the type is first used, so the
         /// resource must already be loaded by then.
         /// </summary>
         public static readonly BindableProperty ColorProperty =
@@ -19,11 +19,10 @@ namespace ZalreRen.Components
                 propertyChanged: ColorSourcePropertyChanged);
 
         /// <summary>
-        /// Change callbacks skip the default value, so the white text set in XAML stays until
-        /// TextColor is assigned.
+        /// The default is the white text set in XAML, so any other colour fires the change callback.
         /// </summary>
         public static readonly BindableProperty TextColorProperty =
-            BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(MainActionView), (Color)App.Current.Resources["ValviviaRedColor"], BindingMode.TwoWay,
+            BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(MainActionView), Color.White, BindingMode.TwoWay,
                 propertyChanged: TextColorSourcePropertyChanged);
 
         public static readonly BindableProperty CommandProperty =

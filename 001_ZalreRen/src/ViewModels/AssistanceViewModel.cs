@@ -4,6 +4,7 @@ using ZalreRen.Library.Dtos;
 using ZalreRen.Library.Logging;
 using ZalreRen.Mappers;
 using ZalreRen.Models;
+using ZalreRen.Resources;
 using ZalreRen.Views;
 using CommonServiceLocator;
 using Essentials.Location.Models;
@@ -156,9 +157,10 @@ namespace ZalreRen.ViewModels
 
         /// <summary>
         /// Sets AssistanceOpened from the server status: true only for "Pendiente". It also clears
-        /// the opposite status key so that "Pendiente" and "Cancelado" are not both kept.
+        /// the opposite status key so that "Pendiente" and "Cancelado" are not both kept. Returns
+        /// false when the status could not be read.
         /// </summary>
-        public async Task ComprobaAssistance()
+        public async Task<bool> ComprobaAssistance()
         {
             try
             {
@@ -188,13 +190,12 @@ namespace ZalreRen.ViewModels
                 // Properties are only kept in memory until SavePropertiesAsync runs, so every
                 // branch ends with a save.
                 await Application.Current.SavePropertiesAsync();
-
+                return true;
             }
             catch(Exception e)
             {
-                // Errors are only written to the console. Callers cannot tell a failed check from
-                // "no assistance".
                 Console.Write(e);
+                return false;
             }
         }
 
@@ -375,7 +376,11 @@ namespace ZalreRen.ViewModels
                     if (results == "Aceptar")
                     {
                         //Comprobamos que tenemos informados bien los campos de CurrentAssignedAssistance
-                        await ComprobaAssistance();
+                        if (!await ComprobaAssistance())
+                        {
+                            await Application.Current.MainPage.DisplayAlert(Literals.Error, Literals.Unexpected, Literals.Accept);
+                            return;
+                        }
                         await _assistanceService.CancelAssistance(new AssistanceCancellationRequestTO() {
                             CustomerId = Customer.Id,
                             ServiceId = CurrentAssignedAssistance.AssistanceAssignedId,

@@ -922,10 +922,10 @@ namespace ZalreRen.ViewModels
             else
             {
                 await AskIfWantsToSetItAsFavoriteAsync();
+                // This branch never called BeginLoad, so it leaves another load's state alone.
+                return;
             }
 
-            // Runs on every path, including the non-favourite branch, which never called
-            // BeginLoad.
             EndLoad();
         });
         #endregion Appointment

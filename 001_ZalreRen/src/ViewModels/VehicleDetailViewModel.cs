@@ -161,6 +161,7 @@ namespace ZalreRen.ViewModels
         {
           Logger.Error(GetType().Name, nameof(AcceptCommand) + " - Error saving detail", ex);
           Console.WriteLine(ex);
+          await Application.Current.MainPage.DisplayAlert(Literals.Error, Literals.Unexpected, Literals.Accept);
         }
       }
     });

@@ -74,7 +74,7 @@ namespace ZalreRen.Views
 
             // Runs even with no connection, so the permission request can come up on top of the
             // error page.
-            await Task.Factory.StartNew(async () =>
+            await Device.InvokeOnMainThreadAsync(async () =>
             {
 
             await Permissions.Current.RequestPermissionsAsync(new[]

@@ -11,6 +11,7 @@ using CarouselView.FormsPlugin.Abstractions;
 using Newtonsoft.Json;
 using Plugin.FirebasePushNotification.Abstractions;
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -115,14 +116,12 @@ namespace ZalreRen.ViewModels.Appointment
                     {
                         using (UserDialogs.Instance.Loading("Guardando imágenes ..."))
                         {
-                            // Each stream is read whole from its current position into a buffer of
-                            // its full length. A stream that was already read, or a Read that
-                            // returns fewer bytes, leaves trailing zeros in the upload.
+                            // Each stream is read whole from its start, however many reads that takes.
                             foreach (AppointmentImageModel appointment in Images)
                             {
 
-                                byte[] ms = new byte[appointment.Stream.Length];
-                                appointment.Stream.Read(ms, 0, ms.Length);
+                                appointment.Stream.Position = 0;
+                                byte[] ms = new BinaryReader(appointment.Stream).ReadBytes((int)appointment.Stream.Length);
                                 // Images are tied to the Id of the appointment held by the dealer
                                 // service, not to the response object returned just above.
                                 await _dealerAppointmentService.UploadDmsAppointmentImage(ms, appoint.Id);
@@ -298,8 +297,8 @@ namespace ZalreRen.ViewModels.Appointment
                         foreach (AppointmentImageModel appointment in Images)
                         {
 
-                            byte[] ms = new byte[appointment.Stream.Length];
-                            appointment.Stream.Read(ms, 0, ms.Length);
+                            appointment.Stream.Position = 0;
+                            byte[] ms = new BinaryReader(appointment.Stream).ReadBytes((int)appointment.Stream.Length);
                             await _dealerAppointmentService.UploadDmsAppointmentImage(ms, appointmentResponse.PinCode);
                         }
                     }

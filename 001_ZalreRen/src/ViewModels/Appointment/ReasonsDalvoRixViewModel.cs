@@ -47,9 +47,8 @@ namespace ZalreRen.ViewModels.Appointment
                     BeginLoad();
                     try
                     {
-                        // base.NextCommand starts NextPage without awaiting it, so EndLoad can run
-                        // before navigation finishes.
-                        base.NextCommand.Execute(null);
+                        // Navigation is awaited, so a second tap meanwhile finds the loading state.
+                        await OpenNextStep();
                     }
                     finally
                     {

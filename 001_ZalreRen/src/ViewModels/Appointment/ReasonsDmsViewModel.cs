@@ -35,7 +35,7 @@ namespace ZalreRen.ViewModels.Appointment
                     BeginLoad();
                     try
                     {
-                        base.NextCommand.Execute(null);
+                        await OpenNextStep();
                     }
                     finally
                     {

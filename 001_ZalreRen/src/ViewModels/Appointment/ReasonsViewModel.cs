@@ -32,10 +32,14 @@ namespace ZalreRen.ViewModels.Appointment
         {
             get
             {
-                // The body-work reason goes on through the insurance type and damage photos.
-                return new Command(async () => { if (ReasonSelected?.Reason == "Carrocería") await StartCarBodyWorkFlow(); else await NextPage(); });
+                return new Command(async () => await OpenNextStep());
             }
         }
+
+        /// <summary>
+        /// The body-work reason goes on through the insurance type and damage photos.
+        /// </summary>
+        protected async Task OpenNextStep() { if (ReasonSelected?.Reason == "Carrocería") await StartCarBodyWorkFlow(); else await NextPage(); }
 
         /// <summary>
         /// Shows an alert and returns false when no reason is selected.
