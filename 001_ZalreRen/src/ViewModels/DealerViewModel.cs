@@ -487,10 +487,10 @@ namespace ZalreRen.ViewModels
             try
             {
                 // Up to 3 attempts at the lowest accuracy; the third argument is passed as a
-                // fallback address. A saved location counts as success.
+                // fallback address. The fallback address's position counts as success.
                 var response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, "Calle Ejemplo 1, 00000 Ciudad Ejemplo");
 
-                if (response.ResponseType == LocationResponseType.Success || response.ResponseType == LocationResponseType.UsingSavedLocation)
+                if (response.ResponseType == LocationResponseType.Real || response.ResponseType == LocationResponseType.Fallback)
                 {
                     _currentLatitude = response.Location.Latitude;
                     _currentLongitude = response.Location.Longitude;
@@ -736,7 +736,7 @@ namespace ZalreRen.ViewModels
 
                     response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, "Parque Empresarial Ejemplo, Calle Ejemplo 1, 00000 Ciudad Ejemplo");
 
-                    if (response.ResponseType == LocationResponseType.Success || response.ResponseType == LocationResponseType.UsingSavedLocation)
+                    if (response.ResponseType == LocationResponseType.Real || response.ResponseType == LocationResponseType.Fallback)
                     {
                         await App.Current.MainPage.Navigation.PushAsync(new DealersMapPage(Dealers, (int)DealersMapStates.SearchDealers, response.Location));
                     }

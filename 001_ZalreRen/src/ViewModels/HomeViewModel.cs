@@ -906,12 +906,12 @@ namespace ZalreRen.ViewModels
 
                     try
                     {
-                        // A reported Failure shows a generic error. A thrown exception is treated
+                        // A reported Error shows a generic error. A thrown exception is treated
                         // as location being unavailable, and the user is offered the device
                         // settings.
                         var response = await this._locationService.TryGetCurrentLocation(0, GeolocationAccuracy.Best, "");
 
-                        if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Failure)
+                        if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Error)
                         {
                             Log.Error(GetType().Name, "Error getting location.", response.Exception);
 

@@ -82,7 +82,7 @@ namespace ZalreRen.ViewModels
         }
 
         /// <summary>
-        /// Three attempts at the lowest accuracy; only a timeout is logged and skipped, other
+        /// Three attempts at the lowest accuracy; only an error is logged and skipped, other
         /// response types go on to read the location.
         /// </summary>
         private async Task SaveDataAsync()
@@ -90,7 +90,7 @@ namespace ZalreRen.ViewModels
             // Get Location
             var response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest);
 
-            if (response.ResponseType == LocationResponseType.Timeout)
+            if (response.ResponseType == LocationResponseType.Error)
             {
                 Log.Error(GetType().Name, "Unable to get location.", response.Exception);
             }

@@ -177,8 +177,7 @@ namespace ZalreRen.ViewModels
             // level; a coarse fix is enough to rank dealers by distance.
             currentLocation = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, string.Empty);
 
-            // A cached last-known position is accepted as well as a fresh one.
-            if (currentLocation.ResponseType == LocationResponseType.Success || currentLocation.ResponseType == LocationResponseType.FromLastLocation)
+            if (currentLocation.ResponseType == LocationResponseType.Real)
             {
                 _currentLatitude = currentLocation.Location.Latitude;
                 _currentLongitude = currentLocation.Location.Longitude;
@@ -598,7 +597,7 @@ namespace ZalreRen.ViewModels
 
                     LocationResponse response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, string.Empty);
 
-                    if (response.ResponseType == LocationResponseType.Success || response.ResponseType == LocationResponseType.FromLastLocation)
+                    if (response.ResponseType == LocationResponseType.Real)
                     {
                         // Passes a copy of the dealer list, so changes the map page makes to the
                         // collection do not reach Dealers; the dealer objects themselves are

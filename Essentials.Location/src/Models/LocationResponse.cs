@@ -19,9 +19,6 @@ namespace Essentials.Location.Models
 	{
 		Real,
 		Fallback,
-		Error,
-		Success = Real, GpsSuccessful = Real, NetworkSuccessful = Real, Allowed = Real, FromLastLocation = Real,
-		UsingSavedLocation = Fallback, LocationNotStarted = Fallback,
-		Failure = Error, Timeout = Error
+		Error
 	}
 }

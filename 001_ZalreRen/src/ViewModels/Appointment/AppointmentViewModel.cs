@@ -268,8 +268,7 @@ namespace ZalreRen.ViewModels.Appointment
             // The location service is asked with a value of 3 and the lowest accuracy. A coarse
             // fix is enough to sort dealers by distance.
             Essentials.Location.Models.LocationResponse response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, "");
-            if (response.ResponseType == Essentials.Location.Models.LocationResponseType.GpsSuccessful ||
-                response.ResponseType == Essentials.Location.Models.LocationResponseType.NetworkSuccessful)
+            if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Real)
             {
                 _currentLatitude = response.Location.Latitude;
                 _currentLongitude = response.Location.Longitude;
@@ -971,8 +970,7 @@ namespace ZalreRen.ViewModels.Appointment
             }
 
             Essentials.Location.Models.LocationResponse response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, "");
-            if (response.ResponseType == Essentials.Location.Models.LocationResponseType.GpsSuccessful ||
-                response.ResponseType == Essentials.Location.Models.LocationResponseType.NetworkSuccessful)
+            if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Real)
             {
                 await Application.Current.MainPage.Navigation.PushAsync(new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), 1, response.Location));
             }

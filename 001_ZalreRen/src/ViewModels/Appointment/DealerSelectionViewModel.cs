@@ -156,10 +156,10 @@ namespace ZalreRen.ViewModels.Appointment
                     }
 
                     var response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, DefaultLocationAddress);
-                    // LocationNotStarted is accepted alongside Allowed, so the map still opens
-                    // with whatever location the service returned in that case.
-                    if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Allowed ||
-                        response.ResponseType == Essentials.Location.Models.LocationResponseType.LocationNotStarted)
+                    // The fallback address's position is accepted alongside a real one, so the map
+                    // still opens with whatever location the service returned in that case.
+                    if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Real ||
+                        response.ResponseType == Essentials.Location.Models.LocationResponseType.Fallback)
                     {
                         await Application.Current.MainPage.Navigation.PushAsync(
                             new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), 1, response.Location));
@@ -265,8 +265,8 @@ namespace ZalreRen.ViewModels.Appointment
             }
 
             Essentials.Location.Models.LocationResponse response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, DefaultLocationAddress);
-            if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Allowed ||
-                response.ResponseType == Essentials.Location.Models.LocationResponseType.LocationNotStarted)
+            if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Real ||
+                response.ResponseType == Essentials.Location.Models.LocationResponseType.Fallback)
             {
                 _currentLatitude = response.Location.Latitude;
                 _currentLongitude = response.Location.Longitude;
