@@ -30,6 +30,7 @@ namespace Android.OS
     /// </summary>
     public enum BuildVersionCodes
     {
+        Lollipop = 21,
         Q = 29
     }
 

@@ -49,7 +49,7 @@ namespace ZalreRen.Tests.App
         {
             Phones.StartNew();
             Assert.IsType<ZalreRen.Droid.DependencyServices.DeviceInfo_Android>(Backend.Get<ZalreRen.DependencyServices.IDeviceInfo>());
-            Assert.IsType<ZalreRen.Droid.Services.ZalreRen.Droid.Services.AppointmentService>(Backend.Get<ZalreRen.Library.Contracts.IAppointmentService>());
+            Assert.IsType<ZalreRen.Droid.Services.AppointmentService>(Backend.Get<ZalreRen.Library.Contracts.IAppointmentService>());
         }
     }
 }

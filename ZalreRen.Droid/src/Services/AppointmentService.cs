@@ -12,11 +12,11 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Content.PM;
 using Xamarin.Forms;
-using ZalreRen.Droid.Services.ZalreRen.Droid.Services;
+using ZalreRen.Droid.Services;
 using ZalreRen;
 
 [assembly: Dependency(typeof(AppointmentService))]
-namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
+namespace ZalreRen.Droid.Services
 {
     public class AppointmentService : IAppointmentService
     {
@@ -83,10 +83,6 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
             }
             else
             {
-                id = long.Parse(uriEvent.LastPathSegment);
-
-
-
                 ContentValues reminderValues = new ContentValues();
                 reminderValues.Put("minutes", alarmMinutes);
                 reminderValues.Put("event_id", id);
@@ -95,7 +91,7 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
                 reminderValues.Put("method", 1);
 
 
-                global::Android.Net.Uri uriReminder = Android.App.Application.Context.ContentResolver.Insert(CalendarContract.Reminders.ContentUri, reminderValues);
+                Android.App.Application.Context.ContentResolver.Insert(CalendarContract.Reminders.ContentUri, reminderValues);
 
                 tcs.SetResult(id.ToString());
             }
@@ -139,9 +135,6 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
                 return tcs.Task;
             }
 
-            id = long.Parse(uriEvent.LastPathSegment);
-
-
 
             ContentValues reminderValues = new ContentValues();
             reminderValues.Put("minutes", alarmMinutes);
@@ -149,7 +142,7 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
             reminderValues.Put("method", 1);
 
 
-            global::Android.Net.Uri uriReminder = Android.App.Application.Context.ContentResolver.Insert(CalendarContract.Reminders.ContentUri, reminderValues);
+            Android.App.Application.Context.ContentResolver.Insert(CalendarContract.Reminders.ContentUri, reminderValues);
 
             tcs.SetResult(true);
             return tcs.Task;
@@ -175,7 +168,7 @@ namespace ZalreRen.Droid.Services.ZalreRen.Droid.Services
         private static void RequestAppPermissions()
         {
             // Below API 21 nothing is requested.
-            if ((int)global::Android.OS.Build.VERSION.SdkInt < 21)
+            if (global::Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
                 // No need to check for or request permissions on older Android versions
                 return;
 
