@@ -59,9 +59,9 @@ namespace ZalreRen
             try
             {
                 string version = CommonServiceLocator.ServiceLocator.Current.GetInstance<DependencyServices.IDeviceInfo>().GetVersionNumber();
-                string forceUpdatePlaform = CommonServiceLocator.ServiceLocator.Current.GetInstance<DependencyServices.IDeviceInfo>().GetForceUpdatePlaftorm();
+                string forceUpdatePlatform = CommonServiceLocator.ServiceLocator.Current.GetInstance<DependencyServices.IDeviceInfo>().GetForceUpdatePlatform();
                 await CommonServiceLocator.ServiceLocator.Current.GetInstance<IAlertsService>().GetAlertsAsync();
-                var forceUpdate = await customerService.GetForceUpdate(version, forceUpdatePlaform);
+                var forceUpdate = await customerService.GetForceUpdate(version, forceUpdatePlatform);
                 if (forceUpdate.ForceUpdate)
                 {
                     await Application.Current.MainPage.DisplayAlert("Actualización necesaria", "Es necesario actualizar la aplicación ZalreRen Service.", "Aceptar");

@@ -41,6 +41,6 @@ namespace ZalreRen.DependencyServices
         /// Gets the force update plaftorm.
         /// </summary>
         /// <returns>The Platform iOS_PRO or Android_PRO.</returns>
-        string GetForceUpdatePlaftorm();
+        string GetForceUpdatePlatform();
     }
 }

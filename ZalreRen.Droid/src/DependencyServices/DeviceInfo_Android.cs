@@ -34,7 +34,7 @@ namespace ZalreRen.Droid.DependencyServices
         /// <summary>
         /// Upper-case platform name, separate from GetPlatform, for the forced-update check.
         /// </summary>
-        public string GetForceUpdatePlaftorm()
+        public string GetForceUpdatePlatform()
         {
             return "ANDROID";
         }

@@ -486,7 +486,7 @@ namespace ZalreRen.Tests.Jobs
 
             public string GetVersionNumber() => "0.9.0";
 
-            public string GetForceUpdatePlaftorm() => _installed.GetForceUpdatePlaftorm();
+            public string GetForceUpdatePlatform() => _installed.GetForceUpdatePlatform();
 
             public string GetPlatform() => _installed.GetPlatform();
 
