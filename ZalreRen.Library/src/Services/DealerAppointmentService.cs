@@ -201,7 +201,7 @@ namespace ZalreRen.Library.Services
 
             form.Add(content);
 
-            var response = new HttpRequest<MultipartFormDataContent>
+            var httpRequest = new HttpRequest<MultipartFormDataContent>
             {
                 ApiDefaultMediaType = _prestigeConfiguration.ApiDefaultMediaType,
                 ApiPlatformChannel = _prestigeConfiguration.ApiPlatformChannel,
@@ -212,7 +212,7 @@ namespace ZalreRen.Library.Services
 
             // A failed upload is thrown, as the other calls here do, so the caller does not take
             // the image as stored.
-            var result = await _apiManagerService.PostPhotoAsync<MultipartFormDataContent, NullRequest>(response, form);
+            var result = await _apiManagerService.PostPhotoAsync<MultipartFormDataContent, NullRequest>(httpRequest, form);
             if (!result.IsSuccess)
                 throw result.ExceptionMessage ?? new Exception("Error inesperado en el servidor.");
         }
