@@ -115,11 +115,11 @@ namespace ZalreRen.Library.Services
 		{
 			// ExpiresIn is treated as a Unix timestamp in seconds, not a duration. With no token
 			// yet, the epoch stands in for the expiry, so the first call authenticates.
-			var issue = DateTimeUtils.FromUnixTimeSeconds(AuthToken?.ExpiresIn ?? 0);
+			var expiry = DateTimeUtils.FromUnixTimeSeconds(AuthToken?.ExpiresIn ?? 0);
 			var currentDate = DateTime.UtcNow;
 			// Renews from five minutes before the expiry, so no request goes out with a token
 			// that lapses on the way.
-			if (issue <= currentDate.AddMinutes(5))
+			if (expiry <= currentDate.AddMinutes(5))
 			{
 				await Authenticate();
 				return AuthToken;
