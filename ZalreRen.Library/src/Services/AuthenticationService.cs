@@ -107,8 +107,7 @@ namespace ZalreRen.Library.Services
 				TheEmail = userName
 			};
 
-			var result = await _loginService.PostRegistrationCredentialsRecovering(email, AuthToken.AccessToken);
-			return result;
+			return await _loginService.PostRegistrationCredentialsRecovering(email, AuthToken.AccessToken);
 		}
 
 		public async Task<AuthToken> Token()

@@ -188,9 +188,7 @@ namespace ZalreRen.Library.Services
                 Url = string.Format(_prestigeConfiguration.PrestigeBaseUrl + _prestigeConfiguration.PostCustomerVehicleEndpoint, _authenticationService.Account.CustomerId)
             };
 
-            var response = await _apiManagerService.PostAsync<CustomerVehicle, CustomerVehicle>(request);
-
-            return response;
+            return await _apiManagerService.PostAsync<CustomerVehicle, CustomerVehicle>(request);
         }
 
         /// <summary>
@@ -368,9 +366,7 @@ namespace ZalreRen.Library.Services
                 Url = _prestigeConfiguration.PrestigeBaseUrl + _prestigeConfiguration.PostCustomerProfileFavoriteVehicleEndpoint
             };
 
-            var response = await _apiManagerService.PostAsync<CustomerFavoriteVehicle, Customer>(request);
-
-            return response;
+            return await _apiManagerService.PostAsync<CustomerFavoriteVehicle, Customer>(request);
         }
 
         public async Task<CollectionsNotification> GetCustomerNotificationsAsync(string customerId)
@@ -462,9 +458,7 @@ namespace ZalreRen.Library.Services
                 Url = string.Format(_prestigeConfiguration.PrestigeBaseUrl + _prestigeConfiguration.PostCustomerVehiclePhotoEndpoint, vehicleId, _authenticationService.Account.CustomerId)
             };
 
-            var response = await _apiManagerService.PostPhotoAsync<MultipartFormDataContent, CustomerVehicle>(request, content);
-
-            return response;
+            return await _apiManagerService.PostPhotoAsync<MultipartFormDataContent, CustomerVehicle>(request, content);
         }
         /// <summary>
         /// This sends a DELETE to the same endpoint setting that UpdateVehiclePhoto posts to, with
