@@ -85,24 +85,24 @@ namespace ZalreRen.Library.Services
 
         private void InitializeInternalSocketEvents()
         {
-            Socket.On(Quobject.SocketIoClientDotNet.Client.Socket.EVENT_RECONNECT_ATTEMPT, (fn) =>
+            Socket.On(Quobject.SocketIoClientDotNet.Client.Socket.EVENT_RECONNECT_ATTEMPT, (data) =>
             {
                 Console.WriteLine("CHAT_EVENT_RECONNECT_ATTEMPT");
-                OnReconnectAttempt?.Invoke(fn, new EventArgs());
+                OnReconnectAttempt?.Invoke(data, new EventArgs());
             });
 
-            Socket.On(Quobject.SocketIoClientDotNet.Client.Socket.EVENT_RECONNECTING, (fn) =>
+            Socket.On(Quobject.SocketIoClientDotNet.Client.Socket.EVENT_RECONNECTING, (data) =>
             {
                 Console.WriteLine("CHAT_EVENT_RECONNECTING");
-                OnReconnecting?.Invoke(fn, new EventArgs());
+                OnReconnecting?.Invoke(data, new EventArgs());
                 // Set after subscribers are notified. The next EVENT_CONNECT checks this flag.
                 IsReconnecting = true;
             });
 
-            Socket.On(Quobject.SocketIoClientDotNet.Client.Socket.EVENT_CONNECT, async (fn) =>
+            Socket.On(Quobject.SocketIoClientDotNet.Client.Socket.EVENT_CONNECT, async (data) =>
             {
                 Console.WriteLine("CHAT_Connected");
-                OnConnect?.Invoke(fn, new EventArgs());
+                OnConnect?.Invoke(data, new EventArgs());
 
                 // The connect after a reconnect rebuilds the socket so that a fresh access token
                 // goes into the query. It then rejoins the last room.
