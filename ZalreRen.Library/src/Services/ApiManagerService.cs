@@ -4,6 +4,7 @@ using ZalreRen.Library.Factories;
 using ZalreRen.Library.Utils;
 using Newtonsoft.Json;
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Reflection;
@@ -83,7 +84,7 @@ namespace ZalreRen.Library.Services
 					Log.Error(GetType().Name, "Error on GET.", exception);
 					// Transport and parse errors are reported as status 500, so they cannot be
 					// told apart from a real server 500.
-					return new ApiResponse<TOutput> { IsSuccess = false, ExceptionMessage = exception, StatusCode = 500 };
+					return new ApiResponse<TOutput> { IsSuccess = false, ExceptionMessage = exception, StatusCode = (int)HttpStatusCode.InternalServerError };
 				}
 				finally
 				{
