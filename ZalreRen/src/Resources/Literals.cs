@@ -20,7 +20,7 @@ namespace ZalreRen.Resources
         public const string CitaPrevia = "Cita Previa";
         public const string NoHoursAvailableForSelectedDate = "No se han encontrado horas disponibles para la fecha indicada.";
         public const string GenericErrorCitaPrevia = "No ha sido posible tramitar la Cita Previa, vuelve a intentarlo.";
-        public const string ShouldSelecteDateError = "Debes seleccionar una fecha.";
+        public const string ShouldSelectDateError = "Debes seleccionar una fecha.";
         public const string ShouldSelectAppointmentReasonError = "Debes indicar el motivo de la cita.";
        
         /// <summary>
@@ -30,7 +30,7 @@ namespace ZalreRen.Resources
         public const string ShouldSelectVehicleError = "Debes seleccionar un vehículo.";     
         public const string ShouldSelectAssessorError = "Debes seleccionar un asesor.";
         public const string ShouldSelectInsuranceError = "Debes seleccionar el tipo de seguro";
-        public const string ShouldSelectDateError = "Debes seleccionar una hora.";
+        public const string ShouldSelectHourError = "Debes seleccionar una hora.";
         public const string ShouldSelectDayMoment = "Debes seleccionar un momento del día."; 
         #endregion
         /// <summary>
@@ -53,7 +53,7 @@ namespace ZalreRen.Resources
         /// </summary>
         public const string AddAppointmentToCalendar = "¿Deseas añadir un recordatorio de tu cita previa en tu calendario?";
         public const string AddAppointmentToCalendarError = "No se ha podido crear el recordatorio ya que no tienes el acceso al Calendario habilitado.";
-        public const string ReminderCrearedTitle = "Recordatorio creado";
+        public const string ReminderCreatedTitle = "Recordatorio creado";
         public const string ReminderCreatedBody = "Cita previa añadida al calendario";
         public const string ReminderErrorGeneric = "No se ha podido crear el recordatorio.";
         public const string AppointmentGeneralError = "Ha habido un error en la tramitación de la Cita Previa.";
@@ -97,7 +97,7 @@ namespace ZalreRen.Resources
         /// </summary>
         public const string CancelAction = "Cancel";
         public const string AssistanceReason = "Motivo de la asistencia";
-        public const string AssistanceCaneledBody = "La solicitud de asistencia ha sido cancelada.";
+        public const string AssistanceCanceledBody = "La solicitud de asistencia ha sido cancelada.";
         public const string AssistanceNotStartedTitle = "Asistencia no iniciada";
         /// <summary>
         /// Starts with ". " because it is appended to a preceding reason sentence. For example,
@@ -275,7 +275,7 @@ namespace ZalreRen.Resources
         public const string VehicleAdded = "Vehículo añadido correctamente";
         public const string NoNotifications = "No tienes notificaciones.";
         public const string AllFieldMustBeSet = "Se deben rellenar todos los campos.";
-        public const string RequiredFiledsMustBeSet = "Se deben rellenar como mínimo nombre, modelo y matrícula.";
+        public const string RequiredFieldsMustBeSet = "Se deben rellenar como mínimo nombre, modelo y matrícula.";
         public const string ValidNameMustBeProvided = "Debes introducir un Nombre y Apellido que tengan como mínimo 2 caracteres.";
         public const string ValidDriverMustBeProvided = "Debes introducir un nombre de Conductor que tenga como mínimo 2 caracteres.";
         public const string ValidPhoneMustBeProvided = "Debes introducir un número de teléfono válido de 9 cifras.";
@@ -337,7 +337,7 @@ namespace ZalreRen.Resources
         public const string IfYouArriveSoon = "Si llegaras temprano ¿con qué te entretendrías?\nRevive cada encuentro con nosotros como si fuera el primero";
         #region Contact fields
         public const string Name = "Nombre";
-        public const string Surnamme = "Apellidos";
+        public const string Surnames = "Apellidos";
         public const string Phone = "Teléfono";
         public const string MobPhone = "Móvil";
         public const string Id = "DNI";
