@@ -37,7 +37,7 @@ namespace ZalreRen.Helpers
 			if (messageVm.UserId == App.UserId )
             {
                 // Type 101 selects the image cell. Every other type uses the text cell.
-                if (messageVm.Type == 101)
+                if (messageVm.Type == ViewModels.ChatViewModel.ImageMessageType)
 				{
 					return outgoingImageDataTemplate;
 				}
@@ -49,7 +49,7 @@ namespace ZalreRen.Helpers
                 
             }
             else {
-                if (messageVm.Type == 101)
+                if (messageVm.Type == ViewModels.ChatViewModel.ImageMessageType)
 				{
 					return incomingImageDataTemplate;
 				}
