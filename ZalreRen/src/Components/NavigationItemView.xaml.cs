@@ -118,7 +118,7 @@ namespace ZalreRen.Components
 		private static void IconSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
 			var item = (NavigationItemView)bindable;
-			item.Icon.Source = (string)newValue.ToString();
+			item.Icon.Source = newValue.ToString();
 		}
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace ZalreRen.Components
 			var item = (NavigationItemView)bindable;
 
 			var tapGestureRecognizer = new TapGestureRecognizer();
-			tapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandProperty, (string)newValue.ToString(), BindingMode.TwoWay);
+			tapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandProperty, newValue.ToString(), BindingMode.TwoWay);
 
 			// Clearing first keeps a single recognizer on each element when the path changes
 			// again.
