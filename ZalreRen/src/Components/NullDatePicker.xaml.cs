@@ -90,10 +90,10 @@ namespace ZalreRen.Components
 
         private void setDateInFields(DateTime date)
         {
-            TextEntry.Text = Convert.ToDateTime(date).ToString(FORMAT);
+            TextEntry.Text = date.ToString(FORMAT);
             // Setting DateInput raises DateInputPropertyChanged, which parses this string back and
             // reapplies it to the entry and picker.
-            DateInput = Convert.ToDateTime(date).ToString();
+            DateInput = date.ToString();
         }
     }
 }
