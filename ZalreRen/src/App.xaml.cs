@@ -57,8 +57,8 @@ namespace ZalreRen
                 // is stored.
                 if (userNameStored.Result != null)
                 {
-                    var repository = ServiceLocator.Current.GetInstance<Library.Contracts.IAuthenticationService>();
-                    repository.RestoreCredentials(userNameStored.Result, passwordStored.Result);
+                    var authenticationService = ServiceLocator.Current.GetInstance<Library.Contracts.IAuthenticationService>();
+                    authenticationService.RestoreCredentials(userNameStored.Result, passwordStored.Result);
                     MainPage = new NavigationPage(new LoadingPage());
                 }
                 else
