@@ -26,7 +26,7 @@ namespace ZalreRen.Models
 		}
 
 		public List<string> WaitingTime { get; set; }
-		public List<string> PreferedChannel { get; set; }
+		public List<string> PreferredChannel { get; set; }
 		public List<string> FavoriteDrink { get; set; }
 
 		/// <summary>
@@ -54,12 +54,12 @@ namespace ZalreRen.Models
 			}
 		}
 
-		public string PreferedChannelItems
+		public string PreferredChannelItems
 		{
 			get
 			{
 				string items = "";
-				foreach (var item in PreferedChannel)
+				foreach (var item in PreferredChannel)
 				{
 					if (items.Equals(""))
 					{
