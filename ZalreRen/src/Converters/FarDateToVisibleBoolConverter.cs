@@ -5,7 +5,7 @@ using Xamarin.Forms;
 namespace ZalreRen.Converters
 {
     /// <summary>
-    /// Hides a date that is only a stand-in for "no end": true while the date is less than ten
+    /// Hides a date that is only a placeholder for "no end": true while the date is less than ten
     /// years ahead, false for anything later.
     /// </summary>
     public class FarDateToVisibleBoolConverter : IValueConverter
