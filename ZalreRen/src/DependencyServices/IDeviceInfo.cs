@@ -38,7 +38,7 @@ namespace ZalreRen.DependencyServices
         string GetPlatform();
         
         /// <summary>
-        /// Gets the force update plaftorm.
+        /// Gets the force update platform.
         /// </summary>
         /// <returns>The Platform iOS_PRO or Android_PRO.</returns>
         string GetForceUpdatePlatform();
