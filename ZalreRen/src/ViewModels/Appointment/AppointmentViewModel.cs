@@ -972,7 +972,7 @@ namespace ZalreRen.ViewModels.Appointment
             Essentials.Location.Models.LocationResponse response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, "");
             if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Real)
             {
-                await Application.Current.MainPage.Navigation.PushAsync(new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), 1, response.Location));
+                await Application.Current.MainPage.Navigation.PushAsync(new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), (int)DealersMapStates.SetDealerId, response.Location));
             }
             else
             {
