@@ -623,11 +623,11 @@ namespace ZalreRen.ViewModels.Appointment
                 if (_assessorSelected != value)
                 {
                     _assessorSelected = value;
-                    foreach (AssessorModel assesor in Assessors)
+                    foreach (AssessorModel assessor in Assessors)
                     {
-                        if (assesor != _assessorSelected)
+                        if (assessor != _assessorSelected)
                         {
-                            assesor.IsSelected = false;
+                            assessor.IsSelected = false;
                         }
                     }
                     _assessorSelected.IsSelected = true;
@@ -1600,11 +1600,11 @@ namespace ZalreRen.ViewModels.Appointment
                 {
                     // The slot is a Unix time and is converted to local time for the calendar
                     // entry. Start and end are the same instant, and the last argument is 30.
-                    var starTime = DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime();
+                    var startTime = DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime();
 
                     try
                     {
-                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, starTime, starTime, 30);
+                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, startTime, startTime, 30);
                         // An empty id from CreateAlarmAsync is read as calendar access not being
                         // granted.
                         if (string.IsNullOrWhiteSpace(_appointmentId))
@@ -1652,11 +1652,11 @@ namespace ZalreRen.ViewModels.Appointment
                 await Application.Current.MainPage.DisplayAlert("Cita Previa", "Solicitud de cita tramitada.", "Aceptar");
                 if (!await Application.Current.MainPage.DisplayAlert("Cita Previa", "¿Deseas añadir un recordatorio de tu cita previa en tu calendario?", "No", "Sí"))
                 {
-                    var starTime = DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime();
+                    var startTime = DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime();
 
                     try
                     {
-                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, starTime, starTime, 30);
+                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, startTime, startTime, 30);
                         if (string.IsNullOrWhiteSpace(_appointmentId))
                         {
                             await Application.Current.MainPage.DisplayAlert("Atención", "No se ha podido crear el recordatorio ya que no tienes el acceso al Calendario habilitado.", "Ok");
@@ -1695,11 +1695,11 @@ namespace ZalreRen.ViewModels.Appointment
                 if (!await Application.Current.MainPage.DisplayAlert("Cita Previa", "¿Deseas añadir un recordatorio de tu cita previa en tu calendario?", "No", "Sí"))
                 {
                     // Partial DMS bookings never set SlotResponse; their reminder takes the date.
-                    var starTime = SlotResponse != null ? DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime() : DateSelected;
+                    var startTime = SlotResponse != null ? DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime() : DateSelected;
 
                     try
                     {
-                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, starTime, starTime, 30);
+                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, startTime, startTime, 30);
                         if (string.IsNullOrWhiteSpace(_appointmentId))
                         {
                             await Application.Current.MainPage.DisplayAlert("Atención", "No se ha podido crear el recordatorio ya que no tienes el acceso al Calendario habilitado.", "Ok");
