@@ -1177,8 +1177,7 @@ namespace ZalreRen.ViewModels.Appointment
                 return;
             }
 
-            StatementCarImagePage statementCarImagePage = new StatementCarImagePage();
-            await Application.Current.MainPage.Navigation.PushAsync(statementCarImagePage);
+            await Application.Current.MainPage.Navigation.PushAsync(new StatementCarImagePage());
 
 
             EndLoad();
@@ -1211,8 +1210,7 @@ namespace ZalreRen.ViewModels.Appointment
             }
             else
             {
-                InsuranceTypeSelectionPage page = new InsuranceTypeSelectionPage();
-                await Application.Current.MainPage.Navigation.PushAsync(page);
+                await Application.Current.MainPage.Navigation.PushAsync(new InsuranceTypeSelectionPage());
             }
             EndLoad();
         });
@@ -1415,7 +1413,7 @@ namespace ZalreRen.ViewModels.Appointment
                     }
                     else if (_dealerService.Appointment != null)
                     {
-                        string favoriteDealerId = _customerService.Customer.FavoriteDealerId;
+                        _ = _customerService.Customer.FavoriteDealerId;
 
                         string favoriteDealerCode = CommonServiceLocator.ServiceLocator.Current.GetInstance<IDealerService>().CurrentDealer.Dealer.Code;
                         // Booking-mode cancellations go to the address returned by getSOAEmail for
@@ -1576,7 +1574,7 @@ namespace ZalreRen.ViewModels.Appointment
 
             try
             {
-                string favoriteDealerId = _customerService.Customer.FavoriteDealerId;
+                _ = _customerService.Customer.FavoriteDealerId;
 
                 string favoriteDealerCode = CommonServiceLocator.ServiceLocator.Current.GetInstance<IDealerService>().CurrentDealer.Dealer.Code;
                 var createdAppointment = await _dealerService.PostBookingConfirmAppointmentAsync(request, Library.Utils.DalvorixAppointmentUtils.getSOAEmail(favoriteDealerCode));
@@ -1591,7 +1589,6 @@ namespace ZalreRen.ViewModels.Appointment
                     return;
                 }
 
-                Library.Dtos.Appointment bookingAppointment = _dealerService.Appointment;
                 await Application.Current.MainPage.DisplayAlert("Cita Previa", "Solicitud de cita tramitada.", "Aceptar");
 
                 // The buttons are "No" then "Sí", so DisplayAlert returns true for "No". Negating
@@ -1882,28 +1879,24 @@ namespace ZalreRen.ViewModels.Appointment
             var today = DateTime.Now;
             if (Dealer.DmsRecommended && DealerAppointmentInformation.DmsAvailable)
             {
-                var dealerAvailablities = await _dealerAppointmentService.GetDealerBetweenDatesAvailabilitiesDmsAsync(
+                DmsFullAvailabilities = await _dealerAppointmentService.GetDealerBetweenDatesAvailabilitiesDmsAsync(
                     BuildAvailabilityRequest(
                         DateTimeUtils.GetBeginOfTheDay(today.AddDays(1)),
                         DateTimeUtils.GetEndOfTheMonth(today.AddMonths(5).Month, today.AddMonths(5).Year)
                     )
                 );
-
-                DmsFullAvailabilities = dealerAvailablities;
                 // Availabilities keeps only the start times, so DayHoursCommand can check dates
                 // the same way in both modes.
                 Availabilities = DmsFullAvailabilities.Select(c => c.FromDateTime).ToList();
             }
             else if (IsLegacyBooking)
             {
-                List<DateTime> dealerAvailablities = await _dealerAppointmentService.GetDealerAvailabilitiesBookingModeAsync(
+                Availabilities = await _dealerAppointmentService.GetDealerAvailabilitiesBookingModeAsync(
                     BuildAvailabilityRequest(
                         today,
                         DateTimeUtils.GetEndOfTheMonth(today.AddMonths(5).Month, today.AddMonths(5).Year)
                     )
                 );
-
-                Availabilities = dealerAvailablities;
             }
         }
 
@@ -1939,12 +1932,10 @@ namespace ZalreRen.ViewModels.Appointment
 
         public async Task LoadDealerAppointmentInformation()
         {
-            DealerAppointmentInformationModel responseModel;
             if (Dealer.DmsRecommended)
             {
                 DealerAppointmentInformation response = await _dealerAppointmentService.GetDealerAppointmentInformationAsync(Dealer.Id);
-                responseModel = DealerMapper.MapDealerAppointmentInformationDto(response);
-                DealerAppointmentInformation = responseModel;
+                DealerAppointmentInformation = DealerMapper.MapDealerAppointmentInformationDto(response);
                 FillAssessors();
             }
         }
