@@ -92,39 +92,39 @@ namespace ZalreRen.ViewModels.Appointment
             {
                 //Llamar al endpoint de Valvivia.com (service appointment/booking/confirm)
                 _ = ServiceLocator.Current.GetInstance<ICustomerService>().Customer.FavoriteDealerId;
-                IDealerService _dealerService = ServiceLocator.Current.GetInstance<IDealerService>();
-                var code = _dealerService.CurrentDealer.Dealer.Code;
+                IDealerService dealerService = ServiceLocator.Current.GetInstance<IDealerService>();
+                var code = dealerService.CurrentDealer.Dealer.Code;
 
                 // The booking is confirmed against a mailbox derived from the current dealer's
                 // code, while the request's DealerId may come from DealerSelected or from the
                 // favourite dealer.
-                Library.Dtos.Appointment appointmentResponse = await _dealerService.PostBookingConfirmAppointmentAsync(appointmentRequest, DalvorixAppointmentUtils.getSOAEmail(code));
+                Library.Dtos.Appointment appointmentResponse = await dealerService.PostBookingConfirmAppointmentAsync(appointmentRequest, DalvorixAppointmentUtils.getSOAEmail(code));
                 // A non-empty Messages list is treated as a rejection, so no images are uploaded
                 // and no reminder is offered.
                 if (appointmentResponse.Messages!=null && appointmentResponse.Messages.Count > 0)
                 {
                     await Application.Current.MainPage.DisplayAlert("Atención", appointmentResponse.Messages.FirstOrDefault(), "Aceptar");
-                    _dealerService.Appointment = null;
+                    dealerService.Appointment = null;
                     return true;
 
                 }
                 else
                 {
                     //Llamar a valvivia.com para la subida de imagenes
-                    Library.Dtos.Appointment appoint = _dealerService.Appointment;
+                    Library.Dtos.Appointment appoint = dealerService.Appointment;
                     if (Images != null && Images.Any())
                     {
                         using (UserDialogs.Instance.Loading("Guardando imágenes ..."))
                         {
                             // Each stream is read whole from its start, however many reads that takes.
-                            foreach (AppointmentImageModel appointment in Images)
+                            foreach (AppointmentImageModel image in Images)
                             {
 
-                                appointment.Stream.Position = 0;
-                                byte[] ms = new BinaryReader(appointment.Stream).ReadBytes((int)appointment.Stream.Length);
+                                image.Stream.Position = 0;
+                                byte[] imageBytes = new BinaryReader(image.Stream).ReadBytes((int)image.Stream.Length);
                                 // Images are tied to the Id of the appointment held by the dealer
                                 // service, not to the response object returned just above.
-                                await _dealerAppointmentService.UploadDmsAppointmentImage(ms, appoint.Id);
+                                await _dealerAppointmentService.UploadDmsAppointmentImage(imageBytes, appoint.Id);
                             }
                         }
                     }
@@ -294,12 +294,12 @@ namespace ZalreRen.ViewModels.Appointment
                 {
                     using (UserDialogs.Instance.Loading("Guardando imágenes ..."))
                     {
-                        foreach (AppointmentImageModel appointment in Images)
+                        foreach (AppointmentImageModel image in Images)
                         {
 
-                            appointment.Stream.Position = 0;
-                            byte[] ms = new BinaryReader(appointment.Stream).ReadBytes((int)appointment.Stream.Length);
-                            await _dealerAppointmentService.UploadDmsAppointmentImage(ms, appointmentResponse.PinCode);
+                            image.Stream.Position = 0;
+                            byte[] imageBytes = new BinaryReader(image.Stream).ReadBytes((int)image.Stream.Length);
+                            await _dealerAppointmentService.UploadDmsAppointmentImage(imageBytes, appointmentResponse.PinCode);
                         }
                     }
                 }
