@@ -623,11 +623,11 @@ namespace ZalreRen.ViewModels.Appointment
                 if (_assessorSelected != value)
                 {
                     _assessorSelected = value;
-                    foreach (AssessorModel assesor in Assessors)
+                    foreach (AssessorModel assessor in Assessors)
                     {
-                        if (assesor != _assessorSelected)
+                        if (assessor != _assessorSelected)
                         {
-                            assesor.IsSelected = false;
+                            assessor.IsSelected = false;
                         }
                     }
                     _assessorSelected.IsSelected = true;
@@ -972,7 +972,7 @@ namespace ZalreRen.ViewModels.Appointment
             Essentials.Location.Models.LocationResponse response = await _locationService.TryGetCurrentLocation(3, GeolocationAccuracy.Lowest, "");
             if (response.ResponseType == Essentials.Location.Models.LocationResponseType.Real)
             {
-                await Application.Current.MainPage.Navigation.PushAsync(new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), 1, response.Location));
+                await Application.Current.MainPage.Navigation.PushAsync(new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), (int)DealersMapStates.SetDealerId, response.Location));
             }
             else
             {
@@ -1177,8 +1177,7 @@ namespace ZalreRen.ViewModels.Appointment
                 return;
             }
 
-            StatementCarImagePage statementCarImagePage = new StatementCarImagePage();
-            await Application.Current.MainPage.Navigation.PushAsync(statementCarImagePage);
+            await Application.Current.MainPage.Navigation.PushAsync(new StatementCarImagePage());
 
 
             EndLoad();
@@ -1211,8 +1210,7 @@ namespace ZalreRen.ViewModels.Appointment
             }
             else
             {
-                InsuranceTypeSelectionPage page = new InsuranceTypeSelectionPage();
-                await Application.Current.MainPage.Navigation.PushAsync(page);
+                await Application.Current.MainPage.Navigation.PushAsync(new InsuranceTypeSelectionPage());
             }
             EndLoad();
         });
@@ -1415,7 +1413,7 @@ namespace ZalreRen.ViewModels.Appointment
                     }
                     else if (_dealerService.Appointment != null)
                     {
-                        string favoriteDealerId = _customerService.Customer.FavoriteDealerId;
+                        _ = _customerService.Customer.FavoriteDealerId;
 
                         string favoriteDealerCode = CommonServiceLocator.ServiceLocator.Current.GetInstance<IDealerService>().CurrentDealer.Dealer.Code;
                         // Booking-mode cancellations go to the address returned by getSOAEmail for
@@ -1576,7 +1574,7 @@ namespace ZalreRen.ViewModels.Appointment
 
             try
             {
-                string favoriteDealerId = _customerService.Customer.FavoriteDealerId;
+                _ = _customerService.Customer.FavoriteDealerId;
 
                 string favoriteDealerCode = CommonServiceLocator.ServiceLocator.Current.GetInstance<IDealerService>().CurrentDealer.Dealer.Code;
                 var createdAppointment = await _dealerService.PostBookingConfirmAppointmentAsync(request, Library.Utils.DalvorixAppointmentUtils.getSOAEmail(favoriteDealerCode));
@@ -1591,7 +1589,6 @@ namespace ZalreRen.ViewModels.Appointment
                     return;
                 }
 
-                Library.Dtos.Appointment bookingAppointment = _dealerService.Appointment;
                 await Application.Current.MainPage.DisplayAlert("Cita Previa", "Solicitud de cita tramitada.", "Aceptar");
 
                 // The buttons are "No" then "Sí", so DisplayAlert returns true for "No". Negating
@@ -1600,11 +1597,11 @@ namespace ZalreRen.ViewModels.Appointment
                 {
                     // The slot is a Unix time and is converted to local time for the calendar
                     // entry. Start and end are the same instant, and the last argument is 30.
-                    var starTime = DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime();
+                    var startTime = DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime();
 
                     try
                     {
-                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, starTime, starTime, 30);
+                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, startTime, startTime, 30);
                         // An empty id from CreateAlarmAsync is read as calendar access not being
                         // granted.
                         if (string.IsNullOrWhiteSpace(_appointmentId))
@@ -1652,11 +1649,11 @@ namespace ZalreRen.ViewModels.Appointment
                 await Application.Current.MainPage.DisplayAlert("Cita Previa", "Solicitud de cita tramitada.", "Aceptar");
                 if (!await Application.Current.MainPage.DisplayAlert("Cita Previa", "¿Deseas añadir un recordatorio de tu cita previa en tu calendario?", "No", "Sí"))
                 {
-                    var starTime = DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime();
+                    var startTime = DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime();
 
                     try
                     {
-                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, starTime, starTime, 30);
+                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, startTime, startTime, 30);
                         if (string.IsNullOrWhiteSpace(_appointmentId))
                         {
                             await Application.Current.MainPage.DisplayAlert("Atención", "No se ha podido crear el recordatorio ya que no tienes el acceso al Calendario habilitado.", "Ok");
@@ -1695,11 +1692,11 @@ namespace ZalreRen.ViewModels.Appointment
                 if (!await Application.Current.MainPage.DisplayAlert("Cita Previa", "¿Deseas añadir un recordatorio de tu cita previa en tu calendario?", "No", "Sí"))
                 {
                     // Partial DMS bookings never set SlotResponse; their reminder takes the date.
-                    var starTime = SlotResponse != null ? DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime() : DateSelected;
+                    var startTime = SlotResponse != null ? DateTimeUtils.FromUnixTime(SlotResponse.DateAndHour).ToLocalTime() : DateSelected;
 
                     try
                     {
-                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, starTime, starTime, 30);
+                        _appointmentId = await _appointmentService.CreateAlarmAsync("Valvivia - Cita Previa", ReasonResponse.Reason, startTime, startTime, 30);
                         if (string.IsNullOrWhiteSpace(_appointmentId))
                         {
                             await Application.Current.MainPage.DisplayAlert("Atención", "No se ha podido crear el recordatorio ya que no tienes el acceso al Calendario habilitado.", "Ok");
@@ -1882,28 +1879,24 @@ namespace ZalreRen.ViewModels.Appointment
             var today = DateTime.Now;
             if (Dealer.DmsRecommended && DealerAppointmentInformation.DmsAvailable)
             {
-                var dealerAvailablities = await _dealerAppointmentService.GetDealerBetweenDatesAvailabilitiesDmsAsync(
+                DmsFullAvailabilities = await _dealerAppointmentService.GetDealerBetweenDatesAvailabilitiesDmsAsync(
                     BuildAvailabilityRequest(
                         DateTimeUtils.GetBeginOfTheDay(today.AddDays(1)),
                         DateTimeUtils.GetEndOfTheMonth(today.AddMonths(5).Month, today.AddMonths(5).Year)
                     )
                 );
-
-                DmsFullAvailabilities = dealerAvailablities;
                 // Availabilities keeps only the start times, so DayHoursCommand can check dates
                 // the same way in both modes.
                 Availabilities = DmsFullAvailabilities.Select(c => c.FromDateTime).ToList();
             }
             else if (IsLegacyBooking)
             {
-                List<DateTime> dealerAvailablities = await _dealerAppointmentService.GetDealerAvailabilitiesBookingModeAsync(
+                Availabilities = await _dealerAppointmentService.GetDealerAvailabilitiesBookingModeAsync(
                     BuildAvailabilityRequest(
                         today,
                         DateTimeUtils.GetEndOfTheMonth(today.AddMonths(5).Month, today.AddMonths(5).Year)
                     )
                 );
-
-                Availabilities = dealerAvailablities;
             }
         }
 
@@ -1939,12 +1932,10 @@ namespace ZalreRen.ViewModels.Appointment
 
         public async Task LoadDealerAppointmentInformation()
         {
-            DealerAppointmentInformationModel responseModel;
             if (Dealer.DmsRecommended)
             {
                 DealerAppointmentInformation response = await _dealerAppointmentService.GetDealerAppointmentInformationAsync(Dealer.Id);
-                responseModel = DealerMapper.MapDealerAppointmentInformationDto(response);
-                DealerAppointmentInformation = responseModel;
+                DealerAppointmentInformation = DealerMapper.MapDealerAppointmentInformationDto(response);
                 FillAssessors();
             }
         }
