@@ -162,7 +162,7 @@ namespace ZalreRen.ViewModels.Appointment
                         response.ResponseType == Essentials.Location.Models.LocationResponseType.Fallback)
                     {
                         await Application.Current.MainPage.Navigation.PushAsync(
-                            new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), 1, response.Location));
+                            new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), (int)DealersMapStates.SetDealerId, response.Location));
                     }
                     else
                     {
