@@ -305,11 +305,10 @@ namespace ZalreRen.ViewModels.Appointment
 
             foreach (DealerModel x in Dealers)
             {
-                // Despite its name, this is the device position, built from the stored
-                // coordinates.
-                var dealerLocation = new Location(_currentLatitude, _currentLongitude);
+                // The device position, built from the stored coordinates.
+                var currentLocation = new Location(_currentLatitude, _currentLongitude);
                 var office = new Location(x.Address.Latitude, x.Address.Longitude);
-                x.Distance = Math.Round(Location.CalculateDistance(dealerLocation, office, DistanceUnits.Kilometers), 2);
+                x.Distance = Math.Round(Location.CalculateDistance(currentLocation, office, DistanceUnits.Kilometers), 2);
             }
         }
 
