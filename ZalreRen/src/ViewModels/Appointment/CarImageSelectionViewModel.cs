@@ -79,7 +79,7 @@ namespace ZalreRen.ViewModels.Appointment
             var cameraStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
             if (cameraStatus != PermissionStatus.Granted)
             {
-                var saveCameraStatus = await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Camera);
+                await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Camera);
                 var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
                 cameraStatus = results[Permission.Camera];
                 if (cameraStatus != PermissionStatus.Granted)
@@ -96,7 +96,7 @@ namespace ZalreRen.ViewModels.Appointment
             var storageStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
             if (storageStatus != PermissionStatus.Granted)
             {
-                var saveStatus = await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage);
+                await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage);
                 var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
                 storageStatus = results[Permission.Storage];
                 if (storageStatus != PermissionStatus.Granted)
@@ -149,7 +149,7 @@ namespace ZalreRen.ViewModels.Appointment
             var storageStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
             if (storageStatus != PermissionStatus.Granted)
             {
-                var saveStatus = await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage);
+                await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage);
                 var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
                 storageStatus = results[Permission.Storage];
                 if (storageStatus != PermissionStatus.Granted)
