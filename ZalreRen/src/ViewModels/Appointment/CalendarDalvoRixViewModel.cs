@@ -94,8 +94,7 @@ namespace ZalreRen.ViewModels.Appointment
                         Availabilities.Where(d => d.Year == DateSelected.Year && d.Month == DateSelected.Month && d.Day == DateSelected.Day).ToList();
                     if (!selectedDateFromAvailabilities.Any())
                     {
-                        var errorMessage = "No se han encontrado horas disponibles para la fecha indicada.";
-                        await Application.Current.MainPage.DisplayAlert("Atención", errorMessage, "Aceptar");
+                        await Application.Current.MainPage.DisplayAlert("Atención", "No se han encontrado horas disponibles para la fecha indicada.", "Aceptar");
                         return;
                     }
                     Slots?.Clear();

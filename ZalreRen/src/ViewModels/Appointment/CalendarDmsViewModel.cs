@@ -102,8 +102,7 @@ namespace ZalreRen.ViewModels.Appointment
 
                     if (!selectedDmsDealerAvailabilities.Any())
                     {
-                        var errorMessage = "No se han encontrado horas disponibles para la fecha indicada.";
-                        await Application.Current.MainPage.DisplayAlert("Atención", errorMessage, "Aceptar");
+                        await Application.Current.MainPage.DisplayAlert("Atención", "No se han encontrado horas disponibles para la fecha indicada.", "Aceptar");
                         return;
                     }
 
