@@ -79,8 +79,7 @@ namespace ZalreRen.Views.Appointment
                 for (int index = 0; index < DateTime.DaysInMonth(year, monthNumber); index++)
                 {
                     var date = new DateTime(year, monthNumber, index + 1);
-                    var dayNumber = index;
-                    day.AddDays(dayNumber);
+                    day.AddDays(index);
                     Color backgroundColorDay;
                     Color textLabel;
                     if (ContainsDate(monthSlots, monthNumber, index + 1))
