@@ -78,7 +78,6 @@ namespace ZalreRen.Views.Appointment
                 g.RowDefinitions.Add(new RowDefinition { Height = 45 });
                 for (int index = 0; index < DateTime.DaysInMonth(year, monthNumber); index++)
                 {
-                    var date = new DateTime(year, monthNumber, index + 1);
                     day.AddDays(index);
                     Color backgroundColorDay;
                     Color textLabel;
