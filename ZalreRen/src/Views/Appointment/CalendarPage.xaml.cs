@@ -80,17 +80,17 @@ namespace ZalreRen.Views.Appointment
                 {
                     day.AddDays(index);
                     Color backgroundColorDay;
-                    Color textLabel;
+                    Color textColor;
                     if (ContainsDate(monthSlots, monthNumber, index + 1))
                     {
                         backgroundColorDay = (Color)Application.Current.Resources["ValviviaWhiteColor"];
-                        textLabel = (Color)Application.Current.Resources["ValviviaDarkGrayColor"];
+                        textColor = (Color)Application.Current.Resources["ValviviaDarkGrayColor"];
 
                     }
                     else
                     {
                         backgroundColorDay = (Color)Application.Current.Resources["ValviviaLightGrayColor"];
-                        textLabel = (Color)Application.Current.Resources["ValviviaDarkGrayColor"];
+                        textColor = (Color)Application.Current.Resources["ValviviaDarkGrayColor"];
                     }
                     var boxview = new BoxView { BackgroundColor = backgroundColorDay, Margin = new Thickness(1) };
                     // Each day's cell position comes from its index plus the offset. Column is
@@ -99,7 +99,7 @@ namespace ZalreRen.Views.Appointment
                     // 1, and day 6 (index 5) wraps to column 0, row 2.
                     g.Children.Add(boxview, (index + monthStartDay) % 7, ((index + monthStartDay) / 7) + 1);
                     
-                    var calendarLabel = BuildCalendarLabel((index + 1).ToString(), textLabel);
+                    var calendarLabel = BuildCalendarLabel((index + 1).ToString(), textColor);
                     Grid.SetRow(calendarLabel, ((index + monthStartDay) / 7) + 1);
                     Grid.SetColumn(calendarLabel, (index + monthStartDay) % 7);
                     
