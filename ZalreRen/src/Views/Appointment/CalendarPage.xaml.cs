@@ -112,10 +112,10 @@ namespace ZalreRen.Views.Appointment
                         _boxViews.Add(boxview);
                         _labels.Add(calendarLabel);
                     }
-                    TapGestureRecognizer tapDateBoxGesture = new TapGestureRecognizer();
+                    TapGestureRecognizer tapDateLabelGesture = new TapGestureRecognizer();
                     // The handler captures this iteration's year, monthNumber, boxview and
                     // calendarLabel, so each tap highlights its own cell.
-                    tapDateBoxGesture.Tapped += (s, e) => {
+                    tapDateLabelGesture.Tapped += (s, e) => {
                         try
                         {
                             var actualLabel = s as Label;
@@ -189,7 +189,7 @@ namespace ZalreRen.Views.Appointment
                             Log.Error(GetType().Name, "Error tapping day on Calendar.", exception);
                         }
                     };
-                    calendarLabel.GestureRecognizers.Add(tapDateBoxGesture);
+                    calendarLabel.GestureRecognizers.Add(tapDateLabelGesture);
                     boxview.GestureRecognizers.Add(tapBoxGesture);
 
                     g.Children.Add(calendarLabel);
