@@ -129,7 +129,7 @@ namespace ZalreRen.ViewModels.Appointment
             }
         }
 
-        private void clz(object i)
+        private void SelectInsuranceType(object i)
         {
             if (i as string == "AllRisk")
             {
