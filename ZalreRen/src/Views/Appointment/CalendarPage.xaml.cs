@@ -78,21 +78,19 @@ namespace ZalreRen.Views.Appointment
                 g.RowDefinitions.Add(new RowDefinition { Height = 45 });
                 for (int index = 0; index < DateTime.DaysInMonth(year, monthNumber); index++)
                 {
-                    var date = new DateTime(year, monthNumber, index + 1);
-                    var dayNumber = index;
-                    day.AddDays(dayNumber);
+                    day.AddDays(index);
                     Color backgroundColorDay;
-                    Color textLabel;
+                    Color textColor;
                     if (ContainsDate(monthSlots, monthNumber, index + 1))
                     {
                         backgroundColorDay = (Color)Application.Current.Resources["ValviviaWhiteColor"];
-                        textLabel = (Color)Application.Current.Resources["ValviviaDarkGrayColor"];
+                        textColor = (Color)Application.Current.Resources["ValviviaDarkGrayColor"];
 
                     }
                     else
                     {
                         backgroundColorDay = (Color)Application.Current.Resources["ValviviaLightGrayColor"];
-                        textLabel = (Color)Application.Current.Resources["ValviviaDarkGrayColor"];
+                        textColor = (Color)Application.Current.Resources["ValviviaDarkGrayColor"];
                     }
                     var boxview = new BoxView { BackgroundColor = backgroundColorDay, Margin = new Thickness(1) };
                     // Each day's cell position comes from its index plus the offset. Column is
@@ -101,7 +99,7 @@ namespace ZalreRen.Views.Appointment
                     // 1, and day 6 (index 5) wraps to column 0, row 2.
                     g.Children.Add(boxview, (index + monthStartDay) % 7, ((index + monthStartDay) / 7) + 1);
                     
-                    var calendarLabel = BuildCalendarLabel((index + 1).ToString(), textLabel);
+                    var calendarLabel = BuildCalendarLabel((index + 1).ToString(), textColor);
                     Grid.SetRow(calendarLabel, ((index + monthStartDay) / 7) + 1);
                     Grid.SetColumn(calendarLabel, (index + monthStartDay) % 7);
                     
@@ -114,10 +112,10 @@ namespace ZalreRen.Views.Appointment
                         _boxViews.Add(boxview);
                         _labels.Add(calendarLabel);
                     }
-                    TapGestureRecognizer tapDateBoxGesture = new TapGestureRecognizer();
+                    TapGestureRecognizer tapDateLabelGesture = new TapGestureRecognizer();
                     // The handler captures this iteration's year, monthNumber, boxview and
                     // calendarLabel, so each tap highlights its own cell.
-                    tapDateBoxGesture.Tapped += (s, e) => {
+                    tapDateLabelGesture.Tapped += (s, e) => {
                         try
                         {
                             var actualLabel = s as Label;
@@ -191,7 +189,7 @@ namespace ZalreRen.Views.Appointment
                             Log.Error(GetType().Name, "Error tapping day on Calendar.", exception);
                         }
                     };
-                    calendarLabel.GestureRecognizers.Add(tapDateBoxGesture);
+                    calendarLabel.GestureRecognizers.Add(tapDateLabelGesture);
                     boxview.GestureRecognizers.Add(tapBoxGesture);
 
                     g.Children.Add(calendarLabel);
