@@ -1,7 +1,6 @@
 using ZalreRen.DependencyServices;
 using System;
 using System.Windows.Input;
-using ZalreRen.DependencyServices;
 using Xamarin.Forms;
 
 namespace ZalreRen.ViewModels
