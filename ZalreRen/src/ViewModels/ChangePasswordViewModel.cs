@@ -31,7 +31,7 @@ namespace ZalreRen.ViewModels
             await _authenticationService.Authenticate();
         }
 
-        public async Task<BasicResponse> RegisterQuickSignIn()
+        public async Task<BasicResponse> RegisterCredentialsRecovering()
         {
             return await _authenticationService.RegisterCredentialsRecovering(Email);
         }
@@ -69,7 +69,7 @@ namespace ZalreRen.ViewModels
                         {
                             await AuthenticateUser();
 
-                            var response = await RegisterQuickSignIn();
+                            var response = await RegisterCredentialsRecovering();
 
                             // Any message in the response is treated as a problem to show; a null
                             // response or an empty list counts as success.
