@@ -33,10 +33,10 @@ namespace ZalreRen.ViewModels
             {
                 return new Command(async () =>
                 {
-                    var ChatService = ServiceLocator.Current.GetInstance<ChatRoomViewModel>();
+                    var chatRoomViewModel = ServiceLocator.Current.GetInstance<ChatRoomViewModel>();
                     bool chatFound = false;
                     // The first chat user with this DealerId opens its ChatPage.
-                    foreach (var chatUser in ChatService.ChatUsers)
+                    foreach (var chatUser in chatRoomViewModel.ChatUsers)
                     {
                         if (chatUser.DealerId == DealerId)
                         {
