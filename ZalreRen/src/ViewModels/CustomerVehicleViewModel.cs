@@ -145,14 +145,6 @@ namespace ZalreRen.ViewModels
 
         public ICommand AcceptCommand => new Command(async () =>
         {
-            CustomerVehicle vehicle = new CustomerVehicle();
-            vehicle.Id = Id;
-            vehicle.Plate = PlateNumber;
-            vehicle.Vin = VinNumber;
-            vehicle.Name = Owner;
-            vehicle.ModelCode = ValviviaModelId;
-            vehicle.ModelName = ValviviaModel;
-
             // A refused update shows the server's message and keeps the page with the edits.
             var updated = await _customerService.PutCustomerVehicleAsync(new CustomerVehicle
             {
