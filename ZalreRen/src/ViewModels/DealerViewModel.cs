@@ -590,7 +590,7 @@ namespace ZalreRen.ViewModels
 
         private NewsViewModel MapDealerNewsModel(Publication p, string dealerId)
         {
-            var dn = new NewsViewModel
+            return new NewsViewModel
             {
                 DealerId = dealerId,
                 IconSrc = ImageStore.ProfileMediaBaseUrl + p.IconSrc,
@@ -601,13 +601,12 @@ namespace ZalreRen.ViewModels
                 Type = p.Type,
                 PhoneDealer = Dealer.Phone
             };
-            return dn;
         }
 
 
         private EventsViewModel MapDealerEventsModel(Publication p, string dealerId)
         {
-            var dn = new EventsViewModel
+            return new EventsViewModel
             {
                 DealerId = dealerId,
                 IconSrc = ImageStore.ProfileMediaBaseUrl + p.IconSrc,
@@ -618,7 +617,6 @@ namespace ZalreRen.ViewModels
                 Type = p.Type,
                 PhoneDealer = Dealer.Phone
             };
-            return dn;
         }
         #endregion Mappers
 
@@ -826,7 +824,7 @@ namespace ZalreRen.ViewModels
 
        private DealerModel MapDealerModel(Library.Dtos.Dealer dealer)
        {
-            var dm = new DealerModel
+            return new DealerModel
             {
                 Address = new AddressModel
                 {
@@ -844,7 +842,6 @@ namespace ZalreRen.ViewModels
                 Name = dealer.Name,
                 Phone = dealer.Phone
             };
-            return dm;
         }
 
         public bool HasAppointment()
