@@ -302,12 +302,11 @@ namespace ZalreRen.ViewModels
                         RegisterAssistanceEvent(Customer.Id);
                     });
 
-                    AnalyticsEventLog analyticsLog = new AnalyticsEventLog
+                    TraceAnalyticsEventLog(new AnalyticsEventLog
                     {
                         ViewName = GetType().Name,
                         EventName = eventName,
-                    };
-                    TraceAnalyticsEventLog(analyticsLog);
+                    });
                     // The post does not return the assigned service, so it is fetched again by
                     // customer and favourite vehicle.
                     CurrentAssignedAssistance = await _assistanceService.GetAssignedAssistanceAsync(Customer.Id, Customer.FavoriteVehicleId);
