@@ -601,8 +601,8 @@ namespace ZalreRen.ViewModels
                     {
                         // Passes a copy of the dealer list, so changes the map page makes to the
                         // collection do not reach Dealers; the dealer objects themselves are
-                        // shared. The 1 is a value taken by DealersMapPage.
-                        await Application.Current.MainPage.Navigation.PushAsync(new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), 1, response.Location));
+                        // shared.
+                        await Application.Current.MainPage.Navigation.PushAsync(new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), (int)DealersMapStates.SetDealerId, response.Location));
                     }
                     else
                     {
