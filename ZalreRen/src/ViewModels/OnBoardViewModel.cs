@@ -809,7 +809,6 @@ namespace ZalreRen.ViewModels
                         }
                         else if (DealerState == 1)
                         {
-                            var customerId = _authenticationService.Account.CustomerId;
                             await _dealerService.PutFavoriteDealer(new CustomerFavoriteDealer { DealerId = DealerSelectedReal.Id, CustomerId = _authenticationService.Account.CustomerId });
 
                             await _customerService.GetCustomerAsync();
