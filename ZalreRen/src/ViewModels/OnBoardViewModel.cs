@@ -681,10 +681,10 @@ namespace ZalreRen.ViewModels
 
                         try
                         {
-                            PlateVin helper = await _customerService.GetVinByPlateAsync(Plate);
-                            if (helper != null && helper.Found)
+                            PlateVin plateVin = await _customerService.GetVinByPlateAsync(Plate);
+                            if (plateVin != null && plateVin.Found)
                             {
-                                VinNumber = helper.Vin;
+                                VinNumber = plateVin.Vin;
                                 // A VIN found from the plate is locked against editing; when not
                                 // found or on error the user types it in.
                                 IsVinBlocked = true;
