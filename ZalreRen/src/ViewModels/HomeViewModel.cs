@@ -26,7 +26,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Location = Essentials.Location.Services.ILocationService;
+using ILocationService = Essentials.Location.Services.ILocationService;
 
 
 namespace ZalreRen.ViewModels
@@ -43,7 +43,7 @@ namespace ZalreRen.ViewModels
         private readonly IAuthenticationService _authenticationService;
         private readonly Library.Utils.ISerializer _serializer;
         private readonly IAppointmentLocalService _appointmentLocalService;
-        private readonly Location _locationService;
+        private readonly ILocationService _locationService;
         private readonly IAlertsService _alertsService;
         private readonly IPrestigeConfiguration _configuration;
         private string _appointmentDate;
@@ -66,7 +66,7 @@ namespace ZalreRen.ViewModels
             IAuthenticationService authenticationService,
             Library.Utils.ISerializer serializer,
             IAppointmentLocalService appointmentLocalService,
-            Location locationService,
+            ILocationService locationService,
             IAlertsService alertsService,
             IPrestigeConfiguration configuration)
         {
