@@ -430,8 +430,7 @@ namespace ZalreRen.ViewModels
                     this.AppointmentDate = null;
                 }
 
-                var devicesNullable = this._customerService.Devices?.ToList();
-                var devices = devicesNullable ?? null;
+                var devices = this._customerService.Devices?.ToList();
 
                 if (devices == null || !devices.Any())
                 {
