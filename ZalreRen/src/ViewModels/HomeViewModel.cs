@@ -715,7 +715,7 @@ namespace ZalreRen.ViewModels
                     }
                     else
                     {
-                        var isoCountryName = RegionInfo.CurrentRegion.Name.ToLower();
+                        RegionInfo.CurrentRegion.Name.ToLower();
                         Browser.OpenAsync("https://apps.apple.com/es/app/YOUR_APP_NAME/idYOUR_APP_STORE_ID?mt=8", BrowserLaunchMode.External);
                     }
                 });

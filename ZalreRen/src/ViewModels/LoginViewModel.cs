@@ -63,7 +63,7 @@ namespace ZalreRen.ViewModels
                     }
                     else
                     {
-                        string country= System.Globalization.RegionInfo.CurrentRegion.Name.ToLower();
+                        System.Globalization.RegionInfo.CurrentRegion.Name.ToLower();
                         Browser.OpenAsync("https://apps.apple.com/es/app/companion-app/id0000000000?mt=8", BrowserLaunchMode.External);
                     }
                 });
