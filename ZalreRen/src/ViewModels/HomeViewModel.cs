@@ -824,17 +824,17 @@ namespace ZalreRen.ViewModels
            .ExecuteAsync(async () =>
            {
                var dealerAppointmentService = CommonServiceLocator.ServiceLocator.Current.GetInstance<IDealerAppointmentService>();
-               var serializable = CommonServiceLocator.ServiceLocator.Current.GetInstance<Library.Utils.ISerializer>();
-               ApiResponse<List<AppointmentResponse>> dmsAppointment = await dealerAppointmentService.GetDmsAppointment(this._authenticationService.UserName);
+               var serializer = CommonServiceLocator.ServiceLocator.Current.GetInstance<Library.Utils.ISerializer>();
+               ApiResponse<List<AppointmentResponse>> dmsAppointmentResponse = await dealerAppointmentService.GetDmsAppointment(this._authenticationService.UserName);
                // Only the first appointment of each list is kept. Any further ones are ignored.
-               AppointmentResponse dmpsAppointment = dmsAppointment.Result?.FirstOrDefault();
+               AppointmentResponse dmsAppointment = dmsAppointmentResponse.Result?.FirstOrDefault();
 
                ApiResponse<List<AppointmentResponse>> appointment = await _dealerService.GetAppointmentAsync(this._authenticationService.UserName);
                AppointmentResponse bookingAppointment = appointment.Result?.FirstOrDefault();
 
-               if (dmpsAppointment != null)
+               if (dmsAppointment != null)
                {
-                   var jsonDataResult = serializable.Serialize(dmpsAppointment);
+                   var jsonDataResult = serializer.Serialize(dmsAppointment);
                    Preferences.Set("dmsAppointment", jsonDataResult);
                }
                else
@@ -846,7 +846,7 @@ namespace ZalreRen.ViewModels
 
                if (bookingAppointment != null)
                {
-                   var jsonDataResult = serializable.Serialize(bookingAppointment);
+                   var jsonDataResult = serializer.Serialize(bookingAppointment);
                    Preferences.Set("bookingAppointment", jsonDataResult);
                }
                else
