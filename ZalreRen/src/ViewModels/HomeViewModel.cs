@@ -834,8 +834,7 @@ namespace ZalreRen.ViewModels
 
                if (dmsAppointment != null)
                {
-                   var jsonDataResult = serializer.Serialize(dmsAppointment);
-                   Preferences.Set("dmsAppointment", jsonDataResult);
+                   Preferences.Set("dmsAppointment", serializer.Serialize(dmsAppointment));
                }
                else
                {
@@ -846,8 +845,7 @@ namespace ZalreRen.ViewModels
 
                if (bookingAppointment != null)
                {
-                   var jsonDataResult = serializer.Serialize(bookingAppointment);
-                   Preferences.Set("bookingAppointment", jsonDataResult);
+                   Preferences.Set("bookingAppointment", serializer.Serialize(bookingAppointment));
                }
                else
                {
