@@ -57,7 +57,7 @@ namespace ZalreRen.ViewModels
                 {
                     // Opens the store for the current platform; anything other than Android gets
                     // the App Store link.
-                    if (Device.RuntimePlatform == "Android")
+                    if (Device.RuntimePlatform == Device.Android)
                     {
                         Browser.OpenAsync("https://play.google.com/store/apps/details?id=com.example.companionapp", BrowserLaunchMode.External);
                     }
