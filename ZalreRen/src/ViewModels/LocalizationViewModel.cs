@@ -152,7 +152,7 @@ namespace ZalreRen.ViewModels
             var statusCamera = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
             if (statusCamera != PermissionStatus.Granted)
             {
-                var resultCamera = await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Camera);
+                await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Camera);
 
                 var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
                 statusCamera = results[Permission.Camera];
@@ -171,7 +171,7 @@ namespace ZalreRen.ViewModels
             var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
             if (status != PermissionStatus.Granted)
             {
-                var resultStorage = await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage);
+                await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage);
 
                 var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
                 status = results[Permission.Storage];
@@ -229,7 +229,7 @@ namespace ZalreRen.ViewModels
             var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
             if (status != PermissionStatus.Granted)
             {
-                var result = await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage);
+                await CrossPermissions.Current.ShouldShowRequestPermissionRationaleAsync(Permission.Storage);
 
                 var results = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
                 status = results[Permission.Storage];
