@@ -229,9 +229,9 @@ namespace ZalreRen.ViewModels
                     {
                         // Only the in-memory list is patched. If Vehicles is null or lacks this
                         // Id, nothing changes locally.
-                        var vehivle = _customerService.Vehicles?.FirstOrDefault(x => x.Id == customerId);
-                        if (vehivle != null)
-                            vehivle.PhotoSrc = photoResult.Result.PhotoSrc;
+                        var vehicle = _customerService.Vehicles?.FirstOrDefault(x => x.Id == customerId);
+                        if (vehicle != null)
+                            vehicle.PhotoSrc = photoResult.Result.PhotoSrc;
                     }
                 }
             }
