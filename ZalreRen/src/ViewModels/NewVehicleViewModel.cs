@@ -207,7 +207,7 @@ namespace ZalreRen.ViewModels
         /// Uploads PhotoSrcStream for the vehicle with this Id and, on success, updates the cached
         /// vehicle's PhotoSrc so lists show the new image without reloading.
         /// </summary>
-        public async Task SavePhotoVehicleAsync(string customerId)
+        public async Task SavePhotoVehicleAsync(string vehicleId)
         {
 
             if (PhotoSrcStream == null)
@@ -223,13 +223,13 @@ namespace ZalreRen.ViewModels
                     // end yields an empty upload.
                     PhotoSrcStream.CopyTo(ms);
 
-                    var photoResult = await _customerService.UpdateVehiclePhoto(customerId, ms.ToArray());
+                    var photoResult = await _customerService.UpdateVehiclePhoto(vehicleId, ms.ToArray());
                     if (photoResult.IsSuccess )
 
                     {
                         // Only the in-memory list is patched. If Vehicles is null or lacks this
                         // Id, nothing changes locally.
-                        var vehicle = _customerService.Vehicles?.FirstOrDefault(x => x.Id == customerId);
+                        var vehicle = _customerService.Vehicles?.FirstOrDefault(x => x.Id == vehicleId);
                         if (vehicle != null)
                             vehicle.PhotoSrc = photoResult.Result.PhotoSrc;
                     }

@@ -166,7 +166,7 @@ namespace ZalreRen.ViewModels
       }
     });
 
-    public async Task<bool> SavePhotoVehicleAsync(string customerId)
+    public async Task<bool> SavePhotoVehicleAsync(string vehicleId)
     {
       if (PhotoSrcStream == null)//avoid sending information when it isn´t necessary
         return false;
@@ -176,12 +176,12 @@ namespace ZalreRen.ViewModels
       {
         PhotoSrcStream.CopyTo(ms);
         var fileBytes = ms.ToArray();
-        var response = await _customerService.UpdateVehiclePhoto(customerId, fileBytes);
+        var response = await _customerService.UpdateVehiclePhoto(vehicleId, fileBytes);
 
         if (response.IsSuccess)
         {
           PhotoSrc = string.Format(_configuration.PrestigeBaseUrl + _configuration.ImageContentEndpoint, response.Result.PhotoSrc);
-          var vehicle = _customerService.Vehicles?.FirstOrDefault(x => x.Id == customerId);
+          var vehicle = _customerService.Vehicles?.FirstOrDefault(x => x.Id == vehicleId);
           if (vehicle != null)
             vehicle.PhotoSrc = PhotoSrc;
           PhotoSrcStream = null;
