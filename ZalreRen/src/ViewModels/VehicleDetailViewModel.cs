@@ -175,8 +175,7 @@ namespace ZalreRen.ViewModels
       using (var ms = new MemoryStream())
       {
         PhotoSrcStream.CopyTo(ms);
-        var fileBytes = ms.ToArray();
-        var response = await _customerService.UpdateVehiclePhoto(vehicleId, fileBytes);
+        var response = await _customerService.UpdateVehiclePhoto(vehicleId, ms.ToArray());
 
         if (response.IsSuccess)
         {
