@@ -158,7 +158,7 @@ namespace ZalreRen.ViewModels
             // Cleared first so that repeated loads do not add the same videos twice.
             ValviviaCamList.Clear();
 
-            long timestamp = (long)DateTimeUtils.ToUnixTimeSeconds(DateTime.UtcNow);
+            long timestamp = DateTimeUtils.ToUnixTimeSeconds(DateTime.UtcNow);
             string vendor_code = "YOUR_AUDICAM_SECRET" + timestamp.ToString();
             string hash = GetSHA1(vendor_code);
 
