@@ -120,8 +120,7 @@ namespace ZalreRen.ViewModels
       });
 
       if (file == null) return;
-      var image = file.Path;
-      Image = image;
+      Image = file.Path;
       file.Dispose();
     }
 
