@@ -52,7 +52,7 @@ namespace ZalreRen.ViewModels
                 {
                     // The method fills and returns the same collection, so this reassignment keeps
                     // the bound instance and raises no change.
-                    NotificationDetail = MapNotificacionDetall(notifications.Collection);
+                    NotificationDetail = MapNotificationDetail(notifications.Collection);
                 }
                 else
                 {
@@ -78,20 +78,20 @@ namespace ZalreRen.ViewModels
         /// Appends to NotificationDetail rather than replacing it. Calling it twice duplicates
         /// entries. Read and Sent are Unix times converted to DateTime.
         /// </summary>
-        public ObservableCollection<NotificationDetailModel> MapNotificacionDetall(List<Notification> notificacionsDetall)
+        public ObservableCollection<NotificationDetailModel> MapNotificationDetail(List<Notification> notificationsDetail)
         {
 
             NotificationDetailModel detail = null;
 
-            for (int i = 0; i < notificacionsDetall.Count; i++)
+            for (int i = 0; i < notificationsDetail.Count; i++)
             {
                 detail = new NotificationDetailModel
                 {
-                    Id = notificacionsDetall[i].Id,
-                    Title = notificacionsDetall[i].Title,
-                    Body = notificacionsDetall[i].Body,
-                    Read = DateTimeUtils.FromUnixTime(notificacionsDetall[i].Read),
-                    Sent = DateTimeUtils.FromUnixTime(notificacionsDetall[i].Sent)
+                    Id = notificationsDetail[i].Id,
+                    Title = notificationsDetail[i].Title,
+                    Body = notificationsDetail[i].Body,
+                    Read = DateTimeUtils.FromUnixTime(notificationsDetail[i].Read),
+                    Sent = DateTimeUtils.FromUnixTime(notificationsDetail[i].Sent)
                 };
 
                 NotificationDetail.Add(detail);
