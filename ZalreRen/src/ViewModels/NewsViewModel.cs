@@ -27,12 +27,12 @@ namespace ZalreRen.ViewModels
 
         public ICommand MoreInformationCommand => new Command(async () =>
         {
-            var ViewModel = ServiceLocator.Current.GetInstance<ChatRoomViewModel>();
+            var chatRoomViewModel = ServiceLocator.Current.GetInstance<ChatRoomViewModel>();
 
             bool chatFound = false;
 
             // The first chat with the same dealer opens its page.
-            foreach (var chat in ViewModel.ChatUsers)
+            foreach (var chat in chatRoomViewModel.ChatUsers)
             {
                 if (chat.DealerId == this.DealerId)
                 {
