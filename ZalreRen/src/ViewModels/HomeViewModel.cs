@@ -26,7 +26,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Location = Essentials.Location.Services.ILocationService;
+using ILocationService = Essentials.Location.Services.ILocationService;
 
 
 namespace ZalreRen.ViewModels
@@ -43,7 +43,7 @@ namespace ZalreRen.ViewModels
         private readonly IAuthenticationService _authenticationService;
         private readonly Library.Utils.ISerializer _serializer;
         private readonly IAppointmentLocalService _appointmentLocalService;
-        private readonly Location _locationService;
+        private readonly ILocationService _locationService;
         private readonly IAlertsService _alertsService;
         private readonly IPrestigeConfiguration _configuration;
         private string _appointmentDate;
@@ -66,7 +66,7 @@ namespace ZalreRen.ViewModels
             IAuthenticationService authenticationService,
             Library.Utils.ISerializer serializer,
             IAppointmentLocalService appointmentLocalService,
-            Location locationService,
+            ILocationService locationService,
             IAlertsService alertsService,
             IPrestigeConfiguration configuration)
         {
@@ -430,8 +430,7 @@ namespace ZalreRen.ViewModels
                     this.AppointmentDate = null;
                 }
 
-                var devicesNullable = this._customerService.Devices?.ToList();
-                var devices = devicesNullable ?? null;
+                var devices = this._customerService.Devices?.ToList();
 
                 if (devices == null || !devices.Any())
                 {
@@ -716,7 +715,7 @@ namespace ZalreRen.ViewModels
                     }
                     else
                     {
-                        var isoCountryName = RegionInfo.CurrentRegion.Name.ToLower();
+                        RegionInfo.CurrentRegion.Name.ToLower();
                         Browser.OpenAsync("https://apps.apple.com/es/app/YOUR_APP_NAME/idYOUR_APP_STORE_ID?mt=8", BrowserLaunchMode.External);
                     }
                 });
@@ -825,18 +824,17 @@ namespace ZalreRen.ViewModels
            .ExecuteAsync(async () =>
            {
                var dealerAppointmentService = CommonServiceLocator.ServiceLocator.Current.GetInstance<IDealerAppointmentService>();
-               var serializable = CommonServiceLocator.ServiceLocator.Current.GetInstance<Library.Utils.ISerializer>();
-               ApiResponse<List<AppointmentResponse>> dmsAppointment = await dealerAppointmentService.GetDmsAppointment(this._authenticationService.UserName);
+               var serializer = CommonServiceLocator.ServiceLocator.Current.GetInstance<Library.Utils.ISerializer>();
+               ApiResponse<List<AppointmentResponse>> dmsAppointmentResponse = await dealerAppointmentService.GetDmsAppointment(this._authenticationService.UserName);
                // Only the first appointment of each list is kept. Any further ones are ignored.
-               AppointmentResponse dmpsAppointment = dmsAppointment.Result?.FirstOrDefault();
+               AppointmentResponse dmsAppointment = dmsAppointmentResponse.Result?.FirstOrDefault();
 
                ApiResponse<List<AppointmentResponse>> appointment = await _dealerService.GetAppointmentAsync(this._authenticationService.UserName);
                AppointmentResponse bookingAppointment = appointment.Result?.FirstOrDefault();
 
-               if (dmpsAppointment != null)
+               if (dmsAppointment != null)
                {
-                   var jsonDataResult = serializable.Serialize(dmpsAppointment);
-                   Preferences.Set("dmsAppointment", jsonDataResult);
+                   Preferences.Set("dmsAppointment", serializer.Serialize(dmsAppointment));
                }
                else
                {
@@ -847,8 +845,7 @@ namespace ZalreRen.ViewModels
 
                if (bookingAppointment != null)
                {
-                   var jsonDataResult = serializable.Serialize(bookingAppointment);
-                   Preferences.Set("bookingAppointment", jsonDataResult);
+                   Preferences.Set("bookingAppointment", serializer.Serialize(bookingAppointment));
                }
                else
                {

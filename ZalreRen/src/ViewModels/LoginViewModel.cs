@@ -57,13 +57,13 @@ namespace ZalreRen.ViewModels
                 {
                     // Opens the store for the current platform; anything other than Android gets
                     // the App Store link.
-                    if (Device.RuntimePlatform == "Android")
+                    if (Device.RuntimePlatform == Device.Android)
                     {
                         Browser.OpenAsync("https://play.google.com/store/apps/details?id=com.example.companionapp", BrowserLaunchMode.External);
                     }
                     else
                     {
-                        string country= System.Globalization.RegionInfo.CurrentRegion.Name.ToLower();
+                        System.Globalization.RegionInfo.CurrentRegion.Name.ToLower();
                         Browser.OpenAsync("https://apps.apple.com/es/app/companion-app/id0000000000?mt=8", BrowserLaunchMode.External);
                     }
                 });

@@ -601,8 +601,8 @@ namespace ZalreRen.ViewModels
                     {
                         // Passes a copy of the dealer list, so changes the map page makes to the
                         // collection do not reach Dealers; the dealer objects themselves are
-                        // shared. The 1 is a value taken by DealersMapPage.
-                        await Application.Current.MainPage.Navigation.PushAsync(new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), 1, response.Location));
+                        // shared.
+                        await Application.Current.MainPage.Navigation.PushAsync(new DealersMapPage(new ObservableCollection<DealerModel>(Dealers), (int)DealersMapStates.SetDealerId, response.Location));
                     }
                     else
                     {
@@ -681,10 +681,10 @@ namespace ZalreRen.ViewModels
 
                         try
                         {
-                            PlateVin helper = await _customerService.GetVinByPlateAsync(Plate);
-                            if (helper != null && helper.Found)
+                            PlateVin plateVin = await _customerService.GetVinByPlateAsync(Plate);
+                            if (plateVin != null && plateVin.Found)
                             {
-                                VinNumber = helper.Vin;
+                                VinNumber = plateVin.Vin;
                                 // A VIN found from the plate is locked against editing; when not
                                 // found or on error the user types it in.
                                 IsVinBlocked = true;
@@ -809,7 +809,6 @@ namespace ZalreRen.ViewModels
                         }
                         else if (DealerState == 1)
                         {
-                            var customerId = _authenticationService.Account.CustomerId;
                             await _dealerService.PutFavoriteDealer(new CustomerFavoriteDealer { DealerId = DealerSelectedReal.Id, CustomerId = _authenticationService.Account.CustomerId });
 
                             await _customerService.GetCustomerAsync();
