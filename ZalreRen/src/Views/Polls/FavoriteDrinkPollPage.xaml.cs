@@ -7,10 +7,6 @@ namespace ZalreRen.Views.Polls
 {
 	public partial class FavoriteDrinkPollPage : ContentPage
 	{
-		#pragma warning disable
-
-		#pragma warning restore		
-
 		/// <summary>
 		/// Builds the favourite-drink step; editPoll selects edit mode (accept, hide progress
 		/// markers) versus onboarding flow (next question, show markers).
