@@ -5,8 +5,6 @@ namespace ZalreRen.Views.Polls
 {
     public partial class ChannelPollPage : ContentPage
     {
-        private int tapCount = 0;
-
         public ChannelPollPage(bool editPoll)
         {
             InitializeComponent();
