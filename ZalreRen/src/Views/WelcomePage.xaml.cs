@@ -19,10 +19,9 @@ namespace ZalreRen.Views
         }
         private void OnPositionSelected(object sender, EventArgs args)
         {
-            var position = this.Carousel.Position;
             // Pushes the carousel's position to the indicators directly; their own binding to
             // Position is one-way, so this keeps them in step when the swipe fires first.
-            this.indicators.Position = position;
+            this.indicators.Position = this.Carousel.Position;
         }
     }
 }
