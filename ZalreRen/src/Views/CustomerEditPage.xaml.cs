@@ -165,9 +165,7 @@ namespace ZalreRen.Views
                 // The bytes are read before the file is disposed below. ViewModel.ProfileImage
                 // holds its own array, so the photo can still be uploaded after the media file is
                 // released.
-                byte[] imgData = System.IO.File.ReadAllBytes(file.Path);
-
-                ViewModel.ProfileImage = imgData;
+                ViewModel.ProfileImage = System.IO.File.ReadAllBytes(file.Path);
                 photoTakenProfile.Source = _path;
                 file.Dispose();
 
