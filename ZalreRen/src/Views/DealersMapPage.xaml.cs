@@ -155,17 +155,17 @@ namespace ZalreRen.Views
             // top of the stack or just below it. Checking both positions covers the case where
             // this page is still on the stack and the case where it is not.
             var pages = ((NavigationPage)Application.Current.MainPage).Navigation.NavigationStack;
-            var size = pages.Count - 1;
-            OnBoardDealerPage onBoardDealerPage = pages[size] as OnBoardDealerPage;
-            DealerSelectionPage dealerSelectionPage = pages[size] as DealerSelectionPage;
+            var lastIndex = pages.Count - 1;
+            OnBoardDealerPage onBoardDealerPage = pages[lastIndex] as OnBoardDealerPage;
+            DealerSelectionPage dealerSelectionPage = pages[lastIndex] as DealerSelectionPage;
             if (onBoardDealerPage == null)
-                onBoardDealerPage = pages[size - 1] as OnBoardDealerPage;
+                onBoardDealerPage = pages[lastIndex - 1] as OnBoardDealerPage;
 
             // Only the page type actually found is notified; the other stays null and is skipped.
             onBoardDealerPage?.ModelInformationReady(dealer.Id);
 
             if (dealerSelectionPage == null)
-                dealerSelectionPage = pages[size - 1] as DealerSelectionPage;
+                dealerSelectionPage = pages[lastIndex - 1] as DealerSelectionPage;
 
             dealerSelectionPage?.ModelInformationReady(dealer.Id);
         }
