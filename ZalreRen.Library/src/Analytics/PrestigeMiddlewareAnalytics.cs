@@ -92,7 +92,7 @@ namespace ZalreRen.Library.Analytics
                     // A failed response is thrown so that the same catch logs it as a transport
                     // error would be logged.
                     if (!response.IsSuccess)
-                        throw response.ExceptionMessage;
+                        throw response.Exception;
                 }
                 catch (Exception exception)
                 {
@@ -138,7 +138,7 @@ namespace ZalreRen.Library.Analytics
                     var response = await _apiManagerService.PostAsync<AnalyticsViewLog, BasicResponse>(request);
 
                     if (!response.IsSuccess)
-                        throw response.ExceptionMessage;
+                        throw response.Exception;
                 }
                 catch (Exception exception)
                 {
@@ -198,7 +198,7 @@ namespace ZalreRen.Library.Analytics
                     var response = await _apiManagerService.PostAsync<AnalyticsErrorLog, BasicResponse>(request);
 
                     if (!response.IsSuccess)
-                        throw response.ExceptionMessage;
+                        throw response.Exception;
                 }
                 catch (Exception exceptionAPI)
                 {
@@ -244,7 +244,7 @@ namespace ZalreRen.Library.Analytics
                     var response = await _apiManagerService.PostAsync<AnalyticsEventLog, BasicResponse>(request);
 
                     if (!response.IsSuccess)
-                        throw response.ExceptionMessage;
+                        throw response.Exception;
                 }
                 catch (Exception exception)
                 {

@@ -10,7 +10,7 @@ namespace ZalreRen.Library.Contracts
         Task<ApiResponse<TOutput>> GetAsync<TOutput>(HttpRequest<TOutput> request);
         /// <summary>
         /// Callers check ApiResponse.IsSuccess. The analytics component turns a failed response
-        /// into a thrown ExceptionMessage.
+        /// into a thrown Exception.
         /// </summary>
         Task<ApiResponse<TOutput>> PostAsync<TInput, TOutput>(HttpRequest<TInput> request) where TInput : class where TOutput : class;
         Task<ApiResponse<TResponseData>> TryPostAsync<TData, TResponseData>(HttpRequest<TData> request)

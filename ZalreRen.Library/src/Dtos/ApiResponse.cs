@@ -19,7 +19,7 @@ namespace ZalreRen.Library.Dtos
         /// Set by the client when the call fails; not read from JSON.
         /// </summary>
         [JsonIgnore]
-        public Exception ExceptionMessage { get; set; }
+        public Exception Exception { get; set; }
 
         /// <summary>
         /// HTTP status of the response; not read from JSON.

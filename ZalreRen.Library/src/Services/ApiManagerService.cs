@@ -75,7 +75,7 @@ namespace ZalreRen.Library.Services
 					return new ApiResponse<TOutput>
 					{
 						IsSuccess = false,
-						ExceptionMessage = new Exception(jsonResponse),
+						Exception = new Exception(jsonResponse),
 						StatusCode = (int)response.StatusCode
 					};
 				}
@@ -84,7 +84,7 @@ namespace ZalreRen.Library.Services
 					Log.Error(GetType().Name, "Error on GET.", exception);
 					// Transport and parse errors are reported as status 500, so they cannot be
 					// told apart from a real server 500.
-					return new ApiResponse<TOutput> { IsSuccess = false, ExceptionMessage = exception, StatusCode = (int)HttpStatusCode.InternalServerError };
+					return new ApiResponse<TOutput> { IsSuccess = false, Exception = exception, StatusCode = (int)HttpStatusCode.InternalServerError };
 				}
 				finally
 				{
@@ -131,13 +131,13 @@ namespace ZalreRen.Library.Services
 					// Success follows the HTTP status, as in PUT; an error body is still parsed into
 					// Result and its text kept as the exception message.
 					return new ApiResponse<TOutput> { IsSuccess = response.IsSuccessStatusCode, Result = genericResult,
-						ExceptionMessage = response.IsSuccessStatusCode ? null : new Exception(jsonResponse) };
+						Exception = response.IsSuccessStatusCode ? null : new Exception(jsonResponse) };
 				}
 			}
 			catch (Exception exception)
 			{
 				Log.Error(GetType().Name, "Error on POST.", exception);
-				return new ApiResponse<TOutput> { IsSuccess = false, ExceptionMessage = exception };
+				return new ApiResponse<TOutput> { IsSuccess = false, Exception = exception };
 			}
 			finally
 			{
@@ -199,7 +199,7 @@ namespace ZalreRen.Library.Services
 				return new ApiResponse<TResponseData>
 				{
 					IsSuccess = false,
-					ExceptionMessage = exception
+					Exception = exception
 				};
 			}
 			finally
@@ -248,7 +248,7 @@ namespace ZalreRen.Library.Services
 			catch (Exception exception)
 			{
 				Log.Error(GetType().Name, "Error Posting Photo.", exception);
-				return new ApiResponse<TOutput> { IsSuccess = false, ExceptionMessage = exception };
+				return new ApiResponse<TOutput> { IsSuccess = false, Exception = exception };
 			}
 			finally
 			{
@@ -297,7 +297,7 @@ namespace ZalreRen.Library.Services
 			catch (Exception exception)
 			{
 				Log.Error(GetType().Name, "Error on PUT.", exception);
-				return new ApiResponse<TOutput> { IsSuccess = false, ExceptionMessage = exception };
+				return new ApiResponse<TOutput> { IsSuccess = false, Exception = exception };
 			}
 			finally
 			{
@@ -333,7 +333,7 @@ namespace ZalreRen.Library.Services
 			catch (Exception exception)
 			{
 				Log.Error(GetType().Name, "Error on Delete.", exception);
-				return new ApiResponse<TOutput> { IsSuccess = false, ExceptionMessage = exception };
+				return new ApiResponse<TOutput> { IsSuccess = false, Exception = exception };
 			}
 			finally
 			{

@@ -92,7 +92,7 @@ namespace ZalreRen.Library.Services
 				return new ApiResponse<TOutput>
 				{
 					IsSuccess = false,
-					ExceptionMessage = ex
+					Exception = ex
 				};
 			}
 		}

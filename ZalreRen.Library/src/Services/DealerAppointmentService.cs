@@ -51,7 +51,7 @@ namespace ZalreRen.Library.Services
 
             // Any failed response is rethrown as the exception carried in the response; callers
             // get no partial list.
-            throw response.ExceptionMessage;
+            throw response.Exception;
         }
         /// <summary>
         /// Same range query as the booking-mode call, but against the DMS endpoint, which returns
@@ -74,7 +74,7 @@ namespace ZalreRen.Library.Services
                 return response.Result;
             }
 
-            throw response.ExceptionMessage;
+            throw response.Exception;
         }
         public async Task<DealerAppointmentInformation> GetDealerAppointmentInformationAsync(string dealerId)
         {
@@ -92,7 +92,7 @@ namespace ZalreRen.Library.Services
             {
                 return response.Result;
             }
-            throw response.ExceptionMessage;
+            throw response.Exception;
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace ZalreRen.Library.Services
                 return response.Result;
             }
 
-            throw response.ExceptionMessage;
+            throw response.Exception;
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace ZalreRen.Library.Services
 
             // When the response holds no exception, a generic server-error exception is thrown so
             // the caller never receives null on failure.
-            throw response.ExceptionMessage ?? new Exception("Error inesperado en el servidor.");
+            throw response.Exception ?? new Exception("Error inesperado en el servidor.");
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace ZalreRen.Library.Services
             // the image as stored.
             var result = await _apiManagerService.PostPhotoAsync<MultipartFormDataContent, NullRequest>(httpRequest, form);
             if (!result.IsSuccess)
-                throw result.ExceptionMessage ?? new Exception("Error inesperado en el servidor.");
+                throw result.Exception ?? new Exception("Error inesperado en el servidor.");
         }
     }
 }

@@ -52,7 +52,7 @@ namespace ZalreRen.Library.Services
             var response = await _apiManagerService.GetAsync<Dealer>(httpRequest);
             // A "no existe" message from the server means the dealer no longer exists; a stub
             // marked deprecated is returned so callers can tell it apart from a live dealer.
-            if (!response.IsSuccess && response.ExceptionMessage.ToString().Contains("no existe"))
+            if (!response.IsSuccess && response.Exception.ToString().Contains("no existe"))
             {
                 return new Dealer() { IsDeprecated = true };
             }
@@ -78,7 +78,7 @@ namespace ZalreRen.Library.Services
             var response = await _apiManagerService.GetAsync<CompleteDealer>(httpRequest);
             // As in GetDealerByIdAsync, "no existe" means the dealer no longer exists; other
             // failures are not checked here.
-            if (!response.IsSuccess && response.ExceptionMessage.ToString().Contains("no existe"))
+            if (!response.IsSuccess && response.Exception.ToString().Contains("no existe"))
             {
                 return new CompleteDealer() { Dealer = new Dealer() { IsDeprecated = true } };
             }
@@ -166,7 +166,7 @@ namespace ZalreRen.Library.Services
             // Failures are thrown before caching, so a failed call is retried on the next request.
             if (!response.IsSuccess)
             {
-                throw response.ExceptionMessage;
+                throw response.Exception;
             }
 
             // Stored by key, so two overlapping calls for the same pair both keep the list.
@@ -304,7 +304,7 @@ namespace ZalreRen.Library.Services
                 return response.Result;
             }
 
-            throw response.ExceptionMessage;
+            throw response.Exception;
         }
 
         /// <summary>

@@ -162,11 +162,11 @@ namespace ZalreRen.Library.Services
             }
             catch (Exception ex)
             {
-                // Every exception is caught and returned in ExceptionMessage. Network,
+                // Every exception is caught and returned in Exception. Network,
                 // serialization and deserialization errors all surface the same way.
                 Log.Error(GetType().Name, "Error on Post Login.", ex);
                 return new ApiResponse<TOutput>
-                { IsSuccess = false, ExceptionMessage = ex };
+                { IsSuccess = false, Exception = ex };
             }
         }
 
@@ -192,7 +192,7 @@ namespace ZalreRen.Library.Services
             {
                 Log.Error(GetType().Name, "Error on Http Post Login.", ex);
                 return new ApiResponse<TOutput>
-                { IsSuccess = false, ExceptionMessage = ex };
+                { IsSuccess = false, Exception = ex };
             }
         }
 

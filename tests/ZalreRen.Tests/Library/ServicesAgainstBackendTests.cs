@@ -54,7 +54,7 @@ namespace ZalreRen.Tests.Library
 
             Assert.False(response.IsSuccess);
             Assert.Equal(404, response.StatusCode);
-            Assert.Contains("cus-none", response.ExceptionMessage.Message);
+            Assert.Contains("cus-none", response.Exception.Message);
         }
 
         [Fact]
