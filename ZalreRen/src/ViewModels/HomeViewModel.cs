@@ -715,7 +715,6 @@ namespace ZalreRen.ViewModels
                     }
                     else
                     {
-                        RegionInfo.CurrentRegion.Name.ToLower();
                         Browser.OpenAsync("https://apps.apple.com/es/app/YOUR_APP_NAME/idYOUR_APP_STORE_ID?mt=8", BrowserLaunchMode.External);
                     }
                 });

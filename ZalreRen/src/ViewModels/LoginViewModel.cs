@@ -63,7 +63,6 @@ namespace ZalreRen.ViewModels
                     }
                     else
                     {
-                        System.Globalization.RegionInfo.CurrentRegion.Name.ToLower();
                         Browser.OpenAsync("https://apps.apple.com/es/app/companion-app/id0000000000?mt=8", BrowserLaunchMode.External);
                     }
                 });

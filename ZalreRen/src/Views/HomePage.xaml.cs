@@ -176,7 +176,6 @@ namespace ZalreRen.Views
             // Cambia el texto de Localizar valvivia si tenemos datos guardados
 
             string fechaIsGuardada = Preferences.Get("VehicleDateTime", "not_set");
-            Preferences.Get("VehicleAddress", "not_set");
 
             // Only the saved date decides the tile state; "not_set" is the default returned when
             // no location has been stored.
