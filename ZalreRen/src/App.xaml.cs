@@ -185,7 +185,7 @@ namespace ZalreRen
                         // is only recorded and _openByNotification is set.
                         if (_onSleep)
                         {
-                            (Xamarin.Forms.Application.Current.MainPage as NavigationPage)?.PushAsync(new TabMenuPage(3, p.Data["room"].ToString()));
+                            (Xamarin.Forms.Application.Current.MainPage as NavigationPage)?.PushAsync(new TabMenuPage(TabMenuViewModel.ChatTabIndex, p.Data["room"].ToString()));
                             _room = p.Data["room"].ToString();
                             _onSleep = false;
                         }

@@ -179,7 +179,7 @@ namespace ZalreRen
 
                 if (App._openByNotification)
                 {
-                    Application.Current.MainPage = new NavigationPage(new Views.TabMenuPage(3, App._room));
+                    Application.Current.MainPage = new NavigationPage(new Views.TabMenuPage(ViewModels.TabMenuViewModel.ChatTabIndex, App._room));
                     // The flag is reset so the next run of the flow opens the default tab instead
                     // of the notification room.
                     App._openByNotification = false;

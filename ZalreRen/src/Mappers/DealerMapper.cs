@@ -32,7 +32,7 @@ namespace ZalreRen.Mappers
         /// </summary>
         public static DealerAppointmentInformationModel MapDealerAppointmentInformationDto(DealerAppointmentInformation dto) => new DealerAppointmentInformationModel
         {
-            Assesors = dto.Assesors.Select(MapAssessorDto).ToList(),
+            Assessors = dto.Assesors.Select(MapAssessorDto).ToList(),
             DmsAvailable = dto.DmsAvailable,
 			Interventions = dto.Interventions.Select(MapInterventionDto).ToList(),
             DayMoments = dto.DayMoments?.Select(MapDayMomentDto).ToList()

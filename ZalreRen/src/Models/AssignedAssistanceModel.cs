@@ -14,6 +14,6 @@ namespace ZalreRen.Models
 
         public string StatusDescription { get; set; }
 
-        public AddressModel AssistenceLocation { get; set; }
+        public AddressModel AssistanceLocation { get; set; }
     }
 }

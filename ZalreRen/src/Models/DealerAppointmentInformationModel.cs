@@ -9,7 +9,7 @@ namespace ZalreRen.Models
     /// </summary>
     public class DealerAppointmentInformationModel
     {
-        public List<AssessorModel> Assesors { get; set; }
+        public List<AssessorModel> Assessors { get; set; }
 
         public bool DmsAvailable { get; set; }
 

@@ -30,12 +30,12 @@ namespace ZalreRen.Models
 			}
 		}
 		private string _openning;
-		public string Openning
+		public string Opening
 		{
 			get { return _openning; }
 			set {
 				_openning = value;
-				OnPropertyChanged(nameof(Openning));
+				OnPropertyChanged(nameof(Opening));
 				OnPropertyChanged(nameof(FormattedSchedule));
 			}
 		}
@@ -51,7 +51,7 @@ namespace ZalreRen.Models
 		}
 
 		/// <summary>
-		/// Builds the line shown to the user, e.g. From "MONDAY", To "FRIDAY", Openning "09:00",
+		/// Builds the line shown to the user, e.g. From "MONDAY", To "FRIDAY", Opening "09:00",
 		/// Closing "18:00" gives "Lunes a Viernes, de 09:00 a 18:00".
 		/// </summary>
 		public string FormattedSchedule
@@ -158,7 +158,7 @@ namespace ZalreRen.Models
 					return string.Empty;
                 }
 
-				return string.Format("{0} a {1}, de {2} a {3}", fromFormatted, toFormatted, Openning, Closing);
+				return string.Format("{0} a {1}, de {2} a {3}", fromFormatted, toFormatted, Opening, Closing);
 			}
 		}
 

@@ -176,7 +176,7 @@ namespace ZalreRen.Resources
         public const string PhoneValidation = "El móvil es obligatorio y debe tener mínimo 9 dígitos.";
         public const string PhoneLengthValidation = "El teléfono debe tener mínimo 9 dígitos.";
         public const string PhoneMinTwoLetters = "El teléfono debe tener mínimo 2 letras.";
-        public const string PhoneFormatNotValid = "El formato del documento no es correcto.";
+        public const string DocumentFormatNotValid = "El formato del documento no es correcto.";
         public const string SelectOneOptionValidation = "Debes elegir al menos una opción.";
 
         public const string CannotUpdateProfile = "No se ha podido actualizar el perfil.";
@@ -379,7 +379,7 @@ namespace ZalreRen.Resources
         public const string SendPhotos = "Enviar fotos";
         public const string PhotoOriginQuestion = "Cargar foto desde:";
         public const string Camera = "Cámara";
-        public const string PhoneGalery = "Galería";
+        public const string PhoneGallery = "Galería";
         #endregion
     }
 }

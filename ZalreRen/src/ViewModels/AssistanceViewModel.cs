@@ -448,23 +448,23 @@ namespace ZalreRen.ViewModels
         /// AssistenceLocation must be non-null, or every address field throws
         /// NullReferenceException.
         /// </summary>
-        public AssignedAssistanceModel MapAssignedAssistance(AssignedAssistance AssistanceLocation)
+        public AssignedAssistanceModel MapAssignedAssistance(AssignedAssistance assignedAssistance)
         {
             return new AssignedAssistanceModel()
             {
-                AssistanceAssignedId = AssistanceLocation.AssistanceAssignedId,
-                EstimatedTime = AssistanceLocation.EstimatedTime,
-                Status = AssistanceLocation.Status,
-                StatusDescription = AssistanceLocation.StatusDescription,
-                AssistenceLocation = new AddressModel()
+                AssistanceAssignedId = assignedAssistance.AssistanceAssignedId,
+                EstimatedTime = assignedAssistance.EstimatedTime,
+                Status = assignedAssistance.Status,
+                StatusDescription = assignedAssistance.StatusDescription,
+                AssistanceLocation = new AddressModel()
                 {
-                    Address = AssistanceLocation.AssistenceLocation.TheAddress,
-                    City = AssistanceLocation.AssistenceLocation.City,
-                    Country = AssistanceLocation.AssistenceLocation.Country,
-                    Latitude = AssistanceLocation.AssistenceLocation.Latitude,
-                    Longitude = AssistanceLocation.AssistenceLocation.Longitude,
-                    Province = AssistanceLocation.AssistenceLocation.Province,
-                    ZipCode = AssistanceLocation.AssistenceLocation.ZipCode
+                    Address = assignedAssistance.AssistenceLocation.TheAddress,
+                    City = assignedAssistance.AssistenceLocation.City,
+                    Country = assignedAssistance.AssistenceLocation.Country,
+                    Latitude = assignedAssistance.AssistenceLocation.Latitude,
+                    Longitude = assignedAssistance.AssistenceLocation.Longitude,
+                    Province = assignedAssistance.AssistenceLocation.Province,
+                    ZipCode = assignedAssistance.AssistenceLocation.ZipCode
                 }
             };
         }
@@ -487,11 +487,11 @@ namespace ZalreRen.ViewModels
             else
             {
                 //Movemos a la asistencia
-                if ((CurrentAssistanceLocationModel.AssistenceLocation?.Longitude == null || CurrentAssistanceLocationModel.AssistenceLocation?.Longitude == 0) || 
-                    (CurrentAssistanceLocationModel.AssistenceLocation?.Latitude == null || CurrentAssistanceLocationModel.AssistenceLocation?.Latitude == 0))
+                if ((CurrentAssistanceLocationModel.AssistanceLocation?.Longitude == null || CurrentAssistanceLocationModel.AssistanceLocation?.Longitude == 0) || 
+                    (CurrentAssistanceLocationModel.AssistanceLocation?.Latitude == null || CurrentAssistanceLocationModel.AssistanceLocation?.Latitude == 0))
                     return;
 
-                map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(CurrentAssistanceLocationModel.AssistenceLocation.Latitude, CurrentAssistanceLocationModel.AssistenceLocation.Longitude), Distance.FromMiles(2)), true);
+                map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(CurrentAssistanceLocationModel.AssistanceLocation.Latitude, CurrentAssistanceLocationModel.AssistanceLocation.Longitude), Distance.FromMiles(2)), true);
             }
 
 
@@ -509,8 +509,8 @@ namespace ZalreRen.ViewModels
                     CurrentAssignedAssistance = await _assistanceService.GetAssignedAssistanceAsync(Customer.Id, Customer.FavoriteVehicleId);
                     CurrentAssistanceLocation = await _assistanceService.GetAssistanceLocationAsync(CurrentAssignedAssistance.AssistanceAssignedId);
                     CurrentAssistanceLocationModel = MapAssignedAssistance(CurrentAssistanceLocation);
-                    double longi = CurrentAssistanceLocationModel.AssistenceLocation.Longitude;
-                    double lat = CurrentAssistanceLocationModel.AssistenceLocation.Latitude;
+                    double longi = CurrentAssistanceLocationModel.AssistanceLocation.Longitude;
+                    double lat = CurrentAssistanceLocationModel.AssistanceLocation.Latitude;
                     // (0,0) is treated as "no position yet"; the existing pin is left in place.
                     if (longi == 0 && lat == 0)
                         return;
@@ -552,7 +552,7 @@ namespace ZalreRen.ViewModels
 
                     Pin pin = new Pin
                     {
-                        Icon = Device.RuntimePlatform == "Android" ? BitmapDescriptorFactory.FromBundle("CarPins.png") : BitmapDescriptorFactory.FromView(new Xamarin.Forms.Image { Source = "CarPins.png", WidthRequest = 30, HeightRequest = 30 }),
+                        Icon = Device.RuntimePlatform == Device.Android ? BitmapDescriptorFactory.FromBundle("CarPins.png") : BitmapDescriptorFactory.FromView(new Xamarin.Forms.Image { Source = "CarPins.png", WidthRequest = 30, HeightRequest = 30 }),
                         Type = PinType.Place,
                         Label = String.IsNullOrEmpty(vehicleModelName) ? "Estás aquí" : vehicleModelName,
                         Position = new Position(currentLatitud, currentLongitud)

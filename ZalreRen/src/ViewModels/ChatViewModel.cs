@@ -235,13 +235,13 @@ namespace ZalreRen.ViewModels
                 return;
             }
 
-            var origin = await Application.Current.MainPage.DisplayActionSheet(Literals.PhotoOriginQuestion, Literals.Cancel, null, Literals.Camera, Literals.PhoneGalery);
+            var origin = await Application.Current.MainPage.DisplayActionSheet(Literals.PhotoOriginQuestion, Literals.Cancel, null, Literals.Camera, Literals.PhoneGallery);
             MediaFile file = null;
             if (origin == Literals.Camera)
             {
                 file = await TakePhoto();
             }
-            else if (origin == Literals.PhoneGalery)
+            else if (origin == Literals.PhoneGallery)
             {
                 file = await PickPhoto();
             }

@@ -217,7 +217,7 @@ namespace ZalreRen.ViewModels
             }
             else if (!string.IsNullOrEmpty(CurrentCustomer.DocumentId) && !Regex.IsMatch(CurrentCustomer.DocumentId, @"^[XYZxyz]?\d{7,8}[A-Za-z]$"))
             {
-                fault = Literals.PhoneFormatNotValid;
+                fault = Literals.DocumentFormatNotValid;
             }
             else if (EmailChangeRequested && !Regex.IsMatch(CurrentCustomer.ChangeRequestEmail, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
             {
@@ -554,7 +554,7 @@ namespace ZalreRen.ViewModels
 
         // Family members, never below zero.
         public ICommand IncrementAdultsCommand => new Command(() => CurrentCustomer.NumberOfAdultChildren++);
-        public ICommand DecrementCommand => new Command(() => CurrentCustomer.NumberOfAdultChildren = Math.Max(0, CurrentCustomer.NumberOfAdultChildren - 1));
+        public ICommand DecrementAdultsCommand => new Command(() => CurrentCustomer.NumberOfAdultChildren = Math.Max(0, CurrentCustomer.NumberOfAdultChildren - 1));
         public ICommand IncrementNensCommand => new Command(() => CurrentCustomer.NumberOfChildren++);
         public ICommand DecrementNensCommand => new Command(() => CurrentCustomer.NumberOfChildren = Math.Max(0, CurrentCustomer.NumberOfChildren - 1));
         public ICommand IncrementBabyCommand => new Command(() => CurrentCustomer.NumberOfBabies++);

@@ -809,7 +809,7 @@ namespace ZalreRen.ViewModels
             if (dealer.Schedule != null)
             {
                 Dealer.Schedule.Closing = dealer.Schedule[0].Closing;
-                Dealer.Schedule.Openning = dealer.Schedule[0].Openning;
+                Dealer.Schedule.Opening = dealer.Schedule[0].Openning;
                 Dealer.Schedule.From = dealer.Schedule[0].From;
                 Dealer.Schedule.To = dealer.Schedule[0].To;
             }

@@ -2,7 +2,7 @@ namespace ZalreRen.ViewModels
 {
   public class TabMenuViewModel : BaseViewModel
   {
-    const int ChatTabIndex = 3;
+    public const int ChatTabIndex = 3;
 
     public event SourceIconChanged IconChanged;
     

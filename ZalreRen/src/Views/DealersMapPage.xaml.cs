@@ -107,7 +107,7 @@ namespace ZalreRen.Views
                 var deviceInfo = ServiceLocator.Current.GetInstance<IDeviceInfo>();
                 // Android pins use the default marker; every other platform uses the bundled
                 // "ic_poi" image.
-                if (deviceInfo.GetPlatform() == "Android")
+                if (deviceInfo.GetPlatform() == Device.Android)
                 {
                     return new Pin
                     {
@@ -162,12 +162,12 @@ namespace ZalreRen.Views
                 onBoardDealerPage = pages[lastIndex - 1] as OnBoardDealerPage;
 
             // Only the page type actually found is notified; the other stays null and is skipped.
-            onBoardDealerPage?.ModelInformationReady(dealer.Id);
+            onBoardDealerPage?.DealerInformationReady(dealer.Id);
 
             if (dealerSelectionPage == null)
                 dealerSelectionPage = pages[lastIndex - 1] as DealerSelectionPage;
 
-            dealerSelectionPage?.ModelInformationReady(dealer.Id);
+            dealerSelectionPage?.DealerInformationReady(dealer.Id);
         }
 
         /// <summary>

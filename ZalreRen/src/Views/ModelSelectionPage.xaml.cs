@@ -16,7 +16,7 @@ namespace ZalreRen.Views {
         
         private void Handle_ItemTapped(object sender, ItemTappedEventArgs e) {
             // Keyboard hiding on tap is iOS only.
-            if (ServiceLocator.Current.GetInstance<IDeviceInfo>().GetPlatform() == "iOS") {
+            if (ServiceLocator.Current.GetInstance<IDeviceInfo>().GetPlatform() == Device.iOS) {
                 DependencyService.Get<IKeyboardHelper>().HideKeyboard();
             }
         }

@@ -50,7 +50,7 @@ namespace ZalreRen.Views
         /// <summary>
         /// Receives the dealer chosen on the dealers map as it closes; a null id changes nothing.
         /// </summary>
-        public void ModelInformationReady(string dealerId)
+        public void DealerInformationReady(string dealerId)
         {
             if (dealerId != null)
             {

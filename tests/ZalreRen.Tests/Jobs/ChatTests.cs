@@ -126,7 +126,7 @@ namespace ZalreRen.Tests.Jobs
                 Type(screen, "Mire la rueda");
                 screen.Execute("tap ic_camera_photo");
                 screen.WaitFor(Literals.PhotoOriginQuestion);
-                screen.Execute("answer " + Literals.PhoneGalery);
+                screen.Execute("answer " + Literals.PhoneGallery);
                 screen.WaitFor("? photo");
                 screen.Execute("answer ok");
 

@@ -73,7 +73,7 @@ namespace ZalreRen.Tests.Jobs
         [InlineData(3, "R", Literals.SurNameValidationTwoChars)]
         [InlineData(6, "600", Literals.PhoneValidation)]
         [InlineData(5, "91", Literals.PhoneLengthValidation)]
-        [InlineData(7, "1234", Literals.PhoneFormatNotValid)]
+        [InlineData(7, "1234", Literals.DocumentFormatNotValid)]
         [InlineData(4, "ana@", Literals.InvalidEmail)]
         public async Task J2_a_wrong_field_is_named_and_nothing_is_saved(int field, string text, string fault)
         {

@@ -475,12 +475,12 @@ namespace ZalreRen.ViewModels.Appointment
         public abstract ICommand NextCommand { get; }        
 
         /// <summary>
-        /// A null successor ends the flow. SetSuccesorData returns false only in that case, and the
+        /// A null successor ends the flow. SetSuccessorData returns false only in that case, and the
         /// navigation stack is then popped to root.
         /// </summary>
         protected async Task NextPage()
         {
-            var isViewModelSet = SetSuccesorData(successor);
+            var isViewModelSet = SetSuccessorData(successor);
 
             if (isViewModelSet)
             {
@@ -504,7 +504,7 @@ namespace ZalreRen.ViewModels.Appointment
         /// Hands shared state to the next step. Scalar choices and references are assigned first,
         /// then list contents are copied. Returns false only when there is no step to hand to.
         /// </summary>
-        protected bool SetSuccesorData(AppointmentBaseViewModel appointmentBaseViewModel)
+        protected bool SetSuccessorData(AppointmentBaseViewModel appointmentBaseViewModel)
         {
             if (appointmentBaseViewModel == null)
                 return false;

@@ -1809,7 +1809,7 @@ namespace ZalreRen.ViewModels.Appointment
         private void FillAssessors()
         {
             Assessors.Clear();
-            foreach (AssessorModel assessor in DealerAppointmentInformation.Assesors)
+            foreach (AssessorModel assessor in DealerAppointmentInformation.Assessors)
             {
                 Assessors.Add(assessor);
             }

@@ -59,7 +59,7 @@ namespace ZalreRen.ViewModels.Appointment
             var bodyCarBuilder = new CarBodyAppointmentPageBuilder(this);
             await bodyCarBuilder.BuildPages();
             var appointmentBaseViewModel = bodyCarBuilder.GetMainPage();
-            SetSuccesorData(appointmentBaseViewModel);
+            SetSuccessorData(appointmentBaseViewModel);
             await appointmentBaseViewModel.OpenCurrentPage();
         }
     }

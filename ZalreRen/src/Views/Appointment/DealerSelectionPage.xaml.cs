@@ -32,7 +32,7 @@ namespace ZalreRen.Views.Appointment
         /// untouched. Casts BindingContext, so the page must have been built with a
         /// DealerSelectionViewModel.
         /// </summary>
-        public void ModelInformationReady(string dealerId)
+        public void DealerInformationReady(string dealerId)
         {
             if (dealerId != null)
             {
